@@ -1,0 +1,19 @@
+using UnityEngine;
+
+/// <summary>
+/// A grid tile used by construction, with a facing of East or West.
+/// </summary>
+[System.Serializable]
+public class FishStoreConstructionTile
+{
+    public int X;
+    public int Y;
+    
+    public enum OrientationType
+    {
+        East,
+        West
+    }
+    
+    public OrientationType Orientation;
+}

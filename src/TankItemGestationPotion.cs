@@ -1,0 +1,59 @@
+using UnityEngine;
+
+using System.Collections;
+
+using System.Collections.Generic;
+
+
+
+/// <summary>
+/// One-shot potion: fires its event and leaves the tank records at once, then waits out its effect.
+/// </summary>
+public class TankItemGestationPotion : TankItem
+{
+	[SerializeField]
+	private GameObject m_effectPrefab;
+
+	private ParticleSystem m_particleSystem;
+
+	void Start()
+	{
+		Vector3 effectPos = transform.position;
+		// z = -320 draws the effect in front of the tank contents.
+		effectPos.z = -320;
+		transform.position = effectPos;
+
+		EventManager.Game.OnGestationPotionUsed(TankIndex);
+		GameControl.Instance.RemoveTankItem(this, false);
+
+		CreateEffect();
+
+		StartCoroutine(_WaitForParticlesToDie());
+	}
+
+	void CreateEffect()
+	{
+		GameObject effect = GameObject.Instantiate<GameObject>(m_effectPrefab);
+		effect.transform.SetParent(transform);
+		effect.transform.localPosition = Vector3.zero;
+		m_particleSystem = effect.GetComponent<ParticleSystem>();
+	}
+
+	/// <summary>
+	/// Polls each frame until the particles are gone, then reports the item removed.
+	/// </summary>
+	IEnumerator _WaitForParticlesToDie()
+	{
+		while (true)
+		{
+
+			if (!m_particleSystem.IsAlive())
+			{
+				EventManager.Game.OnTankItemRemoved(this);
+				yield break;
+			}
+
+			yield return 0;
+		}
+	}
+}
