@@ -75,7 +75,7 @@ public class DataStorage : MonoBehaviour
     /// position in itemUpdates becomes the sort order, and items not listed keep their old tab and
     /// sort. Throws if called before Awake.
     /// </summary>
-    public static void UpdateStoreItems(string tabName, List<StoreItem> itemUpdates) {
+    public static void UpdateStoreItems(string tabName, List<PlayFab.ClientModels.StoreItem> itemUpdates) {
         for (int a = 0; a < s_instance.iaps.Count; ++a) {
             for (int b = 0; b < itemUpdates.Count; ++b) {
                 // Updates with null prices are skipped entirely, so such items keep their previous

@@ -420,7 +420,7 @@ public class EventManager
 
 	    #region Cloud Script
 	    public static event StringObjectDelegate CloudScriptRequest;
-	    public static void OnCloudScriptRequest(string function, object args)
+	    public static void OnCloudScriptRequest(string function, object args = null)
 	    {
 	        // args may be null. The debug text prints "null" for it instead of calling ToString on
 	        // a null reference.

@@ -12,7 +12,8 @@ public class FishStoreConstructionTile
     public enum OrientationType
     {
         East,
-        West
+        West,
+        NorthEast
     }
     
     public OrientationType Orientation;

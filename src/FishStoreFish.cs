@@ -3,6 +3,7 @@
 /// </summary>
 public class FishStoreFish
 {
+	public enum TankType { FrontShowcase = -2, SideShowcase = -3 }
 	public FishData Data;
 	
 	public bool Sold;

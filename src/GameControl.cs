@@ -78,7 +78,7 @@ public class GameControl : GameScreen
 			EventManager.Game.OnTriggerReminder(ReminderId.DragFishToSellTank);
 		else
 		{
-			SoundController.StopSfxCollection(SoundCollections.SC_AMBIANT);
+			SoundController.StopSfxCollection(SoundCollections.SC_AMBIENT);
 			GameControlAccess.GotoFishStore();
 		}
 	}

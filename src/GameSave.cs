@@ -289,7 +289,7 @@ public class GameSave : MonoBehaviour
 			return s_instance.settings;
 		}
 	}
-	public static void SaveSettings(bool bForceSave)
+	public static void SaveSettings(bool bForceSave = false)
 	{
 		if (s_instance == null) return;
 		
@@ -820,6 +820,11 @@ public class GameSave : MonoBehaviour
 	{
 		List<TankItemSave> itemsInTank = GetTankItemsDataForTankIndex(tankIndex);
 		return itemsInTank.Find(x => {return x.objectType == objectType;});
+	}
+
+	public static TankItemSave GetTankItemData(string objectType)
+	{
+		return TankItems.GetObjects().Find(x => {return x.objectType == objectType;});
 	}
 
 	public static void EverythingLoaded()

@@ -112,13 +112,13 @@ public class UIFishInfoPanel : MonoBehaviour
     public void NextFishSelected()
     {
         SoundController.Play("SFX_TapButton1");
-        EventManager.Game.OnSelectNextFish.Invoke();
+        EventManager.Game.OnSelectNextFish();
     }
 
     public void PreviousFishSelected()
     {
         SoundController.Play("SFX_TapButton1");
-        EventManager.Game.OnSelectPreviousFish.Invoke();
+        EventManager.Game.OnSelectPreviousFish();
     }
 
     void OnEnable()
@@ -206,6 +206,6 @@ public class UIFishInfoPanel : MonoBehaviour
         m_magicFishInfoPanel.gameObject.SetActive(false);
         m_nextFishButton.SetActive(false);
         m_previousFishButton.SetActive(false);
-        EventManager.Game.OnFishInfoPanelHid.Invoke();
+        EventManager.Game.OnFishInfoPanelHid();
     }
 }

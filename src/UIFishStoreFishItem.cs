@@ -50,8 +50,8 @@ public class UIFishStoreFishItem : MonoBehaviour
 		item.transform.SetParent(m_fishRoot);
 		item.transform.localPosition = Vector3.zero;
 		item.transform.localScale = Vector3.one;
-		var fish = item.GetComponent<UIStaticFish>();
-		fish.Init(m_fish.Data.bodyType, m_fish.Data.finType);
+		var staticFish = item.GetComponent<UIStaticFish>();
+		staticFish.Init(m_fish.Data.bodyType, m_fish.Data.finType);
 		// Scale is applied after Init, overriding the unit scale set before it.
 		item.transform.localScale = new Vector3(m_staticFishScale, m_staticFishScale, 1.0F);
 	}

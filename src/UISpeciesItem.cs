@@ -39,7 +39,7 @@ public class UISpeciesItem : MonoBehaviour
 			// this loop walks the children.
 			UnityEngine.Object.Destroy(m_itemRoot.GetChild(i).gameObject);
 		}
-		m_fishNameText.text = DataStorage.FishDefs.GetName(bodyType, finType, dev: false);
+		m_fishNameText.text = DataStorage.FishDefs.GetName(bodyType, finType, bExcludeMagicFish: false);
 		GameObject item = UnityEngine.Object.Instantiate(m_fishPrefab);
 		item.transform.SetParent(m_itemRoot);
 		item.transform.localPosition = Vector3.zero;
@@ -47,7 +47,7 @@ public class UISpeciesItem : MonoBehaviour
 		fishAppearance.Init(bodyType, finType);
 		// The scale is set only after Init has built the fish parts under the item.
 		item.transform.localScale = scale;
-		FishRarity rarity = DataStorage.FishDefs.GetRarity(bodyType, finType);
+		FishRarity rarity = (FishRarity)DataStorage.FishDefs.GetRarity(bodyType, finType);
 		// Any rarity other than these three leaves the banner sprite and text from the previous
 		// setup.
 		switch (rarity)

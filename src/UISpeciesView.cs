@@ -144,7 +144,7 @@ public class UISpeciesView : UISpeciesSectionView
 			{
 				{
 					"fishSpecies",
-					DataStorage.FishDefs.GetName(m_selectedFish.BodyType, m_selectedFish.FinType, dev: false)
+					DataStorage.FishDefs.GetName(m_selectedFish.BodyType, m_selectedFish.FinType, bExcludeMagicFish: false)
 				},
 				{
 					"setPrice",

@@ -1,0 +1,10 @@
+/// <summary>
+/// An object kept in a SaveObjectList. The list tells each object its position, which decides
+/// the save chunk it is stored in.
+/// </summary>
+public interface ISaveObjectListObject
+{
+	int index { get; }
+
+	void SetIndex(int index);
+}

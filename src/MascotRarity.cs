@@ -1,0 +1,9 @@
+/// <summary>
+/// The rarity FishDefs.GetRarity returns as an int; FishRarity shares these values.
+/// </summary>
+public enum MascotRarity
+{
+    Common,
+    Uncommon,
+    Rare
+}

@@ -1,0 +1,17 @@
+using System;
+using Newtonsoft.Json;
+
+/// <summary>
+/// Base of a value kept in a SaveObjectDictionary. The id is the dictionary key and is saved with
+/// the rest of the value's fields.
+/// </summary>
+[Serializable()]
+public abstract class SaveObjectDictionaryValue<TKey>
+{
+	public TKey id;
+
+	public virtual string ToJson()
+	{
+		return JsonConvert.SerializeObject(this);
+	}
+}

@@ -1,0 +1,69 @@
+// Stand-in for the engine's Social API (UnityEngine.Social and UnityEngine.SocialPlatforms): one
+// local player, "LocalPlayer", whose sign-in succeeds on a later frame; achievement progress is
+// recorded and answered with success.
+using System;
+using System.Collections.Generic;
+using UnityEngine.SocialPlatforms;
+
+namespace UnityEngine.SocialPlatforms
+{
+    public enum UserState { Online, OnlineAndAway, OnlineAndBusy, Offline, Playing }
+
+    public interface IUserProfile
+    {
+        string userName { get; }
+        string id { get; }
+        bool isFriend { get; }
+        UserState state { get; }
+    }
+
+    public interface ILocalUser : IUserProfile
+    {
+        void Authenticate(Action<bool> callback);
+        bool authenticated { get; }
+        bool underage { get; }
+    }
+}
+
+namespace UnityEngine
+{
+    public static class Social
+    {
+        sealed class LocalUser : ILocalUser
+        {
+            public string userName { get { return "LocalPlayer"; } }
+            public string id { get { return "LocalPlayer"; } }
+            public bool isFriend { get { return false; } }
+            public UserState state { get { return UserState.Online; } }
+            public bool underage { get { return false; } }
+            public bool authenticated { get; private set; }
+
+            public void Authenticate(Action<bool> callback)
+            {
+                EngineLoop.Defer(() =>
+                {
+                    authenticated = true;
+                    if (callback != null) callback(true);
+                });
+            }
+        }
+
+        static readonly LocalUser s_localUser = new LocalUser();
+
+        // Host extra: the progress reported per achievement id.
+        public static readonly Dictionary<string, double> ReportedProgress = new Dictionary<string, double>();
+
+        public static ILocalUser localUser { get { return s_localUser; } }
+
+        public static void ReportProgress(string achievementID, double progress, Action<bool> callback)
+        {
+            ReportedProgress[achievementID] = progress;
+            if (callback != null) callback(true);
+        }
+
+        public static void ShowAchievementsUI()
+        {
+            Debug.Log("Social.ShowAchievementsUI (no device UI)");
+        }
+    }
+}
