@@ -218,8 +218,6 @@ public class FishStorePeep : MonoBehaviour
         m_spineAnimator.skeleton.SetSkin(Skin);
         m_spineAnimator.skeleton.SetToSetupPose();
 
-        // Made here, not in a field initializer, so every clone gets its own states.
-        m_states = new Dictionary<State, PeepState>();
         m_states.Add(State.Idle, new PeepStateIdle(State.Idle));
         m_states.Add(State.BuyFish, new PeepStateBuyFish(State.BuyFish));
         m_states.Add(State.GoInside, new PeepStateGoInside(State.GoInside));
@@ -255,5 +253,5 @@ public class FishStorePeep : MonoBehaviour
     State m_stateId;
     PeepState m_state;
 
-    Dictionary<State, PeepState> m_states;
+    Dictionary<State, PeepState> m_states = new Dictionary<State, PeepState>();
 }

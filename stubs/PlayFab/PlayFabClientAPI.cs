@@ -22,8 +22,6 @@ namespace PlayFab
             });
         }
 
-        public static bool IsClientLoggedIn() { return PlayFabServerStandIn.LoggedInPlayFabId != null; }
-
         public static void LoginWithCustomID(LoginWithCustomIDRequest request, Action<LoginResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
         { Send(() => PlayFabServerStandIn.Login(PlayFabServerStandIn.CustomIds, request.CustomId, request.CreateAccount == true), resultCallback, errorCallback); }
 
