@@ -208,7 +208,6 @@ public class DailyRewards : MonoBehaviour
             DailyRewardsPrizeConfig prizeConfig = GetPrioritizedPrizeConfig(days[day].Prizes);
 
             GameObject item = GameObject.Instantiate(m_dayItemPrefab);
-            item.SetActive(true);
             item.transform.SetParent(m_dayItemsRoot);
             item.transform.localScale = Vector3.one;
             m_dayItems.Add(item);

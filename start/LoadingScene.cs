@@ -1,0 +1,197 @@
+// Scene "Loading", the first scene: the persistent objects. The "GameSystem" root (kept across
+// scene loads by GameControlAccess) holds the screens (loading, menu, aquarium, fish store), the
+// cameras and the UI canvas with the screens' views, the windows, the tutorial steps, the supply
+// store, the menus, the alert and the scene-load cover. The main camera, AdPop, the effects, the
+// fish prefabs and the GlobalCreator are roots of their own (the last four keep themselves).
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using static Start.Build;
+
+namespace Start
+{
+    static partial class LoadingScene
+    {
+        public static void Build()
+        {
+            GameObject root = Go("GameSystem");
+            GameSystem system = root.AddComponent<GameSystem>();
+            GameControlAccess access = root.AddComponent<GameControlAccess>();
+            // The UI camera sees the UI layer, the main camera the rest (Utils.GetCameraForLayer).
+            int ui = 1 << LayerMask.NameToLayer("UI");
+            Make<Camera>("UICamera", root.transform).cullingMask = ui;
+            Make<EventSystem>("EventSystem", root.transform);
+
+            Transform canvas = Ui("Canvas", root.transform).transform;
+            canvas.gameObject.AddComponent<Canvas>();
+            canvas.gameObject.AddComponent<CanvasScaler>();
+            canvas.gameObject.AddComponent<GraphicRaycaster>();
+            GameObject inputBlocker = Ui("InputBlocker", canvas);
+
+            // Screens and their views.
+            GameView loadingView = View("LoadingScreen", canvas);
+            Transform bar = Ui("LoadingBar", loadingView.transform).transform;
+            MakeUi<Text>("Text", bar);
+            MakeUi<Image>("Bar", bar);
+            LoadingControl loading = Make<LoadingControl>("LoadingControl", root.transform);
+            loading.With("m_views", new[] { loadingView }, "myAnimator", LoadedAnimator(loading.gameObject));
+
+            GameView menuView = View("MenuView", canvas);
+            MenuControl menu = Make<MenuControl>("MenuControl", root.transform);
+            menu.With("m_views", new[] { menuView }, "m_musicToPlay", "MUS_Music",
+                "m_facebookButton", Button("FacebookButton", menuView.transform, menu.FacebookLogin).gameObject);
+            Button("PlayButton", menuView.transform, menu.PlayGame);
+
+            GameView gameView = View("GameView", canvas);
+            GameControl game = Make<GameControl>("GameControl", root.transform);
+            game.With("m_views", new[] { gameView }, "m_sceneToLoad", "Aquarium", "m_musicToPlay", "MUS_Music");
+            Button("SupplyStoreButton", gameView.transform, game.SupplyStoreButtonPressed);
+            Button("FishStoreButton", gameView.transform, game.FishStoreButtonPressed);
+            AquariumHud(gameView);
+
+            GameView fishStoreView = View("FishStoreView", canvas);
+            FishStoreControl fishStore = Make<FishStoreControl>("FishStoreControl", root.transform);
+            fishStore.With("m_views", new[] { fishStoreView }, "m_sceneToLoad", "FishStore", "m_musicToPlay", "MUS_Music");
+            Button("ExitStoreButton", fishStoreView.transform, fishStore.ExitStoreButtonPressed);
+            FishStoreHud(fishStoreView);
+
+            system.With("defaultControl", loading, "inputBlocker", inputBlocker, "uiCanvasRoot", canvas);
+            access.With("gameSystemRoot", root, "loadingControl", loading, "gameControl", game,
+                "menuControl", menu, "fishStoreControl", fishStore);
+
+            Windows(canvas);
+            TutorialSteps(canvas);
+            SupplyStore(canvas);
+            Menus(canvas);
+            Alert(canvas);
+            SceneLoadCover(canvas);
+
+            // Roots of their own.
+            GameObject mainCamera = Go("Main Camera");
+            mainCamera.tag = "MainCamera";
+            mainCamera.AddComponent<Camera>().cullingMask = ~ui;
+            Make<AdPop>("AdPop", null, true);
+            Effects();
+            FishPrefabsObject();
+            GlobalCreator creator = Make<GlobalCreator>("GlobalCreator");
+            creator.With("m_swrveComponentPrefab", Prefabs.SwrveComponent, "m_gasPrefab", Prefabs.GasImplementation);
+        }
+
+        /// <summary>A screen's view: starts active, its Start switches it off until the screen activates it.</summary>
+        static GameView View(string name, Transform canvas)
+        {
+            GameView view = MakeUi<GameView>(name, canvas);
+            view.With("m_canvasGroup", view.gameObject.AddComponent<CanvasGroup>());
+            return view;
+        }
+
+        /// <summary>A button whose tap calls the action (tests tap it with onClick.Invoke or OnPointerClick).</summary>
+        public static Button Button(string name, Transform parent, UnityAction onTap)
+        {
+            Button b = MakeUi<Button>(name, parent);
+            b.gameObject.AddComponent<Image>();
+            b.onClick.AddListener(onTap);
+            return b;
+        }
+
+        // UISupplyStore with its five tab toggles and roots, and the StoreMenu that fills the items.
+        static void SupplyStore(Transform canvas)
+        {
+            UISupplyStore store = MakeUi<UISupplyStore>("SupplyStore", canvas);
+            store.gameObject.AddComponent<CanvasGroup>();
+            Button("CloseButton", store.transform, store.SelectClose);
+            StoreMenu menu = MakeUi<StoreMenu>("StoreMenu", store.transform);
+
+            List<CatalogItem> items = Catalog();
+
+            List<StoreMenuTab> tabs = new List<StoreMenuTab>();
+            foreach (string[] tab in new[] { new[] { "supplies", "m_suppliesToggle", "m_suppliesRoot" }, new[] { "bank", "m_bankToggle", "m_bankRoot" },
+                new[] { "upgrades", "m_upgradesToggle", "m_upgradesRoot" }, new[] { "research", "m_researchToggle", "m_researchRoot" },
+                new[] { "decorate", "m_decorationsToggle", "m_decorationsRoot" } })
+            {
+                Toggle toggle = MakeUi<Toggle>("Tab_" + tab[0], store.transform);
+                GameObject tabRoot = Ui("Root_" + tab[0], store.transform);
+                Transform itemRoot = Ui("Items", tabRoot.transform).transform;
+                itemRoot.gameObject.AddComponent<UIGridResizer>();
+                store.With(tab[1], toggle, tab[2], tabRoot);
+
+                // The tab's item sprites, named after the item ids and icons the store looks up.
+                List<Sprite> sprites = new List<Sprite>();
+                HashSet<string> names = new HashSet<string>();
+                foreach (CatalogItem item in items)
+                    if (item.Tab == tab[0])
+                        foreach (string n in new[] { item.Id, item.Icon })
+                            if (!string.IsNullOrEmpty(n) && names.Add(n)) sprites.Add(Sprite(n));
+                tabs.Add(new StoreMenuTab { key = tab[0], toggleButton = toggle, itemPrefab = Prefabs.StoreItem, itemRoot = itemRoot, itemSprites = sprites });
+            }
+            menu.With("m_tabs", tabs);
+        }
+
+        // MenuController and the menus it shows (options, Facebook override, profile reset).
+        static void Menus(Transform canvas)
+        {
+            MenuController controller = MakeUi<MenuController>("Menus", canvas);
+            controller.With("m_inputBlocker", Ui("MenuInputBlocker", controller.transform));
+            Menu<OptionsMenu>("OptionsMenu", controller.transform);
+            Menu<FacebookLoginMenu>("FacebookLoginMenu", controller.transform);
+            Menu<ResetProfileController>("ResetProfileMenu", controller.transform);
+        }
+
+        static T Menu<T>(string name, Transform parent) where T : MenuBase
+        {
+            T menu = MakeUi<T>(name, parent);
+            menu.With("m_myAnimator", MenuAnimator(menu.gameObject), "m_disableOnAwake", true);
+            return menu;
+        }
+
+        // AlertPop with three icon buttons and three text buttons; button i answers ButtonTap(i).
+        static void Alert(Transform canvas)
+        {
+            AlertPop alert = MakeUi<AlertPop>("AlertPop", canvas);
+            RectTransform window = (RectTransform)Ui("Window", alert.transform).transform;
+            List<RectTransform> iconButtons = new List<RectTransform>(), textButtons = new List<RectTransform>();
+            List<Text> labels = new List<Text>();
+            for (int i = 0; i < 3; i++)
+            {
+                int n = i;
+                iconButtons.Add((RectTransform)Button("Button" + i, window, () => alert.ButtonTap(n)).transform);
+                Button textButton = Button("TextButton" + i, window, () => alert.ButtonTap(n));
+                textButtons.Add((RectTransform)textButton.transform);
+                labels.Add(MakeUi<Text>("Label", textButton.transform));
+            }
+            alert.With("m_window", window, "m_buttonList", iconButtons, "m_textButtonList", textButtons, "m_buttonTexts", labels,
+                "m_textTitle", MakeUi<Text>("Title", window), "m_textCenteredMessage", MakeUi<Text>("Message", window));
+        }
+
+        // The cover SceneLoadControl shows while it swaps the additive scenes.
+        static void SceneLoadCover(Transform canvas)
+        {
+            SceneLoadControl cover = MakeUi<SceneLoadControl>("SceneLoadControl", canvas);
+            cover.With("m_canvasGroup", cover.gameObject.AddComponent<CanvasGroup>(), "m_myAnimator", LoadedAnimator(cover.gameObject),
+                "m_textStatus", MakeUi<Text>("Status", cover.transform), "m_imageProgress", MakeUi<Image>("Progress", cover.transform));
+        }
+
+        // The effect pools EffectsController.Spawn is asked for.
+        static void Effects()
+        {
+            EffectsController effects = Make<EffectsController>("EffectsController");
+            List<EffectType> list = new List<EffectType>();
+            foreach (KeyValuePair<string, GameObject> e in Prefabs.Effects)
+            {
+                EffectType type = new EffectType();
+                type.With("key", e.Key, "m_prefab", e.Value, "m_count", 5, "m_parent", effects.transform);
+                list.Add(type);
+            }
+            effects.With("m_effects", list);
+        }
+
+        static void FishPrefabsObject()
+        {
+            FishPrefabs fishPrefabs = Make<FishPrefabs>("FishPrefabs");
+            fishPrefabs.With("m_fishPrefabsRepo", Prefabs.FishRepo(FishPrefabs.PrefabType.Sprite),
+                "m_uiFishPrefabsRepo", Prefabs.FishRepo(FishPrefabs.PrefabType.Image), "m_fishData", Prefabs.FishEditorData);
+        }
+    }
+}
