@@ -218,7 +218,7 @@ public class AnalyticSystem : MonoBehaviour
     void FirstLaunch()
     {
         string timeStamp = System.DateTime.UtcNow.ToShortDateString() + " " + System.DateTime.UtcNow.ToShortTimeString();
-        GameSave.LaunchDate = System.DateTime.UtcNow;
+        GameSave.LaunchDate = GameSystem.GetCurrentServerDateTime();
         m_firstLaunch = Utils.realtimeSinceStartup;
         m_firstGameLoad = true;
     }

@@ -110,9 +110,8 @@ public class DataStorage : MonoBehaviour
                 if (s_instance.iaps[a].id == skus[b].productId) {
                     s_instance.iaps[a].realMoneyCost = skus[b].price;
                     s_instance.iaps[a].realCurrency = skus[b].priceCurrencyCode;
-                    // priceAmountMicros is in millionths of the currency unit. The division
-                    // truncates, so 4990000 gives 4.
-                    s_instance.iaps[a].realAmount = skus[b].priceAmountMicros / 1000000;
+                    // priceAmountMicros is in millionths of the currency unit: 4990000 gives 4.99.
+                    s_instance.iaps[a].realAmount = skus[b].priceAmountMicros / 1000000f;
                 }
             }
         }

@@ -128,6 +128,10 @@ public class HourlyReward : MonoBehaviour
             // Initialize when the game is first shown (not any time afterwards)
             m_bInitted = true;
             m_state = DetermineState();
+            // Queued now as well: on pause, NotificationManager may be told before OnApplicationPause here.
+            if (m_state == State.Waiting) {
+                ScheduleNotifications();
+            }
         }
     }
 

@@ -20,7 +20,8 @@ namespace Start
             GameObject mascot = Go("Mascot", root);
             mascot.AddComponent<Animator>();
             mascot.AddComponent<Spine.Unity.SkeletonAnimator>();
-            mascot.AddComponent<FishStoreMascot>();
+            FishStoreMascot mascotControl = mascot.AddComponent<FishStoreMascot>();
+            mascotControl.With("m_skipButton", LoadingScene.Button("SkipButton", mascot.transform, mascotControl.SelectSkipButton).gameObject);
             FishStoreBalloons balloons = Make<FishStoreBalloons>("Balloons", root);
             List<FishStoreBalloon> list = new List<FishStoreBalloon>();
             for (int i = 0; i < 3; i++)
@@ -50,6 +51,7 @@ namespace Start
             Upgradable("BookshelfConstruction", root, "upgrade_bookshelf", 25, 30);
             Upgradable("VendingMachineConstruction", root, "upgrade_vendingmachine", 33, 22);
             Upgradable("FountainConstruction", root, "upgrade_revealfountain", 21, 26);
+            Upgradable("ResearchLabConstruction", root, "research_icon_environment0", 5, 6);
             foreach (FishStoreUpgradeItem.UpgradeType type in System.Enum.GetValues(typeof(FishStoreUpgradeItem.UpgradeType)))
                 Make<FishStoreUpgradeItem>("Upgrade_" + type, root).With("m_itemType", type);
 
@@ -79,6 +81,8 @@ namespace Start
             FishStoreUpgradableItem item = Make<FishStoreUpgradableItem>(name, parent);
             FishStoreUpgradableItem.UpgradeLevel before = new FishStoreUpgradableItem.UpgradeLevel
             { ItemIdForUpgradeLevel = "", Objects = new List<GameObject> { Go("Before", item.transform) } };
+            // Tapping the empty spot opens the store where its item is sold.
+            before.Objects[0].AddComponent<OpenSupplyStore>().With("m_tab", itemId.StartsWith("research") ? "research" : "upgrades", "m_itemId", itemId);
             FishStoreUpgradableItem.UpgradeLevel after = new FishStoreUpgradableItem.UpgradeLevel
             { ItemIdForUpgradeLevel = itemId, Objects = new List<GameObject> { Go("After", item.transform) } };
             item.With("m_upgradeLevels", new List<FishStoreUpgradableItem.UpgradeLevel> { before, after },

@@ -49,6 +49,8 @@ namespace Start
             game.With("m_views", new[] { gameView }, "m_sceneToLoad", "Aquarium", "m_musicToPlay", "MUS_Music");
             Button("SupplyStoreButton", gameView.transform, game.SupplyStoreButtonPressed);
             Button("FishStoreButton", gameView.transform, game.FishStoreButtonPressed);
+            Button("OptionsButton", gameView.transform, OptionsMenu.ShowOptions);
+            Button("SpeciesSectionButton", gameView.transform, game.SpeciesSectionButtonPressed);
             AquariumHud(gameView);
 
             GameView fishStoreView = View("FishStoreView", canvas);
@@ -127,6 +129,10 @@ namespace Start
                 tabs.Add(new StoreMenuTab { key = tab[0], toggleButton = toggle, itemPrefab = Prefabs.StoreItem, itemRoot = itemRoot, itemSprites = sprites });
             }
             menu.With("m_tabs", tabs);
+            // The tab toggles are one group: switching one on switches the others off.
+            foreach (StoreMenuTab a in tabs)
+                foreach (StoreMenuTab b in tabs)
+                    if (a != b) { Toggle other = b.toggleButton; a.toggleButton.onValueChanged.AddListener(on => { if (on) other.isOn = false; }); }
         }
 
         // MenuController and the menus it shows (options, Facebook override, profile reset).
@@ -134,9 +140,37 @@ namespace Start
         {
             MenuController controller = MakeUi<MenuController>("Menus", canvas);
             controller.With("m_inputBlocker", Ui("MenuInputBlocker", controller.transform));
-            Menu<OptionsMenu>("OptionsMenu", controller.transform);
-            Menu<FacebookLoginMenu>("FacebookLoginMenu", controller.transform);
-            Menu<ResetProfileController>("ResetProfileMenu", controller.transform);
+            OptionsContent(Menu<OptionsMenu>("OptionsMenu", controller.transform));
+            FacebookLoginMenu facebook = Menu<FacebookLoginMenu>("FacebookLoginMenu", controller.transform);
+            Button("OverrideButton", facebook.transform, facebook.HandleOverride);
+            Button("ResumeButton", facebook.transform, facebook.HandleResume);
+            ResetProfileController reset = Menu<ResetProfileController>("ResetProfileMenu", controller.transform);
+            reset.With("clear", Button("ClearButton", reset.transform, reset.HandleClear), "idField", MakeUi<InputField>("IdField", reset.transform));
+            Button("ReturnButton", reset.transform, reset.HandleReturn);
+        }
+
+        // The options: sound toggles, pause, Facebook, Google Play achievements, support, EULA,
+        // profile reset, the admin's profile wipe and the language buttons.
+        static void OptionsContent(OptionsMenu options)
+        {
+            Transform t = options.transform;
+            Toggle music = MakeUi<Toggle>("MusicToggle", t), sound = MakeUi<Toggle>("SoundToggle", t);
+            music.onValueChanged.AddListener(options.HandleMusicToggle);
+            sound.onValueChanged.AddListener(options.HandleSoundToggle);
+            GameObject googlePlay = Ui("GooglePlay", t);
+            Button("AchievementsButton", googlePlay.transform, options.OpenAchievements);
+            options.With("musicToggle", music, "soundToggle", sound, "versionText", MakeUi<Text>("Version", t), "pfidText", MakeUi<Text>("Id", t),
+                "m_facebookLoginButton", Button("FacebookLoginButton", t, options.HandleFBLogin).gameObject,
+                "m_facebookLogoutButton", Button("FacebookLogoutButton", t, options.HandleFBLogout).gameObject,
+                "m_pauseText", MakeUi<Text>("Text", Button("PauseButton", t, options.TogglePause).transform), "m_googlePlayRoot", googlePlay);
+            Button("SupportButton", t, options.Support);
+            Button("EulaButton", t, options.Eula);
+            Button("ResetButton", t, options.HandleResetTap);
+            Button("AdminResetButton", t, ResetProfileController.ShowReset);
+            Button("CloseButton", t, options.Hide);
+            I2.Loc.SetLanguage english = MakeUi<I2.Loc.SetLanguage>("Language_English", t);
+            english._Language = "English";
+            english.gameObject.AddComponent<Button>().onClick.AddListener(english.ApplyLanguage);
         }
 
         static T Menu<T>(string name, Transform parent) where T : MenuBase

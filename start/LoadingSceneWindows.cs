@@ -25,6 +25,8 @@ namespace Start
             {
                 CurrencyDisplay display = MakeUi<CurrencyDisplay>("Currency_" + currency, topBar.transform);
                 display.With("m_currency", currency, "m_Animator", display.gameObject.AddComponent<Animator>());
+                UIStoreOpener bank = MakeUi<UIStoreOpener>("StoreOpener", display.transform).With("m_tabToOpen", "bank");
+                bank.gameObject.AddComponent<Button>().onClick.AddListener(bank.OpenStore);
             }
 
             s_inventoryWindow = MakeUi<UIInventoryWindow>("InventoryWindow", hud);
@@ -43,18 +45,33 @@ namespace Start
                 "m_prevButton", MakeUi<Button>("Prev", tanks.transform), "m_nextButton", MakeUi<Button>("Next", tanks.transform));
 
             UIFishInfoPanel info = MakeUi<UIFishInfoPanel>("FishInfoPanel", hud);
-            info.With("m_normalFishInfoPanel", MakeUi<UIFishInfoPanelImp>("Normal", info.transform),
-                "m_magicFishInfoPanel", MakeUi<UIFishInfoPanelImp>("Magic", info.transform));
-            MakeUi<UITankDecorationResizePanel>("DecorationResizePanel", hud);
+            UIFishInfoPanelImp normalInfo = MakeUi<UIFishInfoPanelImp>("Normal", info.transform);
+            info.With("m_normalFishInfoPanel", normalInfo, "m_magicFishInfoPanel", MakeUi<UIFishInfoPanelImp>("Magic", info.transform),
+                "m_nextFishButton", Button("Next", info.transform, info.NextFishSelected).gameObject,
+                "m_previousFishButton", Button("Previous", info.transform, info.PreviousFishSelected).gameObject);
+            normalInfo.With("m_autopsyButton", Button("AutopsyButton", normalInfo.transform, info.AutopsySelected).gameObject);
+            Button("DeleteButton", normalInfo.transform, info.DeleteFishSelected);
+            Button("SellButton", normalInfo.transform, info.SellFishSelected);
+            UITankDecorationResizePanel resize = MakeUi<UITankDecorationResizePanel>("DecorationResizePanel", hud);
+            GameObject resizeRoot = Ui("Panel", resize.transform);
+            resize.With("m_panelRoot", resizeRoot, "m_smallScale", new Vector3(0.6f, 0.6f, 1f), "m_medScale", Vector3.one, "m_largeScale", new Vector3(1.4f, 1.4f, 1f));
+            Button("Small", resizeRoot.transform, resize.SmallSizeSelected);
+            Button("Medium", resizeRoot.transform, resize.MediumSizeSelected);
+            Button("Large", resizeRoot.transform, resize.LargeSizeSelected);
+            Button("Remove", resizeRoot.transform, resize.RemoveFromTankSelected);
             MakeUi<UISelectedFish>("SelectedFish", hud);
             MakeUi<UISelectedDecoration>("SelectedDecoration", hud);
             MakeUi<UIAllurePotionDisplay>("AllurePotionDisplay", hud);
             MakeUi<UIPausedIndicator>("PausedIndicator", hud);
-            MakeUi<UIResearchReminderButton>("ResearchReminderButton", hud);
-            MakeUi<SpecialOfferButton>("SpecialOfferButton", hud);
-            MakeUi<OfferwallButton>("OfferwallButton", hud);
+            UIResearchReminderButton researchButton = MakeUi<UIResearchReminderButton>("ResearchReminderButton", hud);
+            researchButton.gameObject.AddComponent<Button>().onClick.AddListener(researchButton.ButtonSelected);
+            SpecialOfferButton offer = MakeUi<SpecialOfferButton>("SpecialOfferButton", hud);
+            offer.gameObject.AddComponent<Button>().onClick.AddListener(offer.SelectButton);
+            OfferwallButton offerwall = MakeUi<OfferwallButton>("OfferwallButton", hud);
+            offerwall.gameObject.AddComponent<Button>().onClick.AddListener(offerwall.ButtonSelected);
             UITasksButton tasksButton = MakeUi<UITasksButton>("TasksButton", hud);
             tasksButton.With("m_animator", tasksButton.gameObject.AddComponent<Animator>());
+            tasksButton.gameObject.AddComponent<Button>().onClick.AddListener(tasksButton.SelectButton);
 
             RewardedVideoButton video = MakeUi<RewardedVideoButton>("RewardedVideoButton", hud);
             MakeUi<Button>("Button", video.transform);
@@ -86,6 +103,10 @@ namespace Start
             string[] damage = { "m_environmentDamage", "m_overfedDamage", "m_ickDamage", "m_fungalDamage", "m_starvationDamage" };
             for (int i = 0; i < damage.Length; i++)
                 autopsy.With(damage[i], MakeUi<AutopsyItem>(damage[i].Substring(2), autopsy.transform).With("m_damageType", (Autopsy.DamageType)i));
+            Button("ReviveWithGemsButton", autopsy.transform, autopsy.SelectReviveWithGems);
+            autopsy.With("m_reviveWithAdButton", Button("ReviveWithAdButton", autopsy.transform, autopsy.SelectReviveWithAd).gameObject);
+            Button("DeleteButton", autopsy.transform, autopsy.SelectDelete);
+            Button("CloseButton", autopsy.transform, autopsy.SelectClose);
 
             AutopsySolutionCenter solutions = MakeUi<AutopsySolutionCenter>("AutopsySolutionCenter", w);
             string[] roots = { "m_environmentDamageRoot", "m_overfedDamageRoot", "m_ickDamageRoot", "m_fungalDamageRoot", "m_starvationDamageRoot" };
@@ -103,10 +124,13 @@ namespace Start
 
             MakeUi<CriticalFailurePopup>("CriticalFailurePopup", w);
             MakeUi<MedicineTipPopup>("MedicineTipPopup", w);
-            MakeUi<StorePurchasePopup>("StorePurchasePopup", w);
+            StorePurchasePopup purchasePopup = MakeUi<StorePurchasePopup>("StorePurchasePopup", w);
+            purchasePopup.With("shareButton", Button("ShareButton", purchasePopup.transform, purchasePopup.SelectFacebookShareButton).gameObject);
             MakeUi<RepairAttractionPopup>("RepairAttractionPopup", w);
             SellMagicFishWarningPopup sellMagic = MakeUi<SellMagicFishWarningPopup>("SellMagicFishWarningPopup", w);
             sellMagic.With("m_staticFishPrefab", Prefabs.StaticFish, "m_fishRoot", Ui("FishRoot", sellMagic.transform).transform);
+            Button("YesButton", sellMagic.transform, sellMagic.SelectedYesButton);
+            Button("NoButton", sellMagic.transform, sellMagic.SelectedNoButton);
 
             SpeciesSection(w);
             Tasks(w);
@@ -122,14 +146,26 @@ namespace Start
                 "m_staticFishScale", 1f, "m_confettiPrefab", Prefabs.Confetti);
             discovery.With("m_normalFishDiscoveredWindow", normal, "m_magicFishDiscoveredWindow", magic);
 
-            MakeUi<SpecialOfferWindow>("SpecialOfferWindow", w);
-            MakeUi<MELRAVEXCrossPromoWindow>("CrossPromoWindow", w);
-            MakeUi<ReminderWindow>("ReminderDragFishToSellTank", w).With("m_reminderId", ReminderId.DragFishToSellTank);
+            SpecialOfferWindow offer = MakeUi<SpecialOfferWindow>("SpecialOfferWindow", w);
+            Button("BuyNowButton", offer.transform, offer.SelectBuyNow);
+            Button("CloseButton", offer.transform, offer.SelectClose);
+            MELRAVEXCrossPromoWindow crossPromo = MakeUi<MELRAVEXCrossPromoWindow>("CrossPromoWindow", w);
+            Button("YesButton", crossPromo.transform, crossPromo.SelectYes);
+            Button("CloseButton", crossPromo.transform, crossPromo.SelectClose);
+            ReminderWindow sellReminder = MakeUi<ReminderWindow>("ReminderDragFishToSellTank", w).With("m_reminderId", ReminderId.DragFishToSellTank);
+            Button("DismissButton", sellReminder.transform, sellReminder.SelectedDismissButton);
             ReminderWindow research = MakeUi<ReminderWindow>("ReminderResearchEnvironment", w).With("m_reminderId", ReminderId.ResearchEnvironment);
-            research.gameObject.AddComponent<ReminderWindowResearch>();
+            ReminderWindowResearch researchReminder = research.gameObject.AddComponent<ReminderWindowResearch>();
+            Button("GoThereButton", research.transform, researchReminder.GoToEnvironmentResearchSelected);
+            Button("DismissButton", research.transform, researchReminder.DismissWindowSelected);
 
             // The fish store's windows.
-            MakeUi<UIFishStoreCustomerWindow>("FishStoreCustomerWindow", w);
+            // Closed until the fish store view's customers button opens it on a customer.
+            UIFishStoreCustomerWindow customerWindow = MakeUi<UIFishStoreCustomerWindow>("FishStoreCustomerWindow", w);
+            customerWindow.With("m_name", MakeUi<Text>("Name", customerWindow.transform), "m_thoughtIcon", MakeUi<Image>("Thought", customerWindow.transform));
+            GameObject customers = customerWindow.gameObject;
+            customers.SetActive(false);
+            Button("CustomersButton", canvas.Find("FishStoreView"), () => customers.SetActive(true));
             UIFishStoreFishWindow fishWindow = MakeUi<UIFishStoreFishWindow>("FishStoreFishWindow", w);
             GridLayoutGroup grid = MakeUi<GridLayoutGroup>("FishGrid", fishWindow.transform);
             fishWindow.With("m_fishItemPrefab", Prefabs.FishStoreFishItem, "m_fishItemRoot", grid.transform, "m_fishGrid", grid);
@@ -163,6 +199,7 @@ namespace Start
             }
             foreach (int step in new[] { -10, -1, 1, 10 })
                 MakeUi<UIModifyPriceButton>("Price" + step, species.transform).With("m_speciesView", species, "m_baseModifier", step);
+            Button("DefaultPriceButton", species.transform, species.SetDefaultPrice);
 
             UIMagicFishView magic = MakeUi<UIMagicFishView>("MagicFishView", section.transform);
             GridLayoutGroup grid = MakeUi<GridLayoutGroup>("Grid", magic.transform);
@@ -174,16 +211,31 @@ namespace Start
                 "m_findexButton", MakeUi<UISpeciesSectionButton>("FindexButton", section.transform),
                 "m_speciesButton", MakeUi<UISpeciesSectionButton>("SpeciesButton", section.transform),
                 "m_magicFishButton", MakeUi<UISpeciesSectionButton>("MagicFishButton", section.transform));
+            section.transform.Find("FindexButton").gameObject.AddComponent<Button>().onClick.AddListener(section.SelectFindexView);
+            section.transform.Find("SpeciesButton").gameObject.AddComponent<Button>().onClick.AddListener(section.SelectSpeciesView);
+            section.transform.Find("MagicFishButton").gameObject.AddComponent<Button>().onClick.AddListener(section.SelectMagicFishView);
+            Button("CloseButton", section.transform, section.SelectClose);
         }
 
         // The task list (one row per task of a wave) and its tip window.
         static void Tasks(Transform w)
         {
             TaskSystem tasks = MakeUi<TaskSystem>("TaskSystem", w);
-            UITaskItem[] rows = new UITaskItem[4];
-            for (int i = 0; i < rows.Length; i++) rows[i] = MakeUi<UITaskItem>("Task" + i, tasks.transform).With("m_taskNum", i);
-            tasks.With("m_taskItems", rows);
-            MakeUi<UITaskTipWindow>("TaskTipWindow", w);
+            // Three task rows; the wave's fourth task is its chest, shown in the chest area.
+            UITaskItem[] rows = new UITaskItem[3];
+            for (int i = 0; i < rows.Length; i++)
+            {
+                rows[i] = MakeUi<UITaskItem>("Task" + i, tasks.transform).With("m_taskNum", i);
+                rows[i].With("m_collectButton", Button("CollectButton", rows[i].transform, rows[i].SelectCollect).gameObject,
+                    "m_tipButton", Button("TipButton", rows[i].transform, rows[i].SelectTip).gameObject);
+            }
+            GameObject chest = Ui("CollectableChest", tasks.transform);
+            Button("ChestButton", chest.transform, tasks.SelectChest);
+            Button("CloseButton", tasks.transform, tasks.SelectClose);
+            tasks.With("m_taskItems", rows, "m_collectableChestRoot", chest);
+            UITaskTipWindow tip = MakeUi<UITaskTipWindow>("TaskTipWindow", w);
+            tip.With("m_goThereButton", Button("GoThereButton", tip.transform, tip.SelectGoThere).gameObject);
+            Button("CloseButton", tip.transform, tip.SelectClose);
         }
 
         static void DailyRewards(Transform w)
@@ -192,6 +244,7 @@ namespace Start
             daily.With("m_dayItemPrefab", Prefabs.DailyRewardDay, "m_dayItemsRoot", Ui("Days", daily.transform).transform,
                 "m_chestPrefab", Prefabs.DailyRewardChest, "m_silverChestPrefab", Prefabs.DailyRewardSilverChest,
                 "m_goldChestPrefab", Prefabs.DailyRewardGoldChest, "m_visiblePrefab", Prefabs.DailyRewardVisible);
+            Button("CloseButton", daily.transform, daily.SelectClose);
             MakeUi<DailyRewardsPresentation>("DailyRewardsPresentation", w);
         }
 
@@ -199,10 +252,14 @@ namespace Start
         static void TutorialSteps(Transform canvas)
         {
             Transform t = Ui("Tutorial", canvas).transform;
+            // The aquarium's first steps live on its view: they read their saved state when the
+            // view turns on, after the save has loaded, also on a later start.
+            Transform aquarium = Ui("Tutorial", canvas.Find("GameView")).transform;
             TutorialWindow window = MakeUi<TutorialWindow>("TutorialWindow", t);
-            MakeUi<TutorialStepPlaceEggs>("PlaceEggs", t).With("m_id", TutorialStepId.PlaceEggs,
+            Button("OkButton", window.transform, window.SelectedOkButton);
+            MakeUi<TutorialStepPlaceEggs>("PlaceEggs", aquarium).With("m_id", TutorialStepId.PlaceEggs,
                 "m_tutorialWindow", window, "m_inventoryWindow", s_inventoryWindow);
-            MakeUi<TutorialStepUseGrowthHormone>("UseGrowthHormone", t).With("m_id", TutorialStepId.UseGrowthHormone,
+            MakeUi<TutorialStepUseGrowthHormone>("UseGrowthHormone", aquarium).With("m_id", TutorialStepId.UseGrowthHormone,
                 "m_tutorialWindow", window, "m_inventoryWindow", s_inventoryWindow);
             MakeUi<TutorialStepDragFishToSellTank>("DragFishToSellTank", t).With("m_id", TutorialStepId.DragFishToSellTank);
             MakeUi<TutorialStepHitSellFishButton>("HitSellFishButton", t).With("m_id", TutorialStepId.HitSellFishButton);
@@ -210,7 +267,7 @@ namespace Start
             MakeUi<TutorialStepExitFishStore>("ExitFishStore", t).With("m_id", TutorialStepId.ExitFishStore);
             MakeUi<TutorialStepBreedFish>("BreedFish", t).With("m_id", TutorialStepId.BreedFish, "m_tutorialWindow", window);
             MakeUi<TutorialStepSummarize>("Summarize", t).With("m_id", TutorialStepId.Summarize, "m_tutorialWindow", window);
-            MakeUi<TutorialStepBuyEnvironmentResearch>("BuyEnvironmentResearch", t).With("m_id", TutorialStepId.BuyEnvironmentResearch);
+            MakeUi<TutorialStepBuyEnvironmentResearch>("BuyEnvironmentResearch", aquarium).With("m_id", TutorialStepId.BuyEnvironmentResearch);
         }
     }
 }

@@ -99,7 +99,8 @@ namespace Start
             DailyRewardDay = New("DailyRewardDay");
             GameObject dayItemRoot = Ui("ItemRoot", DailyRewardDay.transform);
             dayItemRoot.AddComponent<Animation>();
-            DailyRewardDay.AddComponent<UIDailyRewardItem>().With("m_itemRoot", dayItemRoot.transform, "m_banner", Ui("Banner", DailyRewardDay.transform));
+            UIDailyRewardItem dayItem = DailyRewardDay.AddComponent<UIDailyRewardItem>().With("m_itemRoot", dayItemRoot.transform, "m_banner", Ui("Banner", DailyRewardDay.transform));
+            DailyRewardDay.AddComponent<Button>().onClick.AddListener(dayItem.SelectItem);
             DailyRewardChest = New("Chest");
             DailyRewardChest.AddComponent<UIDailyRewardPrefabChest>();
             DailyRewardSilverChest = New("SilverChest");
@@ -189,7 +190,9 @@ namespace Start
             spend.With("m_text", MakeUi<Text>("Cost", spend.transform));
             StoreItem item = prefab.AddComponent<StoreItem>();
             spend.m_onButtonClicked.AddListener(item.HandlePurchaseButtonClicked);
-            item.With("m_spendButton", spend, "m_placeButton", Ui("PlaceButton", prefab.transform),
+            Button place = MakeUi<Button>("PlaceButton", prefab.transform);
+            place.onClick.AddListener(item.PlaceButtonSelected);
+            item.With("m_spendButton", spend, "m_placeButton", place.gameObject,
                 "m_currencySprites", Sprites("CN", "GM", "RM"));
             return prefab;
         }
@@ -303,7 +306,7 @@ namespace Start
         {
             Dictionary<string, GameObject> tankPrefabs = new Dictionary<string, GameObject>();
             GameObject eggs = TankItem<TankItemEggs>("Eggs");
-            eggs.GetComponent<TankItemEggs>().With("m_eggs", Go("EggsGraphic", eggs.transform), "m_hatchEffectPrefab", Particles);
+            eggs.GetComponent<TankItemEggs>().With("m_eggs", Go("EggsGraphic", eggs.transform), "m_hatchEffectPrefab", Particles, "m_hatchTime", 30f);
             foreach (string id in new[] { "supplies_eggs_common", "supplies_eggs_uncommon", "supplies_eggs_rare", "supplies_eggs_legendary" })
                 tankPrefabs[id] = eggs;
             tankPrefabs["food"] = TankItem<TankItemFood>("Food");

@@ -35,6 +35,46 @@ public abstract class GameTest : IDisposable
         Assert.True(GameStart.RunUntilScene(GameScenes.GAME), "Play did not reach the aquarium");
     }
 
+    /// <summary>Title data keys served over the files at each RestartGameAfter (the boot's reset clears the server's own).</summary>
+    protected readonly System.Collections.Generic.Dictionary<string, string> TitleData = new System.Collections.Generic.Dictionary<string, string>();
+
+    /// <summary>The app closed (once its pending save is sent) and started again on the same data after `later` of server time, then Play.</summary>
+    protected void RestartGameAfter(TimeSpan later)
+    {
+        Until(() => !SaveController.ShouldSave() && !SaveController.IsSaving, "the pending save sent before closing");
+        TimeSpan offset = PlayFab.PlayFabServerStandIn.TimeOffset + later;
+        GameStart.Boot(DataDir);
+        PlayFab.PlayFabServerStandIn.TimeOffset = offset;
+        foreach (var kv in TitleData) PlayFab.PlayFabServerStandIn.TitleDataOverrides[kv.Key] = kv.Value;
+        EngineLoop.RunUntil(() => Prime31.EtceteraAndroid.OpenAlert != null || GameStart.CurrentScene == GameScenes.MENU, 3000);
+        if (Prime31.EtceteraAndroid.OpenAlert != null) Prime31.EtceteraAndroid.AnswerAlert(GameStart.AcceptButton);
+        Assert.True(GameStart.RunUntilScene(GameScenes.MENU), "the restart did not reach the menu");
+        Tap("Canvas/MenuView/PlayButton");
+        Assert.True(GameStart.RunUntilScene(GameScenes.GAME), "Play did not reach the aquarium");
+    }
+
+    /// <summary>
+    /// A returning player's tutorial in the server save (read at the next start): every step
+    /// Complete but `step`, which gets `state`.
+    /// </summary>
+    protected static void SetServerTutorial(TutorialStepId step, TutorialStepData.TutorialState state)
+    {
+        PlayFab.ServerPlayer player = PlayFab.PlayFabServerStandIn.GetPlayer();
+        Newtonsoft.Json.Linq.JObject steps = Newtonsoft.Json.Linq.JObject.Parse(player.Data["tutorialSteps"].Value);
+        foreach (Newtonsoft.Json.Linq.JToken s in steps["Steps"])
+            s["State"] = (int)((TutorialStepId)(int)s["Id"] == step ? state : TutorialStepData.TutorialState.Complete);
+        player.Data["tutorialSteps"].Value = steps.ToString(Newtonsoft.Json.Formatting.None);
+        PlayFab.PlayFabServerStandIn.SavePlayer(player);
+    }
+
+    /// <summary>Once the new profile's tutorial is saved: every step Complete, then RestartGameAfter(later).</summary>
+    protected void RestartPastTutorial(TimeSpan later)
+    {
+        Until(() => PlayFab.PlayFabServerStandIn.GetUserData("tutorialSteps") != null, "the tutorial saved");
+        SetServerTutorial(TutorialStepId.NONE, TutorialStepData.TutorialState.Complete);
+        RestartGameAfter(later);
+    }
+
     /// <summary>Taps the button at that path as the event system does: its onClick.</summary>
     protected static void Tap(string path)
     {

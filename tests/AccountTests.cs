@@ -1,0 +1,328 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Facebook.Unity;
+using Newtonsoft.Json;
+using PlayFab;
+using Prime31;
+using Start;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+public class AccountTests : GameTest
+{
+    const string Options = "Canvas/Menus/OptionsMenu/", Alert = "Canvas/AlertPop/Window/";
+    string OtherDir { get { return DataDir + "-other"; } }
+
+    public override void Dispose()
+    {
+        base.Dispose();
+        try { Directory.Delete(OtherDir, true); } catch (IOException) { }
+    }
+
+    static string AlertTitle()
+    {
+        AlertPop pop = AlertPop.Instance;
+        return pop != null && pop.gameObject.activeInHierarchy ? pop.transform.Find("Window/Title").GetComponent<Text>().text : null;
+    }
+
+    static bool Shown(string path) { return GameObject.Find(path) != null; }
+
+    static void OpenOptions()
+    {
+        Tap("Canvas/GameView/OptionsButton");
+        Until(() => Shown(Options + "CloseButton"), "the options menu");
+    }
+
+    static void Click(string path) { GameObject.Find(path).GetComponent<Toggle>().OnPointerClick(new PointerEventData(EventSystem.current)); }
+
+    /// <summary>A boot on the same data with these title data keys served, the consent given.</summary>
+    void BootWithTitleData(params string[] keysAndValues)
+    {
+        GameStart.Boot(DataDir);
+        for (int i = 0; i + 1 < keysAndValues.Length; i += 2) PlayFabServerStandIn.TitleDataOverrides[keysAndValues[i]] = keysAndValues[i + 1];
+        GameStart.AcceptConsent();
+    }
+
+    /// <summary>Another phone (its own device id and settings) on the same server.</summary>
+    string OtherDevice()
+    {
+        Directory.CreateDirectory(OtherDir);
+        Directory.CreateSymbolicLink(Path.Combine(OtherDir, "playfab"), Path.Combine(DataDir, "playfab"));
+        return OtherDir;
+    }
+
+    static string Profile()
+    {
+        return JsonConvert.SerializeObject(new { fish = GameSave.Fish.GetObjects(), tanks = GameSave.Tanks.GetObjects(),
+            items = GameSave.TankItems.GetObjects(), cn = GameSave.GetCurrency("CN"), gm = GameSave.GetCurrency("GM") });
+    }
+
+    static void Buy(string tab, string item)
+    {
+        Tap("Canvas/GameView/SupplyStoreButton");
+        Frames(5);
+        Click("Tab_" + tab);
+        Frames(5);
+        Tap(item + "/SpendButton");
+    }
+
+    [Fact]
+    public void ConsentPromptRepeatsUntilAcceptedAndIsRemembered()
+    {
+        GameStart.Boot(DataDir);
+        Until(() => EtceteraAndroid.OpenAlert != null, "the consent prompt");
+        EtceteraAndroid.AnswerAlert(1);
+        Assert.Contains("http://studio.example/privacy_legal.php", EngineLoop.OpenedUrls);
+        Assert.NotNull(EtceteraAndroid.OpenAlert);
+        EtceteraAndroid.CancelAlert();
+        Frames(60);
+        Assert.NotNull(EtceteraAndroid.OpenAlert);
+        Assert.Null(PlayFabServerStandIn.LoggedInPlayFabId);
+
+        EtceteraAndroid.AnswerAlert(GameStart.AcceptButton);
+        Assert.True(GameStart.RunUntilScene(GameScenes.MENU));
+        GameStart.Boot(DataDir);
+        Assert.True(GameStart.RunUntilScene(GameScenes.MENU));
+        Assert.DoesNotContain(EtceteraAndroid.Recorded, r => r.StartsWith("showAlert"));
+    }
+
+    [Fact]
+    public void NewPlayerGetsAccountAndProfileAndReturningPlayerGetsItBack()
+    {
+        BootToGame();
+        string id = PlayFabServerStandIn.LoggedInPlayFabId;
+        Assert.Equal(new[] { PlayFabServerStandIn.AndroidIds }, PlayFabServerStandIn.LinkedIds().Keys);
+        Until(() => PlayFabServerStandIn.GetBalance("CN") == 500 && PlayFabServerStandIn.GetBalance("GM") == 100, "the new profile's coins and gems");
+        Assert.Equal(6, GameSave.Tanks.Count);
+        Assert.Equal(TutorialStepData.TutorialState.Active, GameSave.GetTutorialState(TutorialStepId.PlaceEggs));
+
+        UIInventoryItem eggs = null;
+        Until(() => (eggs = UnityEngine.Object.FindObjectsOfType<UIInventoryItem>().FirstOrDefault(i => i.Item.ItemId == "supplies_eggs_common")) != null, "the starter eggs");
+        eggs.OnPointerClick(new PointerEventData(EventSystem.current));
+        eggs.SelectUseButton();
+        Frames(30);
+        ServerTimePasses(TimeSpan.FromHours(1));
+        Until(() => GameSave.Fish.Count > 0, "the eggs hatch");
+        Buy("decorate", "Item_decorate_000");
+        Until(() => GameSave.TankItems.GetObjects().Count == 1 && GameSave.GetCurrency("CN") == 300, "the castle in the tank");
+        Until(() => !SaveController.ShouldSave() && !SaveController.IsSaving, "the game saved");
+        string profile = Profile();
+
+        BootToMenu();
+        Assert.Equal(id, PlayFabServerStandIn.LoggedInPlayFabId);
+        Assert.Equal(profile, Profile());
+        Assert.Single(Directory.GetFiles(PlayFabServerStandIn.DataFolder), f => !f.EndsWith("index.json"));
+    }
+
+    [Fact]
+    public void NewerVersionOffersUpdateTooOldMustUpdateAndShutdownStopsLoadingWithItsMessage()
+    {
+        BootWithTitleData("currentVersionGP", "99000000");
+        Until(() => AlertTitle() == "Older Version!", "the optional update alert");
+        Tap(Alert + "Button0");
+        Assert.Contains(EngineLoop.OpenedUrls, u => u.StartsWith("https://play.google.com/store/apps/details?id="));
+        Assert.True(GameStart.RunUntilScene(GameScenes.MENU));
+        Assert.False(EngineLoop.QuitRequested);
+
+        BootWithTitleData("minVersionGP", "99000000");
+        Until(() => AlertTitle() == "Unsupported Version!", "the update alert");
+        Frames(300);
+        Assert.NotEqual(GameScenes.MENU, GameStart.CurrentScene);
+        Tap(Alert + "Button0");
+        Assert.Contains(EngineLoop.OpenedUrls, u => u.StartsWith("https://play.google.com/store/apps/details?id="));
+        Assert.True(EngineLoop.QuitRequested);
+
+        BootWithTitleData("shutdownGP", "true", "shutdownMessageGP", "Back soon", "shutdownLinkGP", "http://status.example/", "shutdownLinkNameGP", "Status");
+        Until(() => AlertTitle() == "Game Unavailable", "the shutdown alert");
+        Assert.Equal("Back soon", GameObject.Find(Alert + "Message").GetComponent<Text>().text);
+        Frames(300);
+        Assert.NotEqual(GameScenes.MENU, GameStart.CurrentScene);
+        Tap(Alert + "TextButton1");
+        Assert.Contains("http://status.example/", EngineLoop.OpenedUrls);
+        Assert.True(EngineLoop.QuitRequested);
+    }
+
+    [Fact]
+    public void OptionsResetAsksTwiceThenWipesTheProfileAndStartsOver()
+    {
+        BootToGame();
+        Until(() => PlayFabServerStandIn.GetBalance("CN") == 500, "the new profile");
+        string id = PlayFabServerStandIn.LoggedInPlayFabId;
+        OpenOptions();
+        Tap(Options + "ResetButton");
+        Assert.Equal("Warning", AlertTitle());
+        Tap(Alert + "Button1");
+        Tap(Options + "ResetButton");
+        Tap(Alert + "Button0");
+        Assert.Equal("Last Chance!", AlertTitle());
+        Tap(Alert + "Button1");
+        Frames(30);
+        Assert.Equal(500, PlayFabServerStandIn.GetBalance("CN"));
+
+        Tap(Options + "ResetButton");
+        Tap(Alert + "Button0");
+        Tap(Alert + "Button0");
+        Until(() => AlertTitle() == "Success", "the reset's success");
+        Assert.Equal(0, PlayFabServerStandIn.GetBalance("CN"));
+        Tap(Alert + "Button0");
+        Assert.True(GameStart.RunUntilScene(GameScenes.MENU), "the restart did not reach the menu");
+        Assert.Equal(id, PlayFabServerStandIn.LoggedInPlayFabId);
+        Assert.Equal(1, GameSave.ResetsCountLifetime);
+        Tap("Canvas/MenuView/PlayButton");
+        Until(() => PlayFabServerStandIn.GetBalance("CN") == 500, "a new profile");
+        Assert.Equal(TutorialStepData.TutorialState.Active, GameSave.GetTutorialState(TutorialStepId.PlaceEggs));
+    }
+
+    [Fact]
+    public void OnlyAPlayerListedInAllowClearCanWipeAProfile()
+    {
+        BootToGame();
+        Until(() => PlayFabServerStandIn.GetBalance("CN") == 500, "the new profile");
+        OpenOptions();
+        Tap(Options + "AdminResetButton");
+        Frames(30);
+        Assert.False(Shown("Canvas/Menus/ResetProfileMenu"));
+
+        string id = PlayFabServerStandIn.LoggedInPlayFabId;
+        TitleData["allow_clear"] = "0000000000000000;" + id;
+        RestartGameAfter(TimeSpan.Zero);
+        OpenOptions();
+        Tap(Options + "AdminResetButton");
+        Until(() => Shown("Canvas/Menus/ResetProfileMenu/ClearButton"), "the profile wipe menu");
+        Assert.Equal(id, GameObject.Find("Canvas/Menus/ResetProfileMenu/IdField").GetComponent<InputField>().text);
+        Tap("Canvas/Menus/ResetProfileMenu/ClearButton");
+        Until(() => AlertTitle() == "Success", "the wipe's success");
+        Assert.Equal(0, PlayFabServerStandIn.GetBalance("CN"));
+        Assert.Null(PlayFabServerStandIn.GetUserData("tutorialSteps"));
+    }
+
+    [Fact]
+    public void FacebookLoginLinksSharesAndLogoutUnlinksLocksSavingAndAsksRestart()
+    {
+        BootToMenu();
+        Tap("Canvas/MenuView/FacebookButton");
+        Until(() => PlayFabServerStandIn.LinkedIds().ContainsKey(PlayFabServerStandIn.FacebookIds), "the Facebook link");
+        Assert.False(Shown("Canvas/MenuView/FacebookButton"));
+
+        Tap("Canvas/MenuView/PlayButton");
+        Assert.True(GameStart.RunUntilScene(GameScenes.GAME));
+        Until(() => PlayFabServerStandIn.GetBalance("CN") == 500, "the new profile");
+        Buy("research", "Item_research_000");
+        Until(() => Shown("StorePurchasePopup/ShareButton"), "the purchase popup's share button");
+        Tap("StorePurchasePopup/ShareButton");
+        Assert.Contains(FB.Recorded, r => r.StartsWith("ShareLink http://cdn.example/"));
+
+        OpenOptions();
+        Tap(Options + "FacebookLogoutButton");
+        Until(() => AlertTitle() == "Please Restart...", "the restart request");
+        Assert.False(PlayFabServerStandIn.LinkedIds().ContainsKey(PlayFabServerStandIn.FacebookIds));
+        Tap(Options + "PauseButton");
+        Frames(200);
+        Assert.Contains("\"paused\":false", PlayFabServerStandIn.GetUserData("settings"));
+        Tap(Alert + "Button0");
+        Assert.True(EngineLoop.QuitRequested);
+    }
+
+    [Fact]
+    public void FacebookAccountClaimedElsewhereOffersResumeOrOverride()
+    {
+        BootToMenu();
+        Tap("Canvas/MenuView/FacebookButton");
+        Until(() => PlayFabServerStandIn.LinkedIds().ContainsKey(PlayFabServerStandIn.FacebookIds), "the Facebook link");
+        string first = PlayFabServerStandIn.LoggedInPlayFabId;
+
+        Assert.True(GameStart.BootToMenu(OtherDevice()));
+        string second = PlayFabServerStandIn.LoggedInPlayFabId;
+        Assert.NotEqual(first, second);
+        Tap("Canvas/MenuView/FacebookButton");
+        Until(() => Shown("Canvas/Menus/FacebookLoginMenu/ResumeButton"), "the override prompt");
+        Tap("Canvas/Menus/FacebookLoginMenu/ResumeButton");
+        Until(() => PlayFabServerStandIn.LinkedIds(second).ContainsKey(PlayFabServerStandIn.FacebookIds), "the link moved here");
+
+        BootToMenu();
+        Assert.Equal(first, PlayFabServerStandIn.LoggedInPlayFabId);
+        Tap("Canvas/MenuView/FacebookButton");
+        Until(() => Shown("Canvas/Menus/FacebookLoginMenu/OverrideButton"), "the override prompt");
+        Tap("Canvas/Menus/FacebookLoginMenu/OverrideButton");
+        Until(() => AlertTitle() == "Rebooting...", "the reboot notice");
+        Tap(Alert + "Button0");
+        Until(() => PlayFabServerStandIn.LoggedInPlayFabId == second && GameStart.CurrentScene == GameScenes.MENU, "the reboot into the Facebook account");
+    }
+
+    [Fact]
+    public void GooglePlaySignInAtStartUnlessTurnedOffAndAchievementsButtonSignsInOrOpensTheList()
+    {
+        GameStart.Boot(DataDir);
+        PlayerPrefs.SetInt("shouldTryToSignIn", 0);
+        GameStart.AcceptConsent();
+        Assert.True(GameStart.RunUntilScene(GameScenes.MENU));
+        Tap("Canvas/MenuView/PlayButton");
+        Assert.True(GameStart.RunUntilScene(GameScenes.GAME));
+        Assert.False(GooglePlayGameServicesManager.SignedIn);
+
+        OpenOptions();
+        Tap(Options + "GooglePlay/AchievementsButton");
+        Until(() => GooglePlayGameServicesManager.SignedIn, "the sign-in");
+        List<string> logged = new List<string>();
+        Action<string, string> log = (level, message) => logged.Add(message);
+        EngineLoop.Logged += log;
+        try { Tap(Options + "GooglePlay/AchievementsButton"); }
+        finally { EngineLoop.Logged -= log; }
+        Assert.Contains(logged, m => m.StartsWith("Social.ShowAchievementsUI"));
+
+        Social.ReportedProgress.Clear();
+        GameAchievementManager.ReportProgress("hatch_eggs", 1f);
+        Assert.Equal(1.0, Social.ReportedProgress["achievement_hatch_eggs"]);
+
+        BootToMenu();
+        Assert.True(GooglePlayGameServicesManager.SignedIn);
+    }
+
+    [Fact]
+    public void OptionsToggleSoundAndPauseKeptOverRestartAndOpenSupportEulaAndLanguage()
+    {
+        BootToGame();
+        Until(() => PlayFabServerStandIn.GetBalance("CN") == 500, "the new profile");
+        OpenOptions();
+        Click(Options + "MusicToggle");
+        Click(Options + "SoundToggle");
+        Tap(Options + "PauseButton");
+        AssertMixerOff();
+        Until(() => PlayFabServerStandIn.GetUserData("settings").Contains("\"paused\":true"), "the settings saved");
+
+        BootToGame();
+        AssertMixerOff();
+        Assert.True(GameSave.Settings.paused);
+        OpenOptions();
+        Assert.False(GameObject.Find(Options + "MusicToggle").GetComponent<Toggle>().isOn);
+        Tap(Options + "PauseButton");
+        Until(() => PlayFabServerStandIn.GetUserData("settings").Contains("\"paused\":false"), "the unpause saved");
+        Assert.Equal(1, GameSave.PauseCount);
+
+        Tap(Options + "SupportButton");
+        Assert.Contains(EngineLoop.OpenedUrls, u => u.StartsWith("mailto:support@helpdesk.example?subject=") && u.Contains(PlayFabServerStandIn.LoggedInPlayFabId));
+        Tap(Options + "EulaButton");
+        Assert.Equal("http://studio.example/privacy_legal.php", EngineLoop.OpenedUrls.Last());
+        I2.Loc.LocalizationManager.CurrentLanguage = "Deutsch";
+        try
+        {
+            Tap(Options + "Language_English");
+            Assert.Equal("English", I2.Loc.LocalizationManager.CurrentLanguage);
+        }
+        finally { I2.Loc.LocalizationManager.CurrentLanguage = "English"; }
+    }
+
+    static void AssertMixerOff()
+    {
+        UnityEngine.Audio.AudioMixer mixer = UnityEngine.Object.FindObjectOfType<SoundController>().m_MainMixer;
+        float music, sfx;
+        Assert.True(mixer.GetFloat("Music_Vol", out music));
+        Assert.True(mixer.GetFloat("SFX_Vol", out sfx));
+        Assert.Equal(-100f, music);
+        Assert.Equal(-100f, sfx);
+    }
+}

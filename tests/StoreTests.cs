@@ -1,0 +1,232 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using PlayFab;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>The supply store, purchases (coins, gems, real money), the special offer, ads, the offerwall and deep links.</summary>
+public class StoreTests : GameTest
+{
+    static int Coins { get { return PlayFabServerStandIn.GetBalance("CN"); } }
+    static int Gems { get { return PlayFabServerStandIn.GetBalance("GM"); } }
+
+    static void SelectTab(string tab)
+    {
+        GameObject.Find("Canvas/SupplyStore/Tab_" + tab).GetComponent<Toggle>().OnPointerClick(new PointerEventData(EventSystem.current));
+    }
+
+    /// <summary>The open tab's entries: item id and the price on its buy button.</summary>
+    static string[] Shown(string tab)
+    {
+        Transform root = GameObject.Find("Canvas/SupplyStore/Root_" + tab + "/Items").transform;
+        return Enumerable.Range(0, root.childCount).Select(i => root.GetChild(i).GetComponentInChildren<CurrencySpendButton>())
+            .Where(b => b != null && b.gameObject.activeInHierarchy)
+            .Select(b => b.m_id + ":" + b.transform.Find("Cost").GetComponent<Text>().text).ToArray();
+    }
+
+    /// <summary>Taps the buy button of the shown store entry for that item.</summary>
+    static void Buy(string itemId)
+    {
+        CurrencySpendButton button = UnityEngine.Object.FindObjectsOfType<CurrencySpendButton>().Single(b => b.m_id == itemId && b.gameObject.activeInHierarchy);
+        button.GetComponent<Button>().onClick.Invoke();
+    }
+
+    static bool Shows(string path) { return GameObject.Find(path) != null; }
+
+    static bool Recorded(List<string> log, string text) { return log.Any(l => l.Contains(text)); }
+
+    [Fact]
+    public void SupplyStoreOpensFromEachOpenerAndItsTabsShowPricedItemsBehindTheirPrerequisites()
+    {
+        BootToGame();
+        Tap("Canvas/GameView/SupplyStoreButton");
+        Assert.True(UISupplyStore.Instance.IsOpen);
+        Assert.Contains("supplies_eggs_common:50", Shown("supplies"));
+        Assert.Contains("supplies_eggs_rare:10", Shown("supplies"));
+
+        SelectTab("bank");
+        Assert.Equal(new[] { "coins_pack_small:1.99", "gems_pack_small:4.99" }, Shown("bank"));
+        SelectTab("upgrades");
+        Assert.Contains("upgrade_tank upgrade1:1,000", Shown("upgrades"));
+        Assert.DoesNotContain("upgrade_tank upgrade2:4,000", Shown("upgrades"));
+        SelectTab("research");
+        Assert.Equal(new[] { "research_icon_environment0:100", "research_icon_food:300", "research_icon_advertizing:400" }, Shown("research"));
+        SelectTab("decorate");
+        Assert.Equal(UISupplyStore.TabType.Decorations, UISupplyStore.Instance.ActiveTab);
+        Assert.Equal(3, Shown("decorate").Length);
+        Tap("Canvas/SupplyStore/CloseButton");
+        Assert.False(UISupplyStore.Instance.IsOpen);
+
+        Tap("Canvas/GameView/CurrencyTopBar/Currency_GM/StoreOpener");
+        Assert.Equal(UISupplyStore.TabType.Bank, UISupplyStore.Instance.ActiveTab);
+        Tap("Canvas/SupplyStore/CloseButton");
+
+        Tap("Canvas/GameView/FishStoreButton");
+        Assert.True(Start.GameStart.RunUntilScene(GameScenes.FISHSTORE));
+        GameObject.Find("FishStore/TVConstruction/Before").GetComponent<OpenSupplyStore>().OnPointerDown(new PointerEventData(EventSystem.current));
+        Assert.True(UISupplyStore.Instance.IsOpen);
+        Assert.Equal(UISupplyStore.TabType.Upgrades, UISupplyStore.Instance.ActiveTab);
+    }
+
+    [Fact]
+    public void ItemsBoughtWithCoinsOrGemsAreChargedAndArriveButNotWithTooLittleMoney()
+    {
+        BootToGame();
+        Until(() => Coins == 500 && Gems == 100, "the starting money");
+        Tap("Canvas/GameView/SupplyStoreButton");
+
+        SelectTab("decorate");
+        Buy("decoration_castle");
+        Until(() => UnityEngine.Object.FindObjectsOfType<TankItemDecoration>().Any(d => d.ObjectType == "decoration_castle"), "the castle in the tank");
+        Assert.Equal(300, Coins);
+
+        SelectTab("research");
+        Buy("research_icon_environment0");
+        Until(() => Shown("research").Contains("research_icon_environment2:1,500"), "the next research level offered");
+        Assert.Equal(2, GameSave.GetEnvironmentLevel());
+        Assert.Equal(200, Coins);
+
+        SelectTab("upgrades");
+        Buy("upgrade_tank upgrade1");
+        Frames(30);
+        Assert.True(Recorded(SwrveUnity.SwrveSDK.Recorded, "FT2.ECONOMY.INSUFFICIENT_COINS"));
+        Assert.Equal(200, Coins);
+        Assert.DoesNotContain(PlayFabServerStandIn.GetInventory(), i => i.ItemId == "upgrade_tank upgrade1");
+
+        Buy("upgrade_revealfountain");
+        Until(() => GameSave.GetInventoryItem("upgrade_revealfountain") != null, "the upgrade bought");
+        Assert.Equal(75, Gems);
+        Assert.Contains("upgrade_revealfountain", FishStoreControl.Instance.ConstructableItems.Keys);
+        Tap("Canvas/SupplyStore/CloseButton");
+        Assert.True(Start.GameStart.RunUntilScene(GameScenes.FISHSTORE), "the bought upgrade is not built in the fish store");
+    }
+
+    [Fact]
+    public void RealMoneyPackIsGrantedOnlyForAPaidValidatedPurchase()
+    {
+        BootToGame();
+        Until(() => Coins == 500, "the starting coins");
+        Tap("Canvas/GameView/CurrencyTopBar/Currency_CN/StoreOpener");
+
+        Buy("coins_pack_small");
+        Until(() => Recorded(Prime31.GoogleIAB.Recorded, "purchaseProduct coins_pack_small not paid"), "the billing answer");
+        Frames(30);
+        Assert.Equal(500, Coins);
+
+        Prime31.GoogleIAB.MakeNextPurchasePaid();
+        Buy("coins_pack_small");
+        Until(() => Coins == 1500, "the pack's coins");
+        Until(() => GameSave.GetCurrency("CN") == 1500, "the coins shown");
+        Assert.Equal(1, GameSave.NumIAPs);
+    }
+
+    [Fact]
+    public void SpecialOfferStartedByADeepLinkIsShownBoughtWithRealMoneyAndEndsAfterItsDuration()
+    {
+        BootToGame();
+        Until(() => Gems == 100, "the starting gems");
+        PlayFabServerStandIn.DeepLinkReplies["offer"] = "{\"specialOfferSku\":\"gems_pack_small\",\"specialOfferDuration\":2}";
+        SwrveComponent.Instance.SDK.GlobalCustomButtonListener.OnAction("offer");
+        Until(() => Shows("Canvas/Windows/SpecialOfferWindow"), "the offer's window");
+        Assert.True(Shows("Canvas/GameView/SpecialOfferButton"));
+
+        Tap("Canvas/Windows/SpecialOfferWindow/CloseButton");
+        Assert.False(Shows("Canvas/Windows/SpecialOfferWindow"));
+        Tap("Canvas/GameView/SpecialOfferButton");
+        Prime31.GoogleIAB.MakeNextPurchasePaid();
+        Tap("Canvas/Windows/SpecialOfferWindow/BuyNowButton");
+        Until(() => Gems == 150, "the offer's gems");
+        Until(() => !Shows("Canvas/Windows/SpecialOfferWindow"), "the window closed");
+        Assert.True(string.IsNullOrEmpty(GameSave.SpecialOffer.Sku));
+
+        SwrveComponent.Instance.SDK.GlobalCustomButtonListener.OnAction("offer");
+        Until(() => GameSave.SpecialOffer.Sku == "gems_pack_small", "the second offer");
+        Until(() => PlayFabServerStandIn.GetUserData("specialOfferData")?.Contains("gems_pack_small") == true, "the offer saved");
+        RestartGameAfter(TimeSpan.FromHours(1));
+        Assert.True(Shows("Canvas/GameView/SpecialOfferButton"));
+        RestartGameAfter(TimeSpan.FromHours(2));
+        Assert.False(Shows("Canvas/GameView/SpecialOfferButton"));
+        Assert.True(string.IsNullOrEmpty(GameSave.SpecialOffer.Sku));
+    }
+
+    [Fact]
+    public void RewardedVideoButtonRewardsAndStoreClosesTriggerACappedInterstitial()
+    {
+        BootToGame();
+        RestartPastTutorial(TimeSpan.Zero);
+        Until(() => Shows("Canvas/GameView/RewardedVideoButton/Button"), "the video button");
+        Frames(2);
+        bool rewarded = false;
+        GameObject.Find("Canvas/GameView/RewardedVideoButton").GetComponent<RewardedVideoButton>().OnSuccess.AddListener(() => rewarded = true);
+        int coins = Coins;
+
+        Tap("Canvas/GameView/RewardedVideoButton/Button");
+        Until(() => rewarded, "the video's reward");
+        Assert.Equal(coins + 1, Coins);
+        Assert.Equal(1, GameSave.NumAdsViewed);
+
+        for (int i = 0; i < 3; i++)
+        {
+            Tap("Canvas/GameView/SupplyStoreButton");
+            Tap("Canvas/SupplyStore/CloseButton");
+        }
+        Until(() => Recorded(IronSource.Recorded, "showInterstitial"), "the interstitial");
+        Until(() => GameSave.NumAdsViewed == 2 && VeltaliaAdSystem.CanPlay("ADC002") == VeltaliaAdSystem.CanPlayResult.ConditionsNotMet, "the interstitial watched and counted");
+
+        for (int i = 0; i < 3; i++)
+        {
+            Tap("Canvas/GameView/SupplyStoreButton");
+            Tap("Canvas/SupplyStore/CloseButton");
+        }
+        Frames(30);
+        Assert.Single(IronSource.Recorded, l => l.Contains("showInterstitial"));
+    }
+
+    [Fact]
+    public void OfferwallCreditsArePaidOutAsCoins()
+    {
+        BootToGame();
+        Until(() => Coins == 500, "the starting coins");
+        Tap("Canvas/GameView/OfferwallButton");
+        Until(() => Recorded(IronSource.Recorded, "showOfferwall"), "the offerwall");
+
+        IronSource.CreditOfferwall(40);
+        Until(() => Coins == 540, "the credits paid");
+        Until(() => GameSave.GetCurrency("CN") == 540, "the coins shown");
+    }
+
+    [Fact]
+    public void DeepLinkAndInAppMessageEffectsReachThePlayer()
+    {
+        BootToGame();
+        Until(() => Coins == 500, "the starting coins");
+        PlayFabServerStandIn.GrantItems(new[] { "decoration_coral" });
+        PlayFabServerStandIn.DeepLinkReplies["spring"] = @"{""bonus"":[{""sku"":""coins_pack_small"",""bonus"":""100""}],
+            ""discount"":[{""sku"":""decoration_castle"",""discount"":""50""}], ""openstore"":""castle"", ""url"":""https://example.com/spring"",
+            ""userprop"":[{""property"":""campaign"",""value"":""spring""}], ""itemgranted"":true, ""eventTrigger"":""FT2.PROMO.SPRING"",
+            ""fbsignin"":true, ""rategame"":true}";
+        Assert.False(FacebookController.LoggedIn);
+        SwrveComponent.Instance.SDK.GlobalCustomButtonListener.OnAction("spring");
+
+        Until(() => UISupplyStore.Instance.IsOpen, "the store opened");
+        Assert.Equal(UISupplyStore.TabType.Decorations, UISupplyStore.Instance.ActiveTab);
+        Assert.Contains("decoration_castle:100", Shown("decorate"));
+        Until(() => GameSave.GetInventoryItem("decoration_coral") != null, "the granted item");
+        Until(() => EngineLoop.OpenedUrls.Contains("https://example.com/spring"), "the url opened");
+        Until(() => FacebookController.LoggedIn, "the Facebook sign-in");
+        Assert.Contains(GameSave.Bonuses, b => b.sku == "coins_pack_small" && b.amount == 100);
+        Assert.True(Recorded(Prime31.EtceteraAndroid.Recorded, "askForReviewNow"));
+        Assert.True(Recorded(SwrveUnity.SwrveSDK.Recorded, "UserUpdate {\"campaign\":\"spring\"}"));
+        Assert.True(Recorded(SwrveUnity.SwrveSDK.Recorded, "NamedEvent FT2.PROMO.SPRING"));
+
+        Buy("decoration_castle");
+        Until(() => Coins == 400, "the discounted price charged");
+
+        PlayFabServerStandIn.DeepLinkReplies["news"] = "{\"url\":\"https://example.com/news\"}";
+        SwrveComponent.Instance.SDK.PushNotificationListener.OnOpenedFromPushNotification(new Dictionary<string, object> { { "_sd", "news" } });
+        Until(() => EngineLoop.OpenedUrls.Contains("https://example.com/news"), "the push's url opened");
+    }
+}
