@@ -37,23 +37,6 @@ namespace Start
             Facebook.Unity.FB.Reset();
             IronSource.Reset();
             PlayFab.PlayFabServerStandIn.Reset();
-            // As in a new process: the ad system's run-wide statics start afresh, the old campaigns'
-            // handlers (EventTriggered's only subscribers) go, and billing is initialised again.
-            const System.Reflection.BindingFlags statics = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic;
-            typeof(VeltaliaAdSystem).GetField("s_campaignsSave", statics).SetValue(null, new AdCampaignsSave());
-            typeof(VeltaliaAdSystem).GetField("s_adControl", statics).SetValue(null, new VeltaliaAdSystem.AdControlDefinition());
-            typeof(EventManager.System).GetField("EventTriggered", statics).SetValue(null, null);
-            typeof(GooglePlayStore).GetField("initted", statics).SetValue(null, false);
-            // Google Play Games signs in once per process.
-            foreach (string flag in new[] { "m_bInitted", "m_bSignedIn" })
-                typeof(GooglePlayGameServicesManager).GetField(flag, statics).SetValue(null, false);
-            // Handlers of the destroyed world's components leave the static events, as they would
-            // with the process that held them.
-            foreach (Type events in typeof(EventManager).GetNestedTypes())
-                foreach (System.Reflection.FieldInfo f in events.GetFields(statics | System.Reflection.BindingFlags.Public))
-                    if (f.GetValue(null) is Delegate d)
-                        foreach (Delegate h in d.GetInvocationList())
-                            if (h.Target is UnityEngine.Object o && o == null) f.SetValue(null, Delegate.Remove((Delegate)f.GetValue(null), h));
             CurrentScene = GameScenes.NONE;
             EventManager.System.SceneChanged -= HandleSceneChanged;
             EventManager.System.SceneChanged += HandleSceneChanged;

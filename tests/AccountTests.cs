@@ -42,7 +42,7 @@ public class AccountTests : GameTest
     /// <summary>A boot on the same data with these title data keys served, the consent given.</summary>
     void BootWithTitleData(params string[] keysAndValues)
     {
-        GameStart.Boot(DataDir);
+        Boot(DataDir);
         for (int i = 0; i + 1 < keysAndValues.Length; i += 2) PlayFabServerStandIn.TitleDataOverrides[keysAndValues[i]] = keysAndValues[i + 1];
         GameStart.AcceptConsent();
     }
@@ -73,7 +73,7 @@ public class AccountTests : GameTest
     [Fact]
     public void ConsentPromptRepeatsUntilAcceptedAndIsRemembered()
     {
-        GameStart.Boot(DataDir);
+        Boot(DataDir);
         Until(() => EtceteraAndroid.OpenAlert != null, "the consent prompt");
         EtceteraAndroid.AnswerAlert(1);
         Assert.Contains("http://studio.example/privacy_legal.php", EngineLoop.OpenedUrls);
@@ -85,7 +85,7 @@ public class AccountTests : GameTest
 
         EtceteraAndroid.AnswerAlert(GameStart.AcceptButton);
         Assert.True(GameStart.RunUntilScene(GameScenes.MENU));
-        GameStart.Boot(DataDir);
+        Boot(DataDir);
         Assert.True(GameStart.RunUntilScene(GameScenes.MENU));
         Assert.DoesNotContain(EtceteraAndroid.Recorded, r => r.StartsWith("showAlert"));
     }
@@ -235,7 +235,8 @@ public class AccountTests : GameTest
         Until(() => PlayFabServerStandIn.LinkedIds().ContainsKey(PlayFabServerStandIn.FacebookIds), "the Facebook link");
         string first = PlayFabServerStandIn.LoggedInPlayFabId;
 
-        Assert.True(GameStart.BootToMenu(OtherDevice()));
+        NewProcess(OtherDevice());
+        Assert.True(GameStart.BootToMenu(OtherDir));
         string second = PlayFabServerStandIn.LoggedInPlayFabId;
         Assert.NotEqual(first, second);
         Tap("Canvas/MenuView/FacebookButton");
@@ -256,7 +257,7 @@ public class AccountTests : GameTest
     [Fact]
     public void GooglePlaySignInAtStartUnlessTurnedOffAndAchievementsButtonSignsInOrOpensTheList()
     {
-        GameStart.Boot(DataDir);
+        Boot(DataDir);
         PlayerPrefs.SetInt("shouldTryToSignIn", 0);
         GameStart.AcceptConsent();
         Assert.True(GameStart.RunUntilScene(GameScenes.MENU));

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using Start;
 using UnityEngine;
 using Xunit;
@@ -24,7 +25,38 @@ public abstract class GameTest : IDisposable
 
     protected void BootToMenu()
     {
+        NewProcess(DataDir);
         Assert.True(GameStart.BootToMenu(DataDir), "the boot did not reach the menu");
+    }
+
+    /// <summary>The program started again in a new process on that data folder.</summary>
+    protected static void Boot(string dataDir)
+    {
+        NewProcess(dataDir);
+        GameStart.Boot(dataDir);
+    }
+
+    /// <summary>
+    /// The tests share one process, so what a new process would start afresh is reset here: the ad
+    /// system's run-wide statics, the old campaigns' handlers (EventTriggered's only subscribers),
+    /// billing's and Google Play Games' once-per-run flags, and the destroyed world's handlers on
+    /// the game's static events, once the old world is gone.
+    /// </summary>
+    protected static void NewProcess(string dataDir)
+    {
+        EngineLoop.Reset(dataDir);
+        const BindingFlags statics = BindingFlags.Static | BindingFlags.NonPublic;
+        typeof(VeltaliaAdSystem).GetField("s_campaignsSave", statics).SetValue(null, new AdCampaignsSave());
+        typeof(VeltaliaAdSystem).GetField("s_adControl", statics).SetValue(null, new VeltaliaAdSystem.AdControlDefinition());
+        typeof(EventManager.System).GetField("EventTriggered", statics).SetValue(null, null);
+        typeof(GooglePlayStore).GetField("initted", statics).SetValue(null, false);
+        foreach (string flag in new[] { "m_bInitted", "m_bSignedIn" })
+            typeof(GooglePlayGameServicesManager).GetField(flag, statics).SetValue(null, false);
+        foreach (Type events in typeof(EventManager).GetNestedTypes())
+            foreach (FieldInfo f in events.GetFields(statics | BindingFlags.Public))
+                if (f.GetValue(null) is Delegate d)
+                    foreach (Delegate h in d.GetInvocationList())
+                        if (h.Target is UnityEngine.Object o && o == null) f.SetValue(null, Delegate.Remove((Delegate)f.GetValue(null), h));
     }
 
     /// <summary>Boot, then the menu's Play button into the aquarium.</summary>
@@ -43,7 +75,7 @@ public abstract class GameTest : IDisposable
     {
         Until(() => !SaveController.ShouldSave() && !SaveController.IsSaving, "the pending save sent before closing");
         TimeSpan offset = PlayFab.PlayFabServerStandIn.TimeOffset + later;
-        GameStart.Boot(DataDir);
+        Boot(DataDir);
         PlayFab.PlayFabServerStandIn.TimeOffset = offset;
         foreach (var kv in TitleData) PlayFab.PlayFabServerStandIn.TitleDataOverrides[kv.Key] = kv.Value;
         EngineLoop.RunUntil(() => Prime31.EtceteraAndroid.OpenAlert != null || GameStart.CurrentScene == GameScenes.MENU, 3000);
