@@ -32,7 +32,6 @@ namespace Prime31
         public static List<ScheduledNotification> Notifications = new List<ScheduledNotification>();
 
         static int s_nextId = 1000;
-        static string s_launchExtra;
 
         static void Record(string line)
         {
@@ -45,7 +44,6 @@ namespace Prime31
             Recorded.Clear();
             Notifications.Clear();
             OpenAlert = null;
-            s_launchExtra = null;
         }
 
         public static void showAlert(string title, string message, string positiveButton)
@@ -119,21 +117,9 @@ namespace Prime31
                 Record("cancelNotification " + notificationId);
         }
 
-        /// <summary>The app was opened from a notification carrying this extra data; the next checkForNotifications reports it.</summary>
-        public static void OpenFromNotification(string extraData)
-        {
-            s_launchExtra = extraData;
-        }
-
+        /// <summary>The app was not opened from a notification here, so there is none to report.</summary>
         public static void checkForNotifications()
         {
-            string extra = s_launchExtra;
-            s_launchExtra = null;
-            if (extra != null)
-            {
-                Record("notification received " + extra);
-                EtceteraAndroidManager.RaiseNotificationReceived(extra);
-            }
         }
     }
 
@@ -145,7 +131,6 @@ namespace Prime31
 
         internal static void RaiseAlertButtonClicked(string label) { if (alertButtonClickedEvent != null) alertButtonClickedEvent(label); }
         internal static void RaiseAlertCancelled() { if (alertCancelledEvent != null) alertCancelledEvent(); }
-        internal static void RaiseNotificationReceived(string extra) { if (notificationReceivedEvent != null) notificationReceivedEvent(extra); }
     }
 
     public class AndroidNotificationConfiguration

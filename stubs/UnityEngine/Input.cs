@@ -1,8 +1,6 @@
 // Stand-in for the engine's Input (Input, Touch, TouchPhase, KeyCode): there is no device, so no
-// touch, key or mouse button is ever down. A test may put touches in Input.SimulatedTouches or keys
-// in Input.SimulatedKeysDown for the frames it wants them seen.
+// touch, key or mouse button is ever down. A tap reaches the game through the event system's handlers.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -24,21 +22,15 @@ namespace UnityEngine
 
     public static class Input
     {
-        // Host extras: what the missing device would report this frame.
-        public static readonly List<Touch> SimulatedTouches = new List<Touch>();
-        public static readonly HashSet<KeyCode> SimulatedKeysDown = new HashSet<KeyCode>();
-
-        public static int touchCount { get { return SimulatedTouches.Count; } }
+        public static int touchCount { get { return 0; } }
 
         public static Touch GetTouch(int index)
         {
-            if (index < 0 || index >= SimulatedTouches.Count)
-                throw new ArgumentException("Index out of bounds.");
-            return SimulatedTouches[index];
+            throw new ArgumentException("Index out of bounds.");
         }
 
-        public static bool GetKeyDown(KeyCode key) { return SimulatedKeysDown.Contains(key); }
-        public static bool GetKey(KeyCode key) { return SimulatedKeysDown.Contains(key); }
+        public static bool GetKeyDown(KeyCode key) { return false; }
+        public static bool GetKey(KeyCode key) { return false; }
         public static bool GetMouseButtonDown(int button) { return false; }
         public static bool GetMouseButton(int button) { return false; }
         public static bool GetMouseButtonUp(int button) { return false; }

@@ -112,18 +112,6 @@ namespace UnityEngine
             get { return new Vector3((0.5f - m_pivot.x) * m_rect.width / m_pixelsPerUnit, (0.5f - m_pivot.y) * m_rect.height / m_pixelsPerUnit, 0f); }
         }
         public Bounds bounds { get { return new Bounds(Center, Size); } }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return Create(texture, rect, pivot, 100f); }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
-        {
-            Sprite s = new Sprite();
-            s.texture = texture;
-            s.m_rect = rect;
-            s.m_pivot = pivot;
-            s.m_pixelsPerUnit = pixelsPerUnit > 0f ? pixelsPerUnit : 100f;
-            return s;
-        }
     }
 
     public class Renderer : Component
