@@ -7,7 +7,6 @@ using UnityEngine;
 namespace Facebook.Unity
 {
     public delegate void InitDelegate();
-    public delegate void HideUnityDelegate(bool isUnityShown);
     public delegate void FacebookDelegate<T>(T result) where T : IResult;
 
     public enum HttpMethod { GET, POST, DELETE }
@@ -40,7 +39,7 @@ namespace Facebook.Unity
             s_posts = 0;
         }
 
-        public static void Init(InitDelegate onInitComplete, HideUnityDelegate onHideUnity = null)
+        public static void Init(InitDelegate onInitComplete)
         {
             Record("Init");
             EngineLoop.Defer(() =>
@@ -137,7 +136,7 @@ namespace Facebook.Unity
             string postId = LocalUserId + "_" + (++s_posts);
             EngineLoop.Defer(() =>
             {
-                if (callback != null) callback(new FacebookResult(new Dictionary<string, object> { { "postId", postId } }) { PostId = postId });
+                if (callback != null) callback(new FacebookResult(new Dictionary<string, object> { { "postId", postId } }));
             });
         }
 

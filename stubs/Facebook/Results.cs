@@ -14,7 +14,7 @@ namespace Facebook.Unity
 
     public interface ILoginResult : IResult { AccessToken AccessToken { get; } }
     public interface IGraphResult : IResult { }
-    public interface IShareResult : IResult { string PostId { get; } }
+    public interface IShareResult : IResult { }
 
     /// <summary>One result shape for every answer: an error, or a dictionary and its JSON text.</summary>
     public class FacebookResult : ILoginResult, IGraphResult, IShareResult
@@ -24,7 +24,6 @@ namespace Facebook.Unity
         public string RawResult { get; private set; }
         public IDictionary<string, object> ResultDictionary { get; private set; }
         public AccessToken AccessToken { get; set; }
-        public string PostId { get; set; }
 
         public FacebookResult(Dictionary<string, object> answer)
         {

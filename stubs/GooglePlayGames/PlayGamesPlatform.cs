@@ -7,7 +7,6 @@ namespace GooglePlayGames
     public class PlayGamesPlatform
     {
         public static List<string> Recorded = new List<string>();
-        public static bool DebugLogEnabled;
         public static PlayGamesPlatform Instance { get; private set; }
 
         public static PlayGamesPlatform Activate()

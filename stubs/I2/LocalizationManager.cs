@@ -21,7 +21,6 @@ namespace I2.Loc
 
         public static List<ILocalizationParamsManager> ParamManagers = new List<ILocalizationParamsManager>();
         public static bool IsRight2Left { get { return false; } }
-        public static int LocalizeAllCount { get; private set; }
 
         public static string CurrentLanguage
         {
@@ -59,10 +58,9 @@ namespace I2.Loc
             return string.Equals(Language, "English", StringComparison.OrdinalIgnoreCase);
         }
 
-        /// <summary>No localized components exist here; the call is only counted.</summary>
+        /// <summary>No localized components exist here; the call does nothing.</summary>
         public static void LocalizeAll(bool Force = false)
         {
-            LocalizeAllCount++;
         }
     }
 }

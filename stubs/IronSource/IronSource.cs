@@ -98,9 +98,8 @@ public class IronSourceConfig
 {
     static readonly IronSourceConfig s_instance = new IronSourceConfig();
     public static IronSourceConfig Instance { get { return s_instance; } }
-    public bool ClientSideCallbacks { get; private set; }
 
-    public void setClientSideCallbacks(bool status) { ClientSideCallbacks = status; }
+    public void setClientSideCallbacks(bool status) { }
 }
 
 public class IronSourceError
@@ -134,7 +133,6 @@ public class IronSourcePlacement
         m_rewardAmount = rewardAmount;
     }
 
-    public string getPlacementName() { return m_placementName; }
     public string getRewardName() { return m_rewardName; }
     public int getRewardAmount() { return m_rewardAmount; }
 

@@ -14,13 +14,12 @@ namespace Prime31
         public List<string> Buttons = new List<string>();
     }
 
-    /// <summary>A notification as scheduled, with its fire time in game time (Time.time).</summary>
+    /// <summary>A notification as scheduled.</summary>
     public class ScheduledNotification
     {
         public int Id;
         public AndroidNotificationConfiguration Config;
         public long SecondsFromNow;
-        public float FireGameTime;
     }
 
     public static class EtceteraAndroid
@@ -105,7 +104,6 @@ namespace Prime31
                 Id = id,
                 Config = config,
                 SecondsFromNow = config.secondsFromNow,
-                FireGameTime = Time.time + config.secondsFromNow,
             });
             Record("scheduleNotification " + id + " in " + config.secondsFromNow + "s " + config.title + " | " + config.subtitle + " | " + config.extraData);
             return id;
@@ -138,7 +136,6 @@ namespace Prime31
         public long secondsFromNow;
         public string title;
         public string subtitle;
-        public string tickerText;
         public string extraData;
         public string soundUri;
         public string smallIcon;
@@ -152,7 +149,6 @@ namespace Prime31
             this.secondsFromNow = secondsFromNow;
             this.title = title;
             this.subtitle = subtitle;
-            this.tickerText = tickerText;
         }
     }
 

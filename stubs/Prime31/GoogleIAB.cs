@@ -29,7 +29,6 @@ namespace Prime31
         public string developerPayload;
         public string type;
         public long purchaseTime;
-        public int purchaseState;
         public string purchaseToken;
         public string signature;
         public string originalJson;
@@ -84,11 +83,6 @@ namespace Prime31
         }
 
         /// <summary>SKU details from the catalogue's real-money items (Assets/Server/Catalog/StoreItems.json).</summary>
-        public static void queryInventory(string[] skus)
-        {
-            QueryInventory(skus, null);
-        }
-
         internal static void QueryInventory(string[] skus, Action<List<GoogleSkuInfo>> then)
         {
             Record("queryInventory " + (skus == null ? "" : string.Join(",", skus)));
@@ -133,7 +127,6 @@ namespace Prime31
                     developerPayload = developerPayload,
                     type = "inapp",
                     purchaseTime = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(),
-                    purchaseState = 0,
                     purchaseToken = "local-purchase-token-" + n,
                     signature = "local-signature-" + n,
                 };

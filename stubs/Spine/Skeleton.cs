@@ -1,4 +1,4 @@
-// Stand-in for the Spine runtime (Spine, Spine.Unity): skeleton components that hold the skin name only.
+// Stand-in for the Spine runtime (Spine, Spine.Unity): skeleton components; setting a skin or the setup pose does nothing.
 using System;
 using UnityEngine;
 
@@ -6,11 +6,8 @@ namespace Spine
 {
     public class Skeleton
     {
-        public string SkinName { get; private set; }
-        public int SetupPoseCount { get; private set; }
-
-        public void SetSkin(string skinName) { SkinName = skinName; }
-        public void SetToSetupPose() { SetupPoseCount++; }
+        public void SetSkin(string skinName) { }
+        public void SetToSetupPose() { }
     }
 }
 

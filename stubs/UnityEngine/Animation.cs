@@ -3,7 +3,6 @@
 // Animator keeps its parameters, and its current state changes only through the transitions a
 // builder gives it (AddTransition) or Play(state).
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -97,13 +96,11 @@ namespace UnityEngine
 
         public void SetInteger(string name, int value) { Ints[name] = value; }
 
-        // A trigger stays set until a transition uses it or ResetTrigger clears it.
+        // A trigger stays set until a transition uses it.
         public void SetTrigger(string name)
         {
             Bools[name] = !ApplyTransitions(name, true);
         }
-
-        public void ResetTrigger(string name) { Bools[name] = false; }
 
     }
 
@@ -120,7 +117,7 @@ namespace UnityEngine
     }
 
     // Legacy animation component: plays a named clip for its length in game time.
-    public sealed class Animation : Behaviour, IEnumerable
+    public sealed class Animation : Behaviour
     {
         [SerializeField] AnimationClip m_clip;
         [SerializeField] bool m_playAutomatically = true;
@@ -132,7 +129,6 @@ namespace UnityEngine
             get { return m_clip ?? (m_clip = new AnimationClip()); }
             set { m_clip = value; }
         }
-        public bool playAutomatically { get { return m_playAutomatically; } set { m_playAutomatically = value; } }
 
         public bool isPlaying
         {
@@ -151,8 +147,6 @@ namespace UnityEngine
         public void Rewind() { m_startTime = Time.time; }
         public void Stop() { m_playing = null; }
 
-        public IEnumerator GetEnumerator() { yield break; }
-
         void OnEnable()
         {
             if (m_playAutomatically && m_clip != null) Play();
@@ -163,8 +157,6 @@ namespace UnityEngine
     {
         public float time;
         public float value;
-        public float inTangent;
-        public float outTangent;
 
         public Keyframe(float time, float value) : this(time, value, 0f, 0f) { }
 
@@ -172,8 +164,6 @@ namespace UnityEngine
         {
             this.time = time;
             this.value = value;
-            this.inTangent = inTangent;
-            this.outTangent = outTangent;
         }
     }
 

@@ -8,7 +8,6 @@ namespace UnityEngine
     {
         public static string persistentDataPath { get { return EngineLoop.DataPath; } }
         public static string streamingAssetsPath { get { return Path.Combine(EngineLoop.AssetsPath, "StreamingAssets"); } }
-        public static string dataPath { get { return EngineLoop.AssetsPath; } }
         public static bool isPlaying { get { return true; } }
         public static int targetFrameRate { get; set; } = -1;
 

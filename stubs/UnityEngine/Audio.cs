@@ -15,7 +15,6 @@ namespace UnityEngine.Audio
 
     public class AudioMixerGroup : Object
     {
-        public AudioMixer audioMixer { get; set; }
     }
 }
 
@@ -50,7 +49,6 @@ namespace UnityEngine
         [SerializeField] float m_pitch = 1f;
         [SerializeField] float m_panStereo;
         [SerializeField] bool m_loop;
-        [SerializeField] bool m_mute;
         [SerializeField] bool m_playOnAwake = true;
         Audio.AudioMixerGroup m_group;
 
@@ -64,8 +62,6 @@ namespace UnityEngine
         public float pitch { get { return m_pitch; } set { m_pitch = value; } }
         public float panStereo { get { return m_panStereo; } set { m_panStereo = Mathf.Clamp(value, -1f, 1f); } }
         public bool loop { get { return m_loop; } set { m_loop = value; } }
-        public bool mute { get { return m_mute; } set { m_mute = value; } }
-        public bool playOnAwake { get { return m_playOnAwake; } set { m_playOnAwake = value; } }
         public Audio.AudioMixerGroup outputAudioMixerGroup { get { return m_group; } set { m_group = value; } }
 
         float ClipLength { get { return m_clip != null ? m_clip.length : 0f; } }

@@ -5,16 +5,12 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
-
     public sealed class Camera : Behaviour
     {
         [SerializeField] bool m_Orthographic = true;
         [SerializeField] float m_OrthographicSize = 5f;
         [SerializeField] float m_Depth;
         [SerializeField] int m_CullingMask = -1;
-        [SerializeField] CameraClearFlags m_ClearFlags = CameraClearFlags.SolidColor;
-        [SerializeField] Color m_BackgroundColor = Color.black;
         [SerializeField] float m_NearClipPlane = 0.3f;
         TransparencySortMode m_sortMode;
         float m_aspect = -1f;
@@ -23,8 +19,6 @@ namespace UnityEngine
         public float orthographicSize { get { return m_OrthographicSize; } set { m_OrthographicSize = value; } }
         public float depth { get { return m_Depth; } set { m_Depth = value; } }
         public int cullingMask { get { return m_CullingMask; } set { m_CullingMask = value; } }
-        public CameraClearFlags clearFlags { get { return m_ClearFlags; } set { m_ClearFlags = value; } }
-        public Color backgroundColor { get { return m_BackgroundColor; } set { m_BackgroundColor = value; } }
         public float nearClipPlane { get { return m_NearClipPlane; } set { m_NearClipPlane = value; } }
         public TransparencySortMode transparencySortMode { get { return m_sortMode; } set { m_sortMode = value; } }
 
@@ -35,7 +29,6 @@ namespace UnityEngine
             get { return m_aspect > 0f ? m_aspect : (float)pixelWidth / pixelHeight; }
             set { m_aspect = value; }
         }
-        public void ResetAspect() { m_aspect = -1f; }
 
         bool Live { get { return this != null && enabled && gameObject.activeInHierarchy; } }
 
@@ -64,7 +57,6 @@ namespace UnityEngine
         }
 
         public static Camera[] allCameras { get { return LiveCameras().ToArray(); } }
-        public static int allCamerasCount { get { return LiveCameras().Count; } }
 
         float HalfHeight { get { return m_OrthographicSize; } }
         float HalfWidth { get { return m_OrthographicSize * aspect; } }
@@ -87,12 +79,6 @@ namespace UnityEngine
         }
 
         public Vector3 ScreenToWorldPoint(Vector3 s) { return ViewportToWorldPoint(ScreenToViewportPoint(s)); }
-
-        public Vector3 WorldToScreenPoint(Vector3 w)
-        {
-            Vector3 v = WorldToViewportPoint(w);
-            return new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z);
-        }
 
         // A ray from the near plane straight along the view direction (+z).
         public Ray ScreenPointToRay(Vector3 s)

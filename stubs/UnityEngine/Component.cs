@@ -15,8 +15,6 @@ namespace UnityEngine
         internal override string GetName() { return m_gameObject is null ? m_name : m_gameObject.m_name; }
         internal override void SetName(string value) { if (m_gameObject is null) m_name = value; else m_gameObject.m_name = value; }
 
-        public bool CompareTag(string tag) { return m_gameObject.CompareTag(tag); }
-
         public T GetComponent<T>() { return m_gameObject.GetComponent<T>(); }
         public Component GetComponent(Type type) { return m_gameObject.GetComponent(type); }
         public Component GetComponent(string type) { return m_gameObject.GetComponent(type); }
@@ -45,7 +43,5 @@ namespace UnityEngine
                 if (!m_destroyed && !(m_gameObject is null)) EngineLoop.Refresh(this);
             }
         }
-
-        public bool isActiveAndEnabled { get { return m_enabled && !(m_gameObject is null) && m_gameObject.activeInHierarchy; } }
     }
 }

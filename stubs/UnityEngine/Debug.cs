@@ -17,6 +17,5 @@ namespace UnityEngine
         public static void LogError(object message) { Write("Error", message?.ToString() ?? "Null"); }
         public static void LogError(object message, Object context) { LogError(message); }
         public static void LogException(Exception exception) { Write("Exception", exception.ToString()); }
-        public static void LogFormat(string format, params object[] args) { Write("Log", string.Format(format, args)); }
     }
 }

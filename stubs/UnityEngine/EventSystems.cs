@@ -34,20 +34,13 @@ namespace UnityEngine.EventSystems
 
     public class PointerEventData : BaseEventData
     {
-        public enum InputButton { Left = 0, Right = 1, Middle = 2 }
-
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
-        public Vector2 pressPosition { get; set; }
         public bool dragging { get; set; }
-        public InputButton button { get; set; }
-        public GameObject pointerEnter { get; set; }
-        public GameObject pointerPress { get; set; }
         public GameObject pointerDrag { get; set; }
         public RaycastResult pointerCurrentRaycast { get; set; }
-        public RaycastResult pointerPressRaycast { get; set; }
 
         // The engine takes this camera from the raycaster that saw the press; without a device it
         // is whatever the caller set, else the main camera.
@@ -82,8 +75,6 @@ namespace UnityEngine.EventSystems
         public GameObject currentSelectedGameObject { get; private set; }
 
         public void SetSelectedGameObject(GameObject selected) { currentSelectedGameObject = selected; }
-
-        public bool IsPointerOverGameObject() { return false; }
 
         // No device: nothing on screen is ever under a pointer.
         public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)

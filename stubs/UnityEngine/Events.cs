@@ -14,8 +14,6 @@ namespace UnityEngine.Events
 
         public void RemoveAllListeners() { m_listeners.Clear(); }
 
-        public int GetPersistentEventCount() { return 0; }
-
         protected void Add(Delegate d) { if (d != null) m_listeners.Add(d); }
 
         protected void Remove(Delegate d)

@@ -57,8 +57,6 @@ namespace UnityEngine
             }
         }
 
-        public bool CompareTag(string tag) { return m_tag == tag; }
-
         public void SetActive(bool value)
         {
             if (m_activeSelf == value) return;
@@ -72,7 +70,7 @@ namespace UnityEngine
         public Component AddComponent(Type componentType)
         {
             foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (Type r in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+                foreach (Type r in new[] { req.m_Type0, req.m_Type1 })
                     if (r != null && !r.IsAbstract && GetComponent(r) is null && r != typeof(Transform)) AddComponent(r);
             Component c = EngineLoop.AttachComponent(this, componentType);
             if (!EngineLoop.s_holding) EngineLoop.Refresh(c);
@@ -166,15 +164,6 @@ namespace UnityEngine
         {
             foreach (GameObject g in EngineLoop.WorldObjects()) if (g.m_tag == tag && g.activeInHierarchy) return g;
             return null;
-        }
-
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            List<GameObject> list = new List<GameObject>();
-            foreach (GameObject g in EngineLoop.WorldObjects()) if (g.m_tag == tag && g.activeInHierarchy) list.Add(g);
-            return list.ToArray();
         }
 
         // ---- messages ----

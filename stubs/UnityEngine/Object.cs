@@ -29,8 +29,6 @@ namespace UnityEngine
         internal virtual string GetName() { return m_name; }
         internal virtual void SetName(string value) { m_name = value; }
 
-        public int GetInstanceID() { return m_id; }
-
         public static bool operator ==(Object a, Object b)
         {
             bool an = a is null, bn = b is null;

@@ -1,5 +1,5 @@
 // Stand-in for the engine's ParticleSystem: nothing is drawn; it keeps whether it is emitting and
-// how long its particles live (a run lasts `duration`, each particle `startLifetime` seconds of game
+// how long its particles live (a run lasts `duration`, each particle `m_StartLifetime` seconds of game
 // time), so IsAlive turns false as the engine's would.
 namespace UnityEngine
 {
@@ -12,8 +12,6 @@ namespace UnityEngine
             internal MainModule(ParticleSystem ps) { m_ps = ps; }
             public float duration { get { return m_ps.m_Duration; } set { m_ps.m_Duration = value; } }
             public bool loop { get { return m_ps.m_Looping; } set { m_ps.m_Looping = value; } }
-            public bool playOnAwake { get { return m_ps.m_PlayOnAwake; } set { m_ps.m_PlayOnAwake = value; } }
-            public float startLifetime { get { return m_ps.m_StartLifetime; } set { m_ps.m_StartLifetime = value; } }
         }
 
         [SerializeField] float m_Duration = 1f;

@@ -58,7 +58,6 @@ namespace UnityEngine
         Vector3 m_velocity;
 
         public Vector3 velocity { get { return m_velocity; } set { m_velocity = value; } }
-        public float mass { get { return m_Mass; } set { m_Mass = value; } }
         public bool isKinematic { get { return m_IsKinematic; } set { m_IsKinematic = value; } }
 
         public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
@@ -100,24 +99,11 @@ namespace UnityEngine
 
     public static class Physics
     {
-        public const int DefaultRaycastLayers = ~(1 << 2);
-        public static bool queriesHitTriggers = true;
-
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo)
-        {
-            return Raycast(ray, out hitInfo, float.PositiveInfinity, DefaultRaycastLayers);
-        }
-
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
             RaycastHit[] hits = RaycastAll(ray, maxDistance, layerMask);
             hitInfo = hits.Length > 0 ? hits[0] : new RaycastHit();
             return hits.Length > 0;
-        }
-
-        public static RaycastHit[] RaycastAll(Ray ray)
-        {
-            return RaycastAll(ray, float.PositiveInfinity, DefaultRaycastLayers);
         }
 
         // Every hit, nearest first.
@@ -129,7 +115,6 @@ namespace UnityEngine
             {
                 if (col == null || !col.enabled || !col.gameObject.activeInHierarchy) continue;
                 if ((layerMask & (1 << col.gameObject.layer)) == 0) continue;
-                if (col.isTrigger && !queriesHitTriggers) continue;
                 Vector3 c, s;
                 if (!col.WorldBox(out c, out s)) continue;
                 float t;
@@ -196,29 +181,6 @@ namespace UnityEngine
                 s_layers[layerName] = layer;
                 return layer;
             }
-        }
-
-        public static string LayerToName(int layer)
-        {
-            lock (s_layers)
-            {
-                foreach (KeyValuePair<string, int> kv in s_layers)
-                {
-                    if (kv.Value == layer) return kv.Key;
-                }
-            }
-            return "";
-        }
-
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            foreach (string n in layerNames)
-            {
-                int l = NameToLayer(n);
-                if (l >= 0) mask |= 1 << l;
-            }
-            return mask;
         }
     }
 }

@@ -49,7 +49,6 @@ namespace UnityEngine
         public static bool HasKey(string key) { Store d = Data; return d.ints.ContainsKey(key) || d.floats.ContainsKey(key) || d.strings.ContainsKey(key); }
 
         public static void DeleteKey(string key) { Remove(key); Save(); }
-        public static void DeleteAll() { Store d = Data; d.ints.Clear(); d.floats.Clear(); d.strings.Clear(); Save(); }
 
         public static void Save() { File.WriteAllText(FilePath, JsonConvert.SerializeObject(Data, Formatting.Indented)); }
     }

@@ -3,12 +3,9 @@ namespace UnityEngine
 {
     public static class Random
     {
-        static int s_seed = System.Environment.TickCount;
-        static System.Random s_rng = new System.Random(s_seed);
+        static System.Random s_rng = new System.Random(System.Environment.TickCount);
 
-        public static void InitState(int seed) { s_seed = seed; s_rng = new System.Random(seed); }
-
-        public static int seed { get { return s_seed; } set { InitState(value); } }
+        public static void InitState(int seed) { s_rng = new System.Random(seed); }
 
         public static float value { get { return (float)s_rng.NextDouble(); } }
 

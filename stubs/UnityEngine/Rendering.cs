@@ -47,13 +47,6 @@ namespace UnityEngine
             if (x >= 0 && y >= 0 && x < m_width && y < m_height) Pixels[y * m_width + x] = color;
         }
 
-        public Color GetPixel(int x, int y)
-        {
-            x = Mathf.Clamp(x, 0, m_width - 1);
-            y = Mathf.Clamp(y, 0, m_height - 1);
-            return Pixels[y * m_width + x];
-        }
-
         public void Apply() { }
     }
 
@@ -79,19 +72,13 @@ namespace UnityEngine
 
         public Shader shader { get; set; }
 
-        public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-        public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-
         T Get<T>(string name, T fallback) { object v; return m_props.TryGetValue(name, out v) && v is T ? (T)v : fallback; }
 
         public void SetFloat(string name, float value) { m_props[name] = value; }
         public float GetFloat(string name) { return Get(name, 0f); }
         public void SetColor(string name, Color value) { m_props[name] = value; }
-        public Color GetColor(string name) { return Get(name, Color.white); }
         public void SetVector(string name, Vector4 value) { m_props[name] = value; }
-        public Vector4 GetVector(string name) { return Get(name, new Vector4(0, 0, 0, 0)); }
         public void SetTexture(string name, Texture value) { m_props[name] = value; }
-        public Texture GetTexture(string name) { return Get<Texture>(name, null); }
     }
 
     public sealed class Sprite : Object
@@ -101,9 +88,7 @@ namespace UnityEngine
         Vector2 m_pivot = new Vector2(0.5f, 0.5f);
         float m_pixelsPerUnit = 1f;
 
-        public Texture2D texture { get; private set; }
         public Rect rect { get { return m_rect; } }
-        public float pixelsPerUnit { get { return m_pixelsPerUnit; } }
 
         // Local-space size and centre in world units.
         internal Vector3 Size { get { return new Vector3(m_rect.width / m_pixelsPerUnit, m_rect.height / m_pixelsPerUnit, 0f); } }
@@ -119,12 +104,10 @@ namespace UnityEngine
         [SerializeField] bool m_Enabled = true;
         [SerializeField] int m_SortingOrder;
         [SerializeField] int m_SortingLayerID;
-        [SerializeField] Material m_Material;
 
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
         public int sortingOrder { get { return m_SortingOrder; } set { m_SortingOrder = value; } }
         public int sortingLayerID { get { return m_SortingLayerID; } set { m_SortingLayerID = value; } }
-        public Material material { get { return m_Material ?? (m_Material = new Material()); } set { m_Material = value; } }
 
         // Scale of the transform in the world (rotation ignored).
         internal static Vector3 WorldScale(Transform t)

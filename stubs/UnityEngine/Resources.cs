@@ -16,7 +16,6 @@ namespace UnityEngine
         internal static TextAsset FromBytes(string name, byte[] bytes) { return new TextAsset { m_bytes = bytes, m_name = name }; }
 
         public string text { get { return Encoding.UTF8.GetString(m_bytes); } }
-        public byte[] bytes { get { return m_bytes; } }
 
         public override string ToString() { return text; }
     }

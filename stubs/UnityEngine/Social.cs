@@ -7,20 +7,15 @@ using UnityEngine.SocialPlatforms;
 
 namespace UnityEngine.SocialPlatforms
 {
-    public enum UserState { Online, OnlineAndAway, OnlineAndBusy, Offline, Playing }
-
     public interface IUserProfile
     {
         string userName { get; }
         string id { get; }
-        bool isFriend { get; }
-        UserState state { get; }
     }
 
     public interface ILocalUser : IUserProfile
     {
         void Authenticate(Action<bool> callback);
-        bool authenticated { get; }
         bool underage { get; }
     }
 }
@@ -33,16 +28,12 @@ namespace UnityEngine
         {
             public string userName { get { return "LocalPlayer"; } }
             public string id { get { return "LocalPlayer"; } }
-            public bool isFriend { get { return false; } }
-            public UserState state { get { return UserState.Online; } }
             public bool underage { get { return false; } }
-            public bool authenticated { get; private set; }
 
             public void Authenticate(Action<bool> callback)
             {
                 EngineLoop.Defer(() =>
                 {
-                    authenticated = true;
                     if (callback != null) callback(true);
                 });
             }

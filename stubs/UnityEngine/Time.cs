@@ -6,8 +6,6 @@ namespace UnityEngine
     {
         public static float time { get { return (float)EngineLoop.s_time; } }
         public static float deltaTime { get { return (float)EngineLoop.Dt; } }
-        public static float fixedDeltaTime { get { return (float)EngineLoop.Dt; } }
         public static float realtimeSinceStartup { get { return (float)EngineLoop.s_time; } }
-        public static int frameCount { get { return EngineLoop.s_frame; } }
     }
 }

@@ -60,7 +60,6 @@ namespace UnityEngine
         public float progress { get { return 1f; } }
         public override bool keepWaiting { get { return !isDone; } }
 
-        public byte[] bytes { get { return m_bytes ?? new byte[0]; } }
         public string text { get { return m_bytes != null ? Encoding.UTF8.GetString(m_bytes) : ""; } }
 
         public AssetBundle assetBundle
@@ -112,14 +111,12 @@ namespace UnityEngine
     public class AssetBundleRequest : AsyncOperation
     {
         public AssetBundleRequest() { isDone = true; progress = 1f; }
-        internal AssetBundleRequest(Object asset, Object[] allAssets) : this()
+        internal AssetBundleRequest(Object asset) : this()
         {
             this.asset = asset;
-            this.allAssets = allAssets;
         }
 
         public Object asset { get; private set; }
-        public Object[] allAssets { get; private set; }
     }
 
     public class AssetBundle : Object
@@ -207,7 +204,7 @@ namespace UnityEngine
         public AssetBundleRequest LoadAssetAsync(string name, Type type)
         {
             Object asset = LoadAsset(name, type);
-            return new AssetBundleRequest(asset, asset != null ? new[] { asset } : new Object[0]);
+            return new AssetBundleRequest(asset);
         }
 
         public Object[] LoadAssetWithSubAssets(string name, Type type)
