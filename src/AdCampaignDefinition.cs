@@ -39,29 +39,14 @@ public class AdCampaignDefinition
     }
 
     /// <summary>
-    /// The id is the item id; the rest stays at its defaults when CustomData is missing.
+    /// The id is the item id; CustomData fills the fields it names, the rest keep their defaults.
     /// </summary>
     public AdCampaignDefinition(CatalogItem item)
     {
+        if (!string.IsNullOrEmpty(item.CustomData))
+        {
+            JsonConvert.PopulateObject(item.CustomData, this);
+        }
         id = item.ItemId;
-
-        if (string.IsNullOrEmpty(item.CustomData))
-        {
-            return;
-        }
-
-        AdCampaignDefinition custom = JsonConvert.DeserializeObject<AdCampaignDefinition>(item.CustomData);
-        if (custom != null)
-        {
-            network = custom.network;
-            adType = custom.adType;
-            superid = custom.superid;
-            eventTriggers = custom.eventTriggers;
-            maxPerDay = custom.maxPerDay;
-            maxPerSession = custom.maxPerSession;
-            minDaysBeforePlay = custom.minDaysBeforePlay;
-            minSecondsBeforePlay = custom.minSecondsBeforePlay;
-            minTimeBetweenPlays = custom.minTimeBetweenPlays;
-        }
     }
 }

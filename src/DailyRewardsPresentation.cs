@@ -15,11 +15,6 @@ public class DailyRewardsPresentation : MonoBehaviour
 
     private static DailyRewardsPresentation s_instance;
 
-    public static bool Exists()
-    {
-        return s_instance != null;
-    }
-
     public static void Display(DailyRewardsPrizeConfig prizeConfig)
     {
         if (s_instance == null)

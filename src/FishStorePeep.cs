@@ -69,7 +69,7 @@ public class FishStorePeep : MonoBehaviour
     public bool SpawnedDuringSale { get; private set; }
     public bool VisitedTv { get; set; }
 
-    public State StateId { get { return m_stateId; } }
+    public State StateId { get { return m_state.StateId; } }
 
     public TilePos PositionInTiles { get; set; }
 
@@ -194,7 +194,6 @@ public class FishStorePeep : MonoBehaviour
             m_state.Deactivate();
         }
 
-        m_stateId = newState;
         m_state = m_states[newState];
         m_state.Activate(this);
 
@@ -250,7 +249,6 @@ public class FishStorePeep : MonoBehaviour
 
     Vector3 m_scale;
 
-    State m_stateId;
     PeepState m_state;
 
     Dictionary<State, PeepState> m_states = new Dictionary<State, PeepState>();

@@ -4,7 +4,5 @@
 /// </summary>
 public interface ISaveObjectListObject
 {
-	int index { get; }
-
 	void SetIndex(int index);
 }

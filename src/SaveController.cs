@@ -95,17 +95,12 @@ public class SaveController : MonoBehaviour
 		s_instance.m_saveRequested = true;
 	}
 
-	public static void ForceSave()
-	{
-		ForceSave(false);
-	}
-
 	/// <summary>
 	/// Sends the changes now (or as soon as the save in progress is answered). With
 	/// waitForReply a blocking "saving" alert stays up until the back-end answers; without it the
 	/// save is silent.
 	/// </summary>
-	public static void ForceSave(bool waitForReply)
+	public static void ForceSave(bool waitForReply = false)
 	{
 		if (s_instance == null || s_instance.m_locked) return;
 
@@ -135,16 +130,11 @@ public class SaveController : MonoBehaviour
 		s_instance.m_changedKeys[key] = value;
 	}
 
-	public static void UpdateCurrency(string currency, int value)
-	{
-		UpdateCurrency(currency, value, false);
-	}
-
 	/// <summary>
 	/// The local balance of a currency. With alreadySaved the server has made this change itself,
 	/// so it is not sent again.
 	/// </summary>
-	public static void UpdateCurrency(string currency, int value, bool alreadySaved)
+	public static void UpdateCurrency(string currency, int value, bool alreadySaved = false)
 	{
 		if (s_instance == null) return;
 

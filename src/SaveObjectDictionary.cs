@@ -4,25 +4,14 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 /// <summary>
-/// A saved dictionary of values found by their id, kept in the order they were added. It is saved
-/// in chunks like SaveObjectList: the value at position i goes under the key prefix + (i / max),
-/// each chunk a JSON array of the values' ToJson() ("tankItems0" holds items 0-9, ...).
+/// A saved dictionary of values found by their id, kept in the order they were added and saved in
+/// chunks (see SaveObjectChunks), each chunk a JSON array of the values' ToJson().
 /// </summary>
-public class SaveObjectDictionary<TKey, TValue> where TValue : SaveObjectDictionaryValue<TKey>
+public class SaveObjectDictionary<TKey, TValue> : SaveObjectChunks<TValue> where TValue : SaveObjectDictionaryValue<TKey>
 {
-	private int m_max;
-	private string m_key;
-	private bool m_isPublic;
-	private List<TValue> m_objects = new List<TValue>();
-	private Dictionary<TKey, TValue> m_byKey = new Dictionary<TKey, TValue>();
-	// How many chunks the save holds, so that chunks a removal empties are cleared.
-	private int m_chunksSaved = 0;
-
 	public SaveObjectDictionary(int max, string key, bool isPublic)
+		: base(max, key, isPublic)
 	{
-		m_max = max;
-		m_key = key;
-		m_isPublic = isPublic;
 	}
 
 	/// <summary>
@@ -32,36 +21,17 @@ public class SaveObjectDictionary<TKey, TValue> where TValue : SaveObjectDiction
 	public SaveObjectDictionary(int max, string key, bool isPublic, Dictionary<string, SaveValue> data, int maxChunks, Func<string, TValue> fromJson)
 		: this(max, key, isPublic)
 	{
-		for (int i = 0; i < maxChunks; i++)
+		foreach (string json in LoadChunks(data, maxChunks))
 		{
-			if (!data.ContainsKey(m_key + i)) continue;
-
-			JArray chunk = JArray.Parse(data[m_key + i].GetString());
-			foreach (JToken token in chunk)
+			foreach (JToken token in JArray.Parse(json))
 			{
 				TValue o = fromJson(token.ToString(Formatting.None));
-				if (o == null) continue;
-
-				if (m_byKey.ContainsKey(o.id))
+				if (o != null)
 				{
-					m_objects[m_objects.IndexOf(m_byKey[o.id])] = o;
+					Put(o);
 				}
-				else
-				{
-					m_objects.Add(o);
-				}
-				m_byKey[o.id] = o;
 			}
-			m_chunksSaved = i + 1;
 		}
-	}
-
-	/// <summary>
-	/// The values, in the order they were added.
-	/// </summary>
-	public List<TValue> GetObjects()
-	{
-		return m_objects;
 	}
 
 	/// <summary>
@@ -69,14 +39,13 @@ public class SaveObjectDictionary<TKey, TValue> where TValue : SaveObjectDiction
 	/// </summary>
 	public TValue GetObject(TKey id)
 	{
-		TValue o;
-		m_byKey.TryGetValue(id, out o);
-		return o;
+		int i = IndexOf(id);
+		return i >= 0 ? m_objects[i] : null;
 	}
 
 	public bool HasObjectKey(TKey id)
 	{
-		return m_byKey.ContainsKey(id);
+		return IndexOf(id) >= 0;
 	}
 
 	/// <summary>
@@ -84,24 +53,7 @@ public class SaveObjectDictionary<TKey, TValue> where TValue : SaveObjectDiction
 	/// </summary>
 	public void SetObject(TValue o)
 	{
-		int i;
-		if (m_byKey.ContainsKey(o.id))
-		{
-			i = m_objects.IndexOf(m_byKey[o.id]);
-			m_objects[i] = o;
-		}
-		else
-		{
-			i = m_objects.Count;
-			m_objects.Add(o);
-		}
-		m_byKey[o.id] = o;
-
-		SendChunk(i / m_max);
-		if (i / m_max >= m_chunksSaved)
-		{
-			m_chunksSaved = i / m_max + 1;
-		}
+		SendChunkOf(Put(o));
 	}
 
 	/// <summary>
@@ -109,30 +61,36 @@ public class SaveObjectDictionary<TKey, TValue> where TValue : SaveObjectDiction
 	/// </summary>
 	public void RemoveObjectByKey(TKey id)
 	{
-		if (!m_byKey.ContainsKey(id)) return;
+		int i = IndexOf(id);
+		if (i < 0) return;
 
-		int index = m_objects.IndexOf(m_byKey[id]);
-		m_objects.RemoveAt(index);
-		m_byKey.Remove(id);
-
-		int chunks = (m_objects.Count + m_max - 1) / m_max;
-		int last = Math.Max(chunks, m_chunksSaved);
-		for (int c = index / m_max; c < last; c++)
-		{
-			SendChunk(c);
-		}
-		m_chunksSaved = chunks;
+		m_objects.RemoveAt(i);
+		SendChunksFrom(i);
 	}
 
-	private void SendChunk(int c)
+	protected override string ChunkToJson(List<TValue> chunk)
 	{
-		int start = c * m_max;
-		List<string> chunk = new List<string>();
-		for (int i = start; i < m_objects.Count && i < start + m_max; i++)
+		return "[" + string.Join(",", chunk.ConvertAll(o => o.ToJson())) + "]";
+	}
+
+	/// <summary>
+	/// Replaces the value with the same id, or adds it at the end; returns its index.
+	/// </summary>
+	private int Put(TValue o)
+	{
+		int i = IndexOf(o.id);
+		if (i >= 0)
 		{
-			chunk.Add(m_objects[i].ToJson());
+			m_objects[i] = o;
+			return i;
 		}
 
-		SaveController.UpdateKey(m_key + c, new SaveValue("[" + string.Join(",", chunk.ToArray()) + "]", m_isPublic, false));
+		m_objects.Add(o);
+		return m_objects.Count - 1;
+	}
+
+	private int IndexOf(TKey id)
+	{
+		return m_objects.FindIndex(o => EqualityComparer<TKey>.Default.Equals(o.id, id));
 	}
 }

@@ -1,5 +1,4 @@
 using System;
-using Newtonsoft.Json;
 
 /// <summary>
 /// Base of a value kept in a SaveObjectDictionary. The id is the dictionary key and is saved with
@@ -10,8 +9,5 @@ public abstract class SaveObjectDictionaryValue<TKey>
 {
 	public TKey id;
 
-	public virtual string ToJson()
-	{
-		return JsonConvert.SerializeObject(this);
-	}
+	public abstract string ToJson();
 }

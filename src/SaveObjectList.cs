@@ -3,25 +3,13 @@ using System.Collections.Generic;
 using Newtonsoft.Json;
 
 /// <summary>
-/// A saved list of objects, kept sorted by id. It is saved in chunks so that no stored value gets
-/// large: the object at list position i goes under the key prefix + (i / max), and each chunk is a
-/// JSON array of up to max objects ("fish0" holds fish 0-9, "fish1" fish 10-19, ...). A change
-/// sends only the chunks it moved; a chunk left empty by a removal is sent as "[]".
+/// A saved list of objects, kept sorted by id and saved in chunks (see SaveObjectChunks).
 /// </summary>
-public class SaveObjectList<T, TKey> where T : ISaveObjectListObject, IComparable<T>, IComparable<TKey>
+public class SaveObjectList<T, TKey> : SaveObjectChunks<T> where T : ISaveObjectListObject, IComparable<T>, IComparable<TKey>
 {
-	private int m_max;
-	private string m_key;
-	private bool m_isPublic;
-	private List<T> m_objects = new List<T>();
-	// How many chunks the save holds, so that chunks a removal empties are cleared.
-	private int m_chunksSaved = 0;
-
 	public SaveObjectList(int max, string key, bool isPublic)
+		: base(max, key, isPublic)
 	{
-		m_max = max;
-		m_key = key;
-		m_isPublic = isPublic;
 	}
 
 	/// <summary>
@@ -30,16 +18,13 @@ public class SaveObjectList<T, TKey> where T : ISaveObjectListObject, IComparabl
 	public SaveObjectList(int max, string key, bool isPublic, Dictionary<string, SaveValue> data, int maxChunks)
 		: this(max, key, isPublic)
 	{
-		for (int i = 0; i < maxChunks; i++)
+		foreach (string json in LoadChunks(data, maxChunks))
 		{
-			if (!data.ContainsKey(m_key + i)) continue;
-
-			List<T> chunk = JsonConvert.DeserializeObject<List<T>>(data[m_key + i].GetString());
+			List<T> chunk = JsonConvert.DeserializeObject<List<T>>(json);
 			if (chunk != null)
 			{
 				m_objects.AddRange(chunk);
 			}
-			m_chunksSaved = i + 1;
 		}
 
 		m_objects.Sort();
@@ -73,14 +58,6 @@ public class SaveObjectList<T, TKey> where T : ISaveObjectListObject, IComparabl
 	}
 
 	/// <summary>
-	/// The list itself, in id order.
-	/// </summary>
-	public List<T> GetObjects()
-	{
-		return m_objects;
-	}
-
-	/// <summary>
 	/// Binary search by id; default (null) when no object has it.
 	/// </summary>
 	public T GetObject(TKey id)
@@ -108,7 +85,7 @@ public class SaveObjectList<T, TKey> where T : ISaveObjectListObject, IComparabl
 		{
 			m_objects[i] = o;
 			o.SetIndex(i);
-			SendChunk(i / m_max);
+			SendChunkOf(i);
 		}
 		else
 		{
@@ -133,34 +110,16 @@ public class SaveObjectList<T, TKey> where T : ISaveObjectListObject, IComparabl
 		SendChunksFrom(i);
 	}
 
+	protected override string ChunkToJson(List<T> chunk)
+	{
+		return JsonConvert.SerializeObject(chunk);
+	}
+
 	private void SetIndices(int from)
 	{
 		for (int i = from; i < m_objects.Count; i++)
 		{
 			m_objects[i].SetIndex(i);
 		}
-	}
-
-	private void SendChunksFrom(int index)
-	{
-		int chunks = (m_objects.Count + m_max - 1) / m_max;
-		int last = Math.Max(chunks, m_chunksSaved);
-		for (int c = index / m_max; c < last; c++)
-		{
-			SendChunk(c);
-		}
-		m_chunksSaved = chunks;
-	}
-
-	private void SendChunk(int c)
-	{
-		int start = c * m_max;
-		List<T> chunk = new List<T>();
-		for (int i = start; i < m_objects.Count && i < start + m_max; i++)
-		{
-			chunk.Add(m_objects[i]);
-		}
-
-		SaveController.UpdateKey(m_key + c, new SaveValue(JsonConvert.SerializeObject(chunk), m_isPublic, false));
 	}
 }

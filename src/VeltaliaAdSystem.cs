@@ -46,7 +46,6 @@ public static class VeltaliaAdSystem
     /// </summary>
     private static AdCampaignsSave s_campaignsSave = new AdCampaignsSave();
 
-    private static string s_version = string.Empty;
     private static string s_userId = string.Empty;
     private static bool s_isAmazon = false;
 
@@ -61,7 +60,6 @@ public static class VeltaliaAdSystem
     /// </summary>
     public static void Initialize(List<AdNetworkDefinition> networks, List<AdCampaignDefinition> campaigns, List<AdNetworkSecretsDefinition> secrets, string version, string userId, bool amazon, bool unused)
     {
-        s_version = version;
         s_userId = userId;
         s_isAmazon = amazon;
 
@@ -101,7 +99,7 @@ public static class VeltaliaAdSystem
             network.Setup(definition, new AdNetworkSecretsDefinition(secret).arguments, ids);
         }
 
-        DebugTool.Log("VeltaliaAdSystem " + s_version + ": " + networks.Count + " networks, " + s_adCampaignDefinitions.Count + " campaigns");
+        DebugTool.Log("VeltaliaAdSystem " + version + ": " + networks.Count + " networks, " + s_adCampaignDefinitions.Count + " campaigns");
     }
 
     public static AdCampaignDefinition GetAdCampaignDefinitionByID(string id)

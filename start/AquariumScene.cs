@@ -13,24 +13,21 @@ namespace Start
         {
             Transform root = Go("Aquarium").transform;
 
-            TankSystem main = Tank("MainTank", root, 0, new Vector3(-450, 250, 0), new Vector3(450, -250, 0));
-            main.gameObject.tag = "MainTankSystem";
-            main.gameObject.AddComponent<TankDropZone>();
+            TankSystem main = Tank("MainTank", root, 0, "MainTankSystem", new Vector3(-450, 250, 0), new Vector3(450, -250, 0));
 
-            TankSystem breeding = Tank("BreedingTank", root, -1, new Vector3(-100, 80, 0), new Vector3(100, -80, 0));
+            TankSystem breeding = Tank("BreedingTank", root, -1, "BreedingTank", new Vector3(-100, 80, 0), new Vector3(100, -80, 0));
             breeding.transform.localPosition = new Vector3(600, -200, 0);
-            breeding.gameObject.tag = "BreedingTank";
             breeding.gameObject.AddComponent<Breeder>();
-            breeding.gameObject.AddComponent<TankDropZone>();
 
             // The upgrades shown in the tank once bought; the snail and the seahorse swim in it.
+            Transform topLeft = main.transform.Find("TopLeft"), bottomRight = main.transform.Find("BottomRight");
             foreach (TankUpgradeItem.UpgradeType type in System.Enum.GetValues(typeof(TankUpgradeItem.UpgradeType)))
             {
                 TankUpgradeItem upgrade = Make<TankUpgradeItem>("Upgrade_" + type, main.transform).With("m_itemType", type);
                 if (type == TankUpgradeItem.UpgradeType.CleaningSnail)
-                    upgrade.gameObject.AddComponent<SnailUpgrade>().With("m_tankTopLeft", Corner(main, "m_tankTopLeft"), "m_tankBottomRight", Corner(main, "m_tankBottomRight"));
+                    upgrade.gameObject.AddComponent<SnailUpgrade>().With("m_tankTopLeft", topLeft, "m_tankBottomRight", bottomRight);
                 if (type == TankUpgradeItem.UpgradeType.GoldenSeahorse)
-                    upgrade.gameObject.AddComponent<SeahorseUpgrade>().With("m_tankTopLeft", Corner(main, "m_tankTopLeft"), "m_tankBottomRight", Corner(main, "m_tankBottomRight"));
+                    upgrade.gameObject.AddComponent<SeahorseUpgrade>().With("m_tankTopLeft", topLeft, "m_tankBottomRight", bottomRight);
             }
 
             MELRAVEXCrossPromoCrab crab = Make<MELRAVEXCrossPromoCrab>("CrossPromoCrab", main.transform);
@@ -38,9 +35,12 @@ namespace Start
             crab.With("m_swrveResourceName", "crossPromo", "m_crabSprite", Make<SpriteRenderer>("Crab", crab.transform));
         }
 
-        static TankSystem Tank(string name, Transform parent, int index, Vector3 topLeft, Vector3 bottomRight)
+        /// <summary>A tank (a drop target) with its corners and the roots its fish and items go in.</summary>
+        static TankSystem Tank(string name, Transform parent, int index, string tag, Vector3 topLeft, Vector3 bottomRight)
         {
             TankSystem tank = Make<TankSystem>(name, parent);
+            tank.gameObject.tag = tag;
+            tank.gameObject.AddComponent<TankDropZone>();
             Transform corner1 = Go("TopLeft", tank.transform).transform, corner2 = Go("BottomRight", tank.transform).transform;
             corner1.localPosition = topLeft;
             corner2.localPosition = bottomRight;
@@ -48,11 +48,6 @@ namespace Start
                 "m_fishRoot", Go("Fish", tank.transform).transform, "m_itemsRoot", Go("Items", tank.transform).transform,
                 "m_tankTopLeft", corner1, "m_tankBottomRight", corner2);
             return tank;
-        }
-
-        static Transform Corner(TankSystem tank, string field)
-        {
-            return (Transform)typeof(TankSystem).GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(tank);
         }
     }
 }

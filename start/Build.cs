@@ -1,10 +1,12 @@
-// The builders' few helpers: make objects, add components, set serialized fields by name (as the
-// engine's scene loader does), give an Animator the transitions the code waits for.
+// The builders' few helpers: make objects, add components and buttons, set serialized fields by
+// name (as the engine's scene loader does), give an Animator the transitions the code waits for.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
 
 namespace Start
 {
@@ -21,26 +23,32 @@ namespace Start
         public static GameObject Ui(string name, Transform parent) { return Go(name, parent, true); }
 
         /// <summary>A new object under parent holding a component of type T, returned.</summary>
-        public static T Make<T>(string name, Transform parent = null, bool ui = false) where T : Component
+        public static T Make<T>(string name, Transform parent = null) where T : Component { return Go(name, parent).AddComponent<T>(); }
+
+        public static T MakeUi<T>(string name, Transform parent) where T : Component { return Ui(name, parent).AddComponent<T>(); }
+
+        /// <summary>A Button on go whose tap calls the action (tests tap it with onClick.Invoke or OnPointerClick).</summary>
+        public static Button AddButton(GameObject go, UnityAction onTap)
         {
-            return Go(name, parent, ui).AddComponent<T>();
+            Button b = go.AddComponent<Button>();
+            b.onClick.AddListener(onTap);
+            return b;
         }
 
-        public static T MakeUi<T>(string name, Transform parent) where T : Component { return Make<T>(name, parent, true); }
-
-        public static void Set(object target, string field, object value) { EngineLoop.SetField(target, field, value); }
+        /// <summary>A new button under parent whose tap calls the action.</summary>
+        public static Button Button(string name, Transform parent, UnityAction onTap) { return AddButton(Ui(name, parent), onTap); }
 
         /// <summary>Sets several serialized fields: name, value, name, value, ...</summary>
         public static T With<T>(this T target, params object[] fieldsAndValues)
         {
-            for (int i = 0; i + 1 < fieldsAndValues.Length; i += 2) Set(target, (string)fieldsAndValues[i], fieldsAndValues[i + 1]);
+            for (int i = 0; i + 1 < fieldsAndValues.Length; i += 2) EngineLoop.SetField(target, (string)fieldsAndValues[i], fieldsAndValues[i + 1]);
             return target;
         }
 
         /// <summary>An Animator on go whose bool parameter moves it between two states.</summary>
         public static Animator Animator(GameObject go, string boolParameter, string stateWhenFalse, string stateWhenTrue)
         {
-            Animator a = go.GetComponent<Animator>() ?? go.AddComponent<Animator>();
+            Animator a = go.AddComponent<Animator>();
             a.AddTransition(boolParameter, false, stateWhenFalse);
             a.AddTransition(boolParameter, true, stateWhenTrue);
             return a;

@@ -15,13 +15,13 @@ namespace Start
             Transform root = Go("FishStore").transform;
             Make<Camera>("FishStoreCamera", root);
 
-            Make<FishStorePeepSpawner>("PeepSpawner", root).With("m_peepPrefabs", new[] { Prefabs.Peep(SexType.MALE), Prefabs.Peep(SexType.FEMALE) });
+            Make<FishStorePeepSpawner>("PeepSpawner", root).With("m_peepPrefabs", Prefabs.Peeps);
 
             GameObject mascot = Go("Mascot", root);
             mascot.AddComponent<Animator>();
             mascot.AddComponent<Spine.Unity.SkeletonAnimator>();
             FishStoreMascot mascotControl = mascot.AddComponent<FishStoreMascot>();
-            mascotControl.With("m_skipButton", LoadingScene.Button("SkipButton", mascot.transform, mascotControl.SelectSkipButton).gameObject);
+            mascotControl.With("m_skipButton", Button("SkipButton", mascot.transform, mascotControl.SelectSkipButton).gameObject);
             FishStoreBalloons balloons = Make<FishStoreBalloons>("Balloons", root);
             List<FishStoreBalloon> list = new List<FishStoreBalloon>();
             for (int i = 0; i < 3; i++)
@@ -82,7 +82,7 @@ namespace Start
             FishStoreUpgradableItem.UpgradeLevel before = new FishStoreUpgradableItem.UpgradeLevel
             { ItemIdForUpgradeLevel = "", Objects = new List<GameObject> { Go("Before", item.transform) } };
             // Tapping the empty spot opens the store where its item is sold.
-            before.Objects[0].AddComponent<OpenSupplyStore>().With("m_tab", itemId.StartsWith("research") ? "research" : "upgrades", "m_itemId", itemId);
+            before.Objects[0].AddComponent<OpenSupplyStore>().With("m_tab", itemId.StartsWith("research") ? "research" : "upgrades");
             FishStoreUpgradableItem.UpgradeLevel after = new FishStoreUpgradableItem.UpgradeLevel
             { ItemIdForUpgradeLevel = itemId, Objects = new List<GameObject> { Go("After", item.transform) } };
             item.With("m_upgradeLevels", new List<FishStoreUpgradableItem.UpgradeLevel> { before, after },

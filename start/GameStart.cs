@@ -67,19 +67,5 @@ namespace Start
             if (Prime31.EtceteraAndroid.OpenAlert != null) Prime31.EtceteraAndroid.AnswerAlert(AcceptButton);
             return RunUntilScene(GameScenes.MENU, maxFrames);
         }
-
-        /// <summary>From the menu (or the fish store) into the aquarium: GameControlAccess.GotoGame.</summary>
-        public static bool GoToGame(int maxFrames = 3000)
-        {
-            GameControlAccess.GotoGame();
-            return RunUntilScene(GameScenes.GAME, maxFrames);
-        }
-
-        /// <summary>Into the fish store: GameControlAccess.GotoFishStore.</summary>
-        public static bool GoToFishStore(int maxFrames = 3000)
-        {
-            GameControlAccess.GotoFishStore();
-            return RunUntilScene(GameScenes.FISHSTORE, maxFrames);
-        }
     }
 }

@@ -5,7 +5,6 @@
 // fish prefabs and the GlobalCreator are roots of their own (the last four keep themselves).
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using static Start.Build;
@@ -25,26 +24,25 @@ namespace Start
             Make<EventSystem>("EventSystem", root.transform);
 
             Transform canvas = Ui("Canvas", root.transform).transform;
-            canvas.gameObject.AddComponent<Canvas>();
             canvas.gameObject.AddComponent<CanvasScaler>();
             canvas.gameObject.AddComponent<GraphicRaycaster>();
-            GameObject inputBlocker = Ui("InputBlocker", canvas);
 
-            // Screens and their views.
-            GameView loadingView = View("LoadingScreen", canvas);
+            // Screens and their views (a view starts active; its Start switches it off until the
+            // screen activates it).
+            GameView loadingView = MakeUi<GameView>("LoadingScreen", canvas);
             Transform bar = Ui("LoadingBar", loadingView.transform).transform;
             MakeUi<Text>("Text", bar);
             MakeUi<Image>("Bar", bar);
             LoadingControl loading = Make<LoadingControl>("LoadingControl", root.transform);
             loading.With("m_views", new[] { loadingView }, "myAnimator", LoadedAnimator(loading.gameObject));
 
-            GameView menuView = View("MenuView", canvas);
+            GameView menuView = MakeUi<GameView>("MenuView", canvas);
             MenuControl menu = Make<MenuControl>("MenuControl", root.transform);
             menu.With("m_views", new[] { menuView }, "m_musicToPlay", "MUS_Music",
                 "m_facebookButton", Button("FacebookButton", menuView.transform, menu.FacebookLogin).gameObject);
             Button("PlayButton", menuView.transform, menu.PlayGame);
 
-            GameView gameView = View("GameView", canvas);
+            GameView gameView = MakeUi<GameView>("GameView", canvas);
             GameControl game = Make<GameControl>("GameControl", root.transform);
             game.With("m_views", new[] { gameView }, "m_sceneToLoad", "Aquarium", "m_musicToPlay", "MUS_Music");
             Button("SupplyStoreButton", gameView.transform, game.SupplyStoreButtonPressed);
@@ -53,15 +51,14 @@ namespace Start
             Button("SpeciesSectionButton", gameView.transform, game.SpeciesSectionButtonPressed);
             AquariumHud(gameView);
 
-            GameView fishStoreView = View("FishStoreView", canvas);
+            GameView fishStoreView = MakeUi<GameView>("FishStoreView", canvas);
             FishStoreControl fishStore = Make<FishStoreControl>("FishStoreControl", root.transform);
             fishStore.With("m_views", new[] { fishStoreView }, "m_sceneToLoad", "FishStore", "m_musicToPlay", "MUS_Music");
             Button("ExitStoreButton", fishStoreView.transform, fishStore.ExitStoreButtonPressed);
             FishStoreHud(fishStoreView);
 
-            system.With("defaultControl", loading, "inputBlocker", inputBlocker, "uiCanvasRoot", canvas);
-            access.With("gameSystemRoot", root, "loadingControl", loading, "gameControl", game,
-                "menuControl", menu, "fishStoreControl", fishStore);
+            system.With("defaultControl", loading);
+            access.With("gameSystemRoot", root, "gameControl", game, "menuControl", menu, "fishStoreControl", fishStore);
 
             Windows(canvas);
             TutorialSteps(canvas);
@@ -74,28 +71,11 @@ namespace Start
             GameObject mainCamera = Go("Main Camera");
             mainCamera.tag = "MainCamera";
             mainCamera.AddComponent<Camera>().cullingMask = ~ui;
-            Make<AdPop>("AdPop", null, true);
+            MakeUi<AdPop>("AdPop", null);
             Effects();
             FishPrefabsObject();
             GlobalCreator creator = Make<GlobalCreator>("GlobalCreator");
             creator.With("m_swrveComponentPrefab", Prefabs.SwrveComponent, "m_gasPrefab", Prefabs.GasImplementation);
-        }
-
-        /// <summary>A screen's view: starts active, its Start switches it off until the screen activates it.</summary>
-        static GameView View(string name, Transform canvas)
-        {
-            GameView view = MakeUi<GameView>(name, canvas);
-            view.With("m_canvasGroup", view.gameObject.AddComponent<CanvasGroup>());
-            return view;
-        }
-
-        /// <summary>A button whose tap calls the action (tests tap it with onClick.Invoke or OnPointerClick).</summary>
-        public static Button Button(string name, Transform parent, UnityAction onTap)
-        {
-            Button b = MakeUi<Button>(name, parent);
-            b.gameObject.AddComponent<Image>();
-            b.onClick.AddListener(onTap);
-            return b;
         }
 
         // UISupplyStore with its five tab toggles and roots, and the StoreMenu that fills the items.
@@ -109,11 +89,13 @@ namespace Start
             List<CatalogItem> items = Catalog();
 
             List<StoreMenuTab> tabs = new List<StoreMenuTab>();
+            List<Toggle> toggles = new List<Toggle>();
             foreach (string[] tab in new[] { new[] { "supplies", "m_suppliesToggle", "m_suppliesRoot" }, new[] { "bank", "m_bankToggle", "m_bankRoot" },
                 new[] { "upgrades", "m_upgradesToggle", "m_upgradesRoot" }, new[] { "research", "m_researchToggle", "m_researchRoot" },
                 new[] { "decorate", "m_decorationsToggle", "m_decorationsRoot" } })
             {
                 Toggle toggle = MakeUi<Toggle>("Tab_" + tab[0], store.transform);
+                toggles.Add(toggle);
                 GameObject tabRoot = Ui("Root_" + tab[0], store.transform);
                 Transform itemRoot = Ui("Items", tabRoot.transform).transform;
                 itemRoot.gameObject.AddComponent<UIGridResizer>();
@@ -126,20 +108,19 @@ namespace Start
                     if (item.Tab == tab[0])
                         foreach (string n in new[] { item.Id, item.Icon })
                             if (!string.IsNullOrEmpty(n) && names.Add(n)) sprites.Add(Sprite(n));
-                tabs.Add(new StoreMenuTab { key = tab[0], toggleButton = toggle, itemPrefab = Prefabs.StoreItem, itemRoot = itemRoot, itemSprites = sprites });
+                tabs.Add(new StoreMenuTab { key = tab[0], itemPrefab = Prefabs.StoreItem, itemRoot = itemRoot, itemSprites = sprites });
             }
             menu.With("m_tabs", tabs);
             // The tab toggles are one group: switching one on switches the others off.
-            foreach (StoreMenuTab a in tabs)
-                foreach (StoreMenuTab b in tabs)
-                    if (a != b) { Toggle other = b.toggleButton; a.toggleButton.onValueChanged.AddListener(on => { if (on) other.isOn = false; }); }
+            foreach (Toggle a in toggles)
+                foreach (Toggle b in toggles)
+                    if (a != b) a.onValueChanged.AddListener(on => { if (on) b.isOn = false; });
         }
 
         // MenuController and the menus it shows (options, Facebook override, profile reset).
         static void Menus(Transform canvas)
         {
             MenuController controller = MakeUi<MenuController>("Menus", canvas);
-            controller.With("m_inputBlocker", Ui("MenuInputBlocker", controller.transform));
             OptionsContent(Menu<OptionsMenu>("OptionsMenu", controller.transform));
             FacebookLoginMenu facebook = Menu<FacebookLoginMenu>("FacebookLoginMenu", controller.transform);
             Button("OverrideButton", facebook.transform, facebook.HandleOverride);
@@ -159,10 +140,10 @@ namespace Start
             sound.onValueChanged.AddListener(options.HandleSoundToggle);
             GameObject googlePlay = Ui("GooglePlay", t);
             Button("AchievementsButton", googlePlay.transform, options.OpenAchievements);
-            options.With("musicToggle", music, "soundToggle", sound, "versionText", MakeUi<Text>("Version", t), "pfidText", MakeUi<Text>("Id", t),
+            options.With("musicToggle", music, "soundToggle", sound,
                 "m_facebookLoginButton", Button("FacebookLoginButton", t, options.HandleFBLogin).gameObject,
-                "m_facebookLogoutButton", Button("FacebookLogoutButton", t, options.HandleFBLogout).gameObject,
-                "m_pauseText", MakeUi<Text>("Text", Button("PauseButton", t, options.TogglePause).transform), "m_googlePlayRoot", googlePlay);
+                "m_facebookLogoutButton", Button("FacebookLogoutButton", t, options.HandleFBLogout).gameObject, "m_googlePlayRoot", googlePlay);
+            Button("PauseButton", t, options.TogglePause);
             Button("SupportButton", t, options.Support);
             Button("EulaButton", t, options.Eula);
             Button("ResetButton", t, options.HandleResetTap);
@@ -170,7 +151,7 @@ namespace Start
             Button("CloseButton", t, options.Hide);
             I2.Loc.SetLanguage english = MakeUi<I2.Loc.SetLanguage>("Language_English", t);
             english._Language = "English";
-            english.gameObject.AddComponent<Button>().onClick.AddListener(english.ApplyLanguage);
+            AddButton(english.gameObject, english.ApplyLanguage);
         }
 
         static T Menu<T>(string name, Transform parent) where T : MenuBase
@@ -203,8 +184,7 @@ namespace Start
         static void SceneLoadCover(Transform canvas)
         {
             SceneLoadControl cover = MakeUi<SceneLoadControl>("SceneLoadControl", canvas);
-            cover.With("m_canvasGroup", cover.gameObject.AddComponent<CanvasGroup>(), "m_myAnimator", LoadedAnimator(cover.gameObject),
-                "m_textStatus", MakeUi<Text>("Status", cover.transform), "m_imageProgress", MakeUi<Image>("Progress", cover.transform));
+            cover.With("m_myAnimator", LoadedAnimator(cover.gameObject));
         }
 
         // The effect pools EffectsController.Spawn is asked for.

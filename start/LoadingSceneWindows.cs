@@ -12,28 +12,23 @@ namespace Start
 {
     static partial class LoadingScene
     {
-        /// <summary>The inventory window (the tutorial steps point at it).</summary>
-        static UIInventoryWindow s_inventoryWindow;
-
         // The aquarium screen's HUD: currencies, inventory, tanks, fish info, task and offer buttons.
         static void AquariumHud(GameView view)
         {
             Transform hud = view.transform;
             CurrencyTopBar topBar = MakeUi<CurrencyTopBar>("CurrencyTopBar", hud);
-            topBar.With("m_holderFood", Ui("Food", topBar.transform));
             foreach (string currency in new[] { "CN", "GM" })
             {
-                CurrencyDisplay display = MakeUi<CurrencyDisplay>("Currency_" + currency, topBar.transform);
-                display.With("m_currency", currency, "m_Animator", display.gameObject.AddComponent<Animator>());
+                CurrencyDisplay display = MakeUi<CurrencyDisplay>("Currency_" + currency, topBar.transform).With("m_currency", currency);
                 UIStoreOpener bank = MakeUi<UIStoreOpener>("StoreOpener", display.transform).With("m_tabToOpen", "bank");
-                bank.gameObject.AddComponent<Button>().onClick.AddListener(bank.OpenStore);
+                AddButton(bank.gameObject, bank.OpenStore);
             }
 
-            s_inventoryWindow = MakeUi<UIInventoryWindow>("InventoryWindow", hud);
-            GameObject items = Ui("Items", s_inventoryWindow.transform);
+            UIInventoryWindow inventory = MakeUi<UIInventoryWindow>("InventoryWindow", hud);
+            GameObject items = Ui("Items", inventory.transform);
             items.AddComponent<GridLayoutGroup>();
             items.AddComponent<UIGridResizer>();
-            s_inventoryWindow.With("m_inventoryItemsRoot", items.transform, "m_inventoryItemPrefab", Prefabs.InventoryItem,
+            inventory.With("m_inventoryItemsRoot", items.transform, "m_inventoryItemPrefab", Prefabs.InventoryItem,
                 "m_rootWhileDragging", Ui("Dragging", hud).transform);
             Button("InventoryButton", hud, () => EventManager.Game.OnInventoryButtonPressed());
 
@@ -41,8 +36,7 @@ namespace Start
             UITankWindowButton[] tankButtons = new UITankWindowButton[3];
             for (int i = 0; i < tankButtons.Length; i++) tankButtons[i] = MakeUi<UITankWindowButton>("Tank" + i, tanks.transform);
             tanks.With("m_tankButtons", tankButtons, "m_salesTankButton", MakeUi<UITankWindowButton>("SalesTank", tanks.transform),
-                "m_salesTank2Button", MakeUi<UITankWindowButton>("SalesTank2", tanks.transform),
-                "m_prevButton", MakeUi<Button>("Prev", tanks.transform), "m_nextButton", MakeUi<Button>("Next", tanks.transform));
+                "m_salesTank2Button", MakeUi<UITankWindowButton>("SalesTank2", tanks.transform));
 
             UIFishInfoPanel info = MakeUi<UIFishInfoPanel>("FishInfoPanel", hud);
             UIFishInfoPanelImp normalInfo = MakeUi<UIFishInfoPanelImp>("Normal", info.transform);
@@ -64,21 +58,19 @@ namespace Start
             MakeUi<UIAllurePotionDisplay>("AllurePotionDisplay", hud);
             MakeUi<UIPausedIndicator>("PausedIndicator", hud);
             UIResearchReminderButton researchButton = MakeUi<UIResearchReminderButton>("ResearchReminderButton", hud);
-            researchButton.gameObject.AddComponent<Button>().onClick.AddListener(researchButton.ButtonSelected);
+            AddButton(researchButton.gameObject, researchButton.ButtonSelected);
             SpecialOfferButton offer = MakeUi<SpecialOfferButton>("SpecialOfferButton", hud);
-            offer.gameObject.AddComponent<Button>().onClick.AddListener(offer.SelectButton);
+            AddButton(offer.gameObject, offer.SelectButton);
             OfferwallButton offerwall = MakeUi<OfferwallButton>("OfferwallButton", hud);
-            offerwall.gameObject.AddComponent<Button>().onClick.AddListener(offerwall.ButtonSelected);
+            AddButton(offerwall.gameObject, offerwall.ButtonSelected);
             UITasksButton tasksButton = MakeUi<UITasksButton>("TasksButton", hud);
-            tasksButton.With("m_animator", tasksButton.gameObject.AddComponent<Animator>());
-            tasksButton.gameObject.AddComponent<Button>().onClick.AddListener(tasksButton.SelectButton);
+            AddButton(tasksButton.gameObject, tasksButton.SelectButton);
 
             RewardedVideoButton video = MakeUi<RewardedVideoButton>("RewardedVideoButton", hud);
             MakeUi<Button>("Button", video.transform);
             video.With("AdId", "ADC001", "OnSuccess", new UnityEvent());
 
             HourlyReward hourly = MakeUi<HourlyReward>("HourlyReward", hud);
-            hourly.With("m_rewardRoot", Ui("Reward", hourly.transform), "m_notificationPopup", Ui("Notification", hourly.transform));
             MakeUi<HourlyRewardShell>("Shell", hourly.transform).With("m_randomPostions",
                 new[] { new Vector3(-200, -250, 0), new Vector3(0, -260, 0), new Vector3(200, -250, 0) });
         }
@@ -87,8 +79,7 @@ namespace Start
         static void FishStoreHud(GameView view)
         {
             UIExitFishStoreButtonAvailability exit = MakeUi<UIExitFishStoreButtonAvailability>("ExitAvailability", view.transform);
-            exit.With("m_buttonRoot", view.transform.Find("ExitStoreButton").gameObject,
-                "m_constructionMessageRoot", Ui("ConstructionMessage", view.transform), "m_tutorialStepId", TutorialStepId.ExitFishStore);
+            exit.With("m_buttonRoot", view.transform.Find("ExitStoreButton").gameObject, "m_tutorialStepId", TutorialStepId.ExitFishStore);
         }
 
         // The windows and popups, on an always active holder.
@@ -98,13 +89,12 @@ namespace Start
 
             Autopsy autopsy = MakeUi<Autopsy>("Autopsy", w);
             autopsy.gameObject.AddComponent<CanvasGroup>();
-            autopsy.With("m_reviveFishAdId", "ADC001", "m_heartRateAnimator", autopsy.gameObject.AddComponent<Animator>(),
-                "m_deadFishImage", MakeUi<Image>("DeadFish", autopsy.transform));
+            autopsy.With("m_reviveFishAdId", "ADC001");
             string[] damage = { "m_environmentDamage", "m_overfedDamage", "m_ickDamage", "m_fungalDamage", "m_starvationDamage" };
             for (int i = 0; i < damage.Length; i++)
                 autopsy.With(damage[i], MakeUi<AutopsyItem>(damage[i].Substring(2), autopsy.transform).With("m_damageType", (Autopsy.DamageType)i));
             Button("ReviveWithGemsButton", autopsy.transform, autopsy.SelectReviveWithGems);
-            autopsy.With("m_reviveWithAdButton", Button("ReviveWithAdButton", autopsy.transform, autopsy.SelectReviveWithAd).gameObject);
+            Button("ReviveWithAdButton", autopsy.transform, autopsy.SelectReviveWithAd);
             Button("DeleteButton", autopsy.transform, autopsy.SelectDelete);
             Button("CloseButton", autopsy.transform, autopsy.SelectClose);
 
@@ -162,7 +152,7 @@ namespace Start
             // The fish store's windows.
             // Closed until the fish store view's customers button opens it on a customer.
             UIFishStoreCustomerWindow customerWindow = MakeUi<UIFishStoreCustomerWindow>("FishStoreCustomerWindow", w);
-            customerWindow.With("m_name", MakeUi<Text>("Name", customerWindow.transform), "m_thoughtIcon", MakeUi<Image>("Thought", customerWindow.transform));
+            customerWindow.With("m_name", MakeUi<Text>("Name", customerWindow.transform));
             GameObject customers = customerWindow.gameObject;
             customers.SetActive(false);
             Button("CustomersButton", canvas.Find("FishStoreView"), () => customers.SetActive(true));
@@ -184,12 +174,12 @@ namespace Start
             GameObject categories = Ui("Categories", findex.transform), findexItems = Ui("Items", findex.transform);
             categories.AddComponent<UIGridResizer>();
             findexItems.AddComponent<UIGridResizer>();
-            findex.With("m_viewType", UISpeciesSectionView.ViewTypeEnum.Findex, "m_viewName", "Findex",
+            findex.With("m_viewName", "Findex",
                 "m_categoryPrefab", Prefabs.FindexCategory, "m_categoriesRoot", categories.transform,
                 "m_itemPrefab", Prefabs.FindexItem, "m_itemsRoot", findexItems.transform);
 
             UISpeciesView species = MakeUi<UISpeciesView>("SpeciesView", section.transform);
-            species.With("m_viewType", UISpeciesSectionView.ViewTypeEnum.Species, "m_viewName", "Species");
+            species.With("m_viewName", "Species");
             foreach (string slot in new[] { "m_selectedFishItem", "m_parent1Item", "m_parent2Item", "m_grandparent1Item",
                 "m_grandparent2Item", "m_grandparent3Item", "m_grandparent4Item" })
             {
@@ -204,16 +194,17 @@ namespace Start
             UIMagicFishView magic = MakeUi<UIMagicFishView>("MagicFishView", section.transform);
             GridLayoutGroup grid = MakeUi<GridLayoutGroup>("Grid", magic.transform);
             grid.gameObject.AddComponent<UIGridResizer>();
-            magic.With("m_viewType", UISpeciesSectionView.ViewTypeEnum.MagicFish, "m_viewName", "Magic Fish",
+            magic.With("m_viewName", "Magic Fish",
                 "m_itemPrefab", Prefabs.MagicFishViewItem, "m_itemGrid", grid);
 
+            UISpeciesSectionButton findexButton = MakeUi<UISpeciesSectionButton>("FindexButton", section.transform);
+            UISpeciesSectionButton speciesButton = MakeUi<UISpeciesSectionButton>("SpeciesButton", section.transform);
+            UISpeciesSectionButton magicButton = MakeUi<UISpeciesSectionButton>("MagicFishButton", section.transform);
+            AddButton(findexButton.gameObject, section.SelectFindexView);
+            AddButton(speciesButton.gameObject, section.SelectSpeciesView);
+            AddButton(magicButton.gameObject, section.SelectMagicFishView);
             section.With("m_findexView", findex, "m_speciesView", species, "m_magicFishView", magic,
-                "m_findexButton", MakeUi<UISpeciesSectionButton>("FindexButton", section.transform),
-                "m_speciesButton", MakeUi<UISpeciesSectionButton>("SpeciesButton", section.transform),
-                "m_magicFishButton", MakeUi<UISpeciesSectionButton>("MagicFishButton", section.transform));
-            section.transform.Find("FindexButton").gameObject.AddComponent<Button>().onClick.AddListener(section.SelectFindexView);
-            section.transform.Find("SpeciesButton").gameObject.AddComponent<Button>().onClick.AddListener(section.SelectSpeciesView);
-            section.transform.Find("MagicFishButton").gameObject.AddComponent<Button>().onClick.AddListener(section.SelectMagicFishView);
+                "m_findexButton", findexButton, "m_speciesButton", speciesButton, "m_magicFishButton", magicButton);
             Button("CloseButton", section.transform, section.SelectClose);
         }
 
@@ -255,19 +246,24 @@ namespace Start
             // The aquarium's first steps live on its view: they read their saved state when the
             // view turns on, after the save has loaded, also on a later start.
             Transform aquarium = Ui("Tutorial", canvas.Find("GameView")).transform;
+            UIInventoryWindow inventory = canvas.Find("GameView/InventoryWindow").GetComponent<UIInventoryWindow>();
             TutorialWindow window = MakeUi<TutorialWindow>("TutorialWindow", t);
             Button("OkButton", window.transform, window.SelectedOkButton);
-            MakeUi<TutorialStepPlaceEggs>("PlaceEggs", aquarium).With("m_id", TutorialStepId.PlaceEggs,
-                "m_tutorialWindow", window, "m_inventoryWindow", s_inventoryWindow);
-            MakeUi<TutorialStepUseGrowthHormone>("UseGrowthHormone", aquarium).With("m_id", TutorialStepId.UseGrowthHormone,
-                "m_tutorialWindow", window, "m_inventoryWindow", s_inventoryWindow);
-            MakeUi<TutorialStepDragFishToSellTank>("DragFishToSellTank", t).With("m_id", TutorialStepId.DragFishToSellTank);
-            MakeUi<TutorialStepHitSellFishButton>("HitSellFishButton", t).With("m_id", TutorialStepId.HitSellFishButton);
-            MakeUi<TutorialStepSellFish>("WaitToSellFish", t).With("m_id", TutorialStepId.WaitToSellFish);
-            MakeUi<TutorialStepExitFishStore>("ExitFishStore", t).With("m_id", TutorialStepId.ExitFishStore);
-            MakeUi<TutorialStepBreedFish>("BreedFish", t).With("m_id", TutorialStepId.BreedFish, "m_tutorialWindow", window);
-            MakeUi<TutorialStepSummarize>("Summarize", t).With("m_id", TutorialStepId.Summarize, "m_tutorialWindow", window);
-            MakeUi<TutorialStepBuyEnvironmentResearch>("BuyEnvironmentResearch", aquarium).With("m_id", TutorialStepId.BuyEnvironmentResearch);
+            Step<TutorialStepPlaceEggs>(TutorialStepId.PlaceEggs, aquarium).With("m_tutorialWindow", window, "m_inventoryWindow", inventory);
+            Step<TutorialStepUseGrowthHormone>(TutorialStepId.UseGrowthHormone, aquarium).With("m_tutorialWindow", window, "m_inventoryWindow", inventory);
+            Step<TutorialStepDragFishToSellTank>(TutorialStepId.DragFishToSellTank, t);
+            Step<TutorialStepHitSellFishButton>(TutorialStepId.HitSellFishButton, t);
+            Step<TutorialStepSellFish>(TutorialStepId.WaitToSellFish, t);
+            Step<TutorialStepExitFishStore>(TutorialStepId.ExitFishStore, t);
+            Step<TutorialStepBreedFish>(TutorialStepId.BreedFish, t).With("m_tutorialWindow", window);
+            Step<TutorialStepSummarize>(TutorialStepId.Summarize, t).With("m_tutorialWindow", window);
+            Step<TutorialStepBuyEnvironmentResearch>(TutorialStepId.BuyEnvironmentResearch, aquarium);
+        }
+
+        /// <summary>A tutorial step named after its id.</summary>
+        static T Step<T>(TutorialStepId id, Transform parent) where T : Component
+        {
+            return MakeUi<T>(id.ToString(), parent).With("m_id", id);
         }
     }
 }

@@ -13,12 +13,12 @@ namespace Start
     static class Prefabs
     {
         public static GameObject SwrveComponent, GasImplementation, StoreItem, Particles, Fish, ConstructionWorker;
+        public static GameObject[] Peeps;
         public static GameObject StaticFish, InventoryItem, FindexCategory, FindexItem, MagicFishViewItem, NormalFishDiscoveredItem,
             DailyRewardDay, DailyRewardChest, DailyRewardSilverChest, DailyRewardGoldChest, DailyRewardVisible, FishStoreFishItem, Confetti;
         public static Dictionary<string, GameObject> Effects;
         public static FishEditorData FishEditorData;
         static FishPrefabsRepo s_spriteFish, s_imageFish;
-        static readonly Dictionary<SexType, GameObject> s_peeps = new Dictionary<SexType, GameObject>();
 
         public static FishPrefabsRepo FishRepo(global::FishPrefabs.PrefabType type) { return type == global::FishPrefabs.PrefabType.Sprite ? s_spriteFish : s_imageFish; }
 
@@ -32,11 +32,18 @@ namespace Start
             return go;
         }
 
+        /// <summary>A new prefab holding a component of type T.</summary>
+        static GameObject New<T>(string name) where T : Component
+        {
+            GameObject go = New(name);
+            go.AddComponent<T>();
+            return go;
+        }
+
         public static void Register()
         {
             s_made = new List<GameObject>();
-            SwrveComponent = New("SwrveComponent");
-            SwrveComponent.AddComponent<SwrveComponent>();
+            SwrveComponent = New<SwrveComponent>("SwrveComponent");
 
             // The ad definitions come from the TextAssets, so nothing is downloaded.
             GasImplementation = New("GasImplementation");
@@ -55,8 +62,7 @@ namespace Start
             foreach (JToken d in JObject.Parse(Text("GameConfig/Audio").text)["def"])
                 EngineLoop.RegisterAsset((string)d["FilePath"], new AudioClip((string)d["id"], 1f));
 
-            Particles = New("Particles");
-            Particles.AddComponent<ParticleSystem>();
+            Particles = New<ParticleSystem>("Particles");
 
             RegisterCurrencies();
             StoreItem = StoreItemPrefab();
@@ -65,9 +71,7 @@ namespace Start
             Fish = FishPrefab();
             InventoryItemRepo();
             ListItems();
-            s_peeps.Clear();
-            Peep(SexType.MALE);
-            Peep(SexType.FEMALE);
+            Peeps = new[] { Peep(SexType.MALE), Peep(SexType.FEMALE) };
             ConstructionWorker = ConstructionWorkerPrefab();
 
             // All registered, so their unset art gets blank placeholders as the engine's loader
@@ -79,16 +83,14 @@ namespace Start
         // its own roots.
         static void ListItems()
         {
-            StaticFish = New("StaticFish");
-            StaticFish.AddComponent<UIStaticFish>();
+            StaticFish = New<UIStaticFish>("StaticFish");
 
             InventoryItem = New("InventoryItem");
-            Make<Image>("Icon", InventoryItem.transform, true);
-            InventoryItem.AddComponent<UIInventoryItem>().With("m_itemImage", InventoryItem.GetComponentInChildren<Image>(true),
+            Image icon = MakeUi<Image>("Icon", InventoryItem.transform);
+            InventoryItem.AddComponent<UIInventoryItem>().With("m_itemImage", icon,
                 "m_useButton", Ui("UseButton", InventoryItem.transform));
 
-            FindexCategory = New("FindexCategory");
-            FindexCategory.AddComponent<UIFindexCategoryItem>();
+            FindexCategory = New<UIFindexCategoryItem>("FindexCategory");
             FindexItem = New("FindexItem");
             FindexItem.AddComponent<UIFindexItem>().With("m_fishPrefab", StaticFish, "m_fishRoot", Ui("FishRoot", FindexItem.transform).transform);
             MagicFishViewItem = New("MagicFishViewItem");
@@ -100,30 +102,23 @@ namespace Start
             GameObject dayItemRoot = Ui("ItemRoot", DailyRewardDay.transform);
             dayItemRoot.AddComponent<Animation>();
             UIDailyRewardItem dayItem = DailyRewardDay.AddComponent<UIDailyRewardItem>().With("m_itemRoot", dayItemRoot.transform, "m_banner", Ui("Banner", DailyRewardDay.transform));
-            DailyRewardDay.AddComponent<Button>().onClick.AddListener(dayItem.SelectItem);
-            DailyRewardChest = New("Chest");
-            DailyRewardChest.AddComponent<UIDailyRewardPrefabChest>();
-            DailyRewardSilverChest = New("SilverChest");
-            DailyRewardSilverChest.AddComponent<UIDailyRewardPrefabChest>();
-            DailyRewardGoldChest = New("GoldChest");
-            DailyRewardGoldChest.AddComponent<UIDailyRewardPrefabChest>();
-            DailyRewardVisible = New("Visible");
-            DailyRewardVisible.AddComponent<UIDailyRewardPrefabVisible>();
+            AddButton(DailyRewardDay, dayItem.SelectItem);
+            DailyRewardChest = New<UIDailyRewardPrefabChest>("Chest");
+            DailyRewardSilverChest = New<UIDailyRewardPrefabChest>("SilverChest");
+            DailyRewardGoldChest = New<UIDailyRewardPrefabChest>("GoldChest");
+            DailyRewardVisible = New<UIDailyRewardPrefabVisible>("Visible");
 
             FishStoreFishItem = New("FishStoreFishItem");
             FishStoreFishItem.AddComponent<UIFishStoreFishItem>().With("m_staticFishPrefab", StaticFish, "m_staticFishScale", 1f,
                 "m_fishRoot", Ui("FishRoot", FishStoreFishItem.transform).transform, "m_soldBadge", Ui("SoldBadge", FishStoreFishItem.transform));
 
-            Confetti = New("Confetti");
-            Confetti.AddComponent<ParticleSystem>();
+            Confetti = New<ParticleSystem>("Confetti");
         }
 
         // "FloatingCurrency" and "FlyingCurrency", loaded by those names.
         static void RegisterCurrencies()
         {
-            GameObject floating = New("FloatingCurrency");
-            floating.AddComponent<FloatingCurrency>();
-            EngineLoop.RegisterPrefab("FloatingCurrency", floating);
+            EngineLoop.RegisterPrefab("FloatingCurrency", New<FloatingCurrency>("FloatingCurrency"));
 
             GameObject flying = New("FlyingCurrency");
             FlyingCurrency fc = flying.AddComponent<FlyingCurrency>();
@@ -140,11 +135,9 @@ namespace Start
         }
 
         /// <summary>A fish store customer of that sex: its names, jobs and looks to pick from, a thought sprite per PeepThought.</summary>
-        public static GameObject Peep(SexType sex)
+        static GameObject Peep(SexType sex)
         {
-            GameObject prefab;
-            if (s_peeps.TryGetValue(sex, out prefab)) return prefab;
-            prefab = New(sex == SexType.MALE ? "PeepMale" : "PeepFemale");
+            GameObject prefab = New(sex == SexType.MALE ? "PeepMale" : "PeepFemale");
             GameObject body = Go("Body", prefab.transform);
             body.AddComponent<MeshRenderer>();
             List<Sprite> thoughts = new List<Sprite>();
@@ -154,7 +147,7 @@ namespace Start
                 "m_names", sex == SexType.MALE ? new[] { "Ben", "Carlos", "Dev", "Tom" } : new[] { "Ana", "Grace", "Mei", "Zoe" },
                 "m_professions", new[] { "Teacher", "Baker", "Nurse", "Sailor", "Painter" },
                 "m_skins", new[] { "skin1", "skin2", "skin3" }, "m_thoughtSprites", thoughts.ToArray());
-            return s_peeps[sex] = prefab;
+            return prefab;
         }
 
         static GameObject ConstructionWorkerPrefab()
@@ -179,20 +172,16 @@ namespace Start
         static GameObject StoreItemPrefab()
         {
             GameObject prefab = New("StoreItem");
-            CurrencySpendButton spend = Make<CurrencySpendButton>("SpendButton", prefab.transform, true);
+            CurrencySpendButton spend = MakeUi<CurrencySpendButton>("SpendButton", prefab.transform);
             spend.gameObject.AddComponent<Button>();
             spend.gameObject.AddComponent<Image>();
             spend.m_currency = "CN";
             spend.m_onSuccess = new UnityEngine.Events.UnityEvent();
-            spend.m_onFailure = new UnityEngine.Events.UnityEvent();
-            spend.m_onDelayed = new UnityEngine.Events.UnityEvent();
             spend.m_onButtonClicked = new UnityEngine.Events.UnityEvent();
             spend.With("m_text", MakeUi<Text>("Cost", spend.transform));
             StoreItem item = prefab.AddComponent<StoreItem>();
             spend.m_onButtonClicked.AddListener(item.HandlePurchaseButtonClicked);
-            Button place = MakeUi<Button>("PlaceButton", prefab.transform);
-            place.onClick.AddListener(item.PlaceButtonSelected);
-            item.With("m_spendButton", spend, "m_placeButton", place.gameObject,
+            item.With("m_spendButton", spend, "m_placeButton", Button("PlaceButton", prefab.transform, item.PlaceButtonSelected).gameObject,
                 "m_currencySprites", Sprites("CN", "GM", "RM"));
             return prefab;
         }
@@ -208,7 +197,7 @@ namespace Start
 
             GameObject coin = New("FishStoreCoin");
             coin.AddComponent<SpriteRenderer>();
-            coin.AddComponent<FishStoreCoinEffect>().With("m_spriteRenderer", coin.GetComponent<SpriteRenderer>(), "m_coinAnimator", coin.AddComponent<Animator>());
+            coin.AddComponent<FishStoreCoinEffect>().With("m_spriteRenderer", coin.GetComponent<SpriteRenderer>());
             effects["FishStoreCoin"] = coin;
 
             foreach (string key in new[] { "ConstructionComplete", "ConstructionSmoke" })
@@ -288,7 +277,7 @@ namespace Start
             GameObject prefab = New("Fish");
             prefab.AddComponent<Rigidbody>();
             prefab.AddComponent<global::Fish>().With("m_deadFishSprite", Make<SpriteRenderer>("DeadFishSprite", prefab.transform).gameObject,
-                "m_deadFishImage", Make<Image>("DeadFishImage", prefab.transform, true).gameObject,
+                "m_deadFishImage", MakeUi<Image>("DeadFishImage", prefab.transform).gameObject,
                 "m_canvasRoot", Go("Canvas", prefab.transform, true));
             return prefab;
         }

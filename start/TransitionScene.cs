@@ -1,6 +1,4 @@
-// Scene "Transition" (loaded additively by TransitionScreen.DoTransition): the transition screen
-// and the overlay it fades.
-using UnityEngine;
+// Scene "Transition" (loaded additively by TransitionScreen.DoTransition): the transition screen.
 using static Start.Build;
 
 namespace Start
@@ -9,8 +7,7 @@ namespace Start
     {
         public static void Build()
         {
-            TransitionScreen screen = Make<TransitionScreen>("TransitionScreen");
-            screen.With("overlay", Make<SpriteRenderer>("Overlay", screen.transform));
+            Make<TransitionScreen>("TransitionScreen");
         }
     }
 }

@@ -8,7 +8,6 @@ using PlayFab;
 using Prime31;
 using Start;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -29,15 +28,11 @@ public class AccountTests : GameTest
         return pop != null && pop.gameObject.activeInHierarchy ? pop.transform.Find("Window/Title").GetComponent<Text>().text : null;
     }
 
-    static bool Shown(string path) { return GameObject.Find(path) != null; }
-
     static void OpenOptions()
     {
         Tap("Canvas/GameView/OptionsButton");
         Until(() => Shown(Options + "CloseButton"), "the options menu");
     }
-
-    static void Click(string path) { GameObject.Find(path).GetComponent<Toggle>().OnPointerClick(new PointerEventData(EventSystem.current)); }
 
     /// <summary>A boot on the same data with these title data keys served, the consent given.</summary>
     void BootWithTitleData(params string[] keysAndValues)
@@ -59,15 +54,6 @@ public class AccountTests : GameTest
     {
         return JsonConvert.SerializeObject(new { fish = GameSave.Fish.GetObjects(), tanks = GameSave.Tanks.GetObjects(),
             items = GameSave.TankItems.GetObjects(), cn = GameSave.GetCurrency("CN"), gm = GameSave.GetCurrency("GM") });
-    }
-
-    static void Buy(string tab, string item)
-    {
-        Tap("Canvas/GameView/SupplyStoreButton");
-        Frames(5);
-        Click("Tab_" + tab);
-        Frames(5);
-        Tap(item + "/SpendButton");
     }
 
     [Fact]
@@ -96,20 +82,11 @@ public class AccountTests : GameTest
         BootToGame();
         string id = PlayFabServerStandIn.LoggedInPlayFabId;
         Assert.Equal(new[] { PlayFabServerStandIn.AndroidIds }, PlayFabServerStandIn.LinkedIds().Keys);
-        Until(() => PlayFabServerStandIn.GetBalance("CN") == 500 && PlayFabServerStandIn.GetBalance("GM") == 100, "the new profile's coins and gems");
-        Assert.Equal(6, GameSave.Tanks.Count);
-        Assert.Equal(TutorialStepData.TutorialState.Active, GameSave.GetTutorialState(TutorialStepId.PlaceEggs));
-
-        UIInventoryItem eggs = null;
-        Until(() => (eggs = UnityEngine.Object.FindObjectsOfType<UIInventoryItem>().FirstOrDefault(i => i.Item.ItemId == "supplies_eggs_common")) != null, "the starter eggs");
-        eggs.OnPointerClick(new PointerEventData(EventSystem.current));
-        eggs.SelectUseButton();
-        Frames(30);
-        ServerTimePasses(TimeSpan.FromHours(1));
-        Until(() => GameSave.Fish.Count > 0, "the eggs hatch");
-        Buy("decorate", "Item_decorate_000");
+        HatchStarterFish();
+        OpenStoreTab("decorate");
+        Buy("decoration_castle");
         Until(() => GameSave.TankItems.GetObjects().Count == 1 && GameSave.GetCurrency("CN") == 300, "the castle in the tank");
-        Until(() => !SaveController.ShouldSave() && !SaveController.IsSaving, "the game saved");
+        UntilSaved();
         string profile = Profile();
 
         BootToMenu();
@@ -150,7 +127,6 @@ public class AccountTests : GameTest
     public void OptionsResetAsksTwiceThenWipesTheProfileAndStartsOver()
     {
         BootToGame();
-        Until(() => PlayFabServerStandIn.GetBalance("CN") == 500, "the new profile");
         string id = PlayFabServerStandIn.LoggedInPlayFabId;
         OpenOptions();
         Tap(Options + "ResetButton");
@@ -172,7 +148,7 @@ public class AccountTests : GameTest
         Assert.True(GameStart.RunUntilScene(GameScenes.MENU), "the restart did not reach the menu");
         Assert.Equal(id, PlayFabServerStandIn.LoggedInPlayFabId);
         Assert.Equal(1, GameSave.ResetsCountLifetime);
-        Tap("Canvas/MenuView/PlayButton");
+        Play();
         Until(() => PlayFabServerStandIn.GetBalance("CN") == 500, "a new profile");
         Assert.Equal(TutorialStepData.TutorialState.Active, GameSave.GetTutorialState(TutorialStepId.PlaceEggs));
     }
@@ -181,7 +157,6 @@ public class AccountTests : GameTest
     public void OnlyAPlayerListedInAllowClearCanWipeAProfile()
     {
         BootToGame();
-        Until(() => PlayFabServerStandIn.GetBalance("CN") == 500, "the new profile");
         OpenOptions();
         Tap(Options + "AdminResetButton");
         Frames(30);
@@ -208,10 +183,10 @@ public class AccountTests : GameTest
         Until(() => PlayFabServerStandIn.LinkedIds().ContainsKey(PlayFabServerStandIn.FacebookIds), "the Facebook link");
         Assert.False(Shown("Canvas/MenuView/FacebookButton"));
 
-        Tap("Canvas/MenuView/PlayButton");
-        Assert.True(GameStart.RunUntilScene(GameScenes.GAME));
+        Play();
         Until(() => PlayFabServerStandIn.GetBalance("CN") == 500, "the new profile");
-        Buy("research", "Item_research_000");
+        OpenStoreTab("research");
+        Buy("research_icon_environment0");
         Until(() => Shown("StorePurchasePopup/ShareButton"), "the purchase popup's share button");
         Tap("StorePurchasePopup/ShareButton");
         Assert.Contains(FB.Recorded, r => r.StartsWith("ShareLink http://cdn.example/"));
@@ -261,8 +236,7 @@ public class AccountTests : GameTest
         PlayerPrefs.SetInt("shouldTryToSignIn", 0);
         GameStart.AcceptConsent();
         Assert.True(GameStart.RunUntilScene(GameScenes.MENU));
-        Tap("Canvas/MenuView/PlayButton");
-        Assert.True(GameStart.RunUntilScene(GameScenes.GAME));
+        Play();
         Assert.False(GooglePlayGameServicesManager.SignedIn);
 
         OpenOptions();
@@ -276,7 +250,7 @@ public class AccountTests : GameTest
         Assert.Contains(logged, m => m.StartsWith("Social.ShowAchievementsUI"));
 
         Social.ReportedProgress.Clear();
-        GameAchievementManager.ReportProgress("hatch_eggs", 1f);
+        EventManager.Achievements.OnReportProgress("achievement_hatch_eggs", 1f);
         Assert.Equal(1.0, Social.ReportedProgress["achievement_hatch_eggs"]);
 
         BootToMenu();
@@ -287,15 +261,15 @@ public class AccountTests : GameTest
     public void OptionsToggleSoundAndPauseKeptOverRestartAndOpenSupportEulaAndLanguage()
     {
         BootToGame();
-        Until(() => PlayFabServerStandIn.GetBalance("CN") == 500, "the new profile");
         OpenOptions();
-        Click(Options + "MusicToggle");
-        Click(Options + "SoundToggle");
+        Touch(Options + "MusicToggle");
+        Touch(Options + "SoundToggle");
         Tap(Options + "PauseButton");
         AssertMixerOff();
         Until(() => PlayFabServerStandIn.GetUserData("settings").Contains("\"paused\":true"), "the settings saved");
 
-        BootToGame();
+        BootToMenu();
+        Play();
         AssertMixerOff();
         Assert.True(GameSave.Settings.paused);
         OpenOptions();

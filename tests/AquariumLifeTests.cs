@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using PlayFab;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using Xunit;
 
 public class AquariumLifeTests : GameTest
@@ -15,39 +14,14 @@ public class AquariumLifeTests : GameTest
         return PlayFabServerStandIn.GetInventory().Where(i => i.ItemId == id).Sum(i => i.RemainingUses ?? 0);
     }
 
-    static TankSystem Tank(string name) { return GameObject.Find("Aquarium/" + name).GetComponent<TankSystem>(); }
-
-    static UIInventoryItem InInventory(string id)
-    {
-        Func<UIInventoryItem> find = () => UnityEngine.Object.FindObjectsOfType<UIInventoryItem>().FirstOrDefault(i => i.Item != null && i.Item.ItemId == id);
-        if (find() == null && !UnityEngine.Object.FindObjectOfType<UIInventoryWindow>().IsOpen) Tap("Canvas/GameView/InventoryButton");
-        Until(() => find() != null, id + " in the inventory");
-        return find();
-    }
-
-    /// <summary>A drag from the object onto the tank's drop zone, released there.</summary>
-    static void Drag(Component dragged, string tank)
-    {
-        PointerEventData e = new PointerEventData(EventSystem.current) { pointerDrag = dragged.gameObject, dragging = true };
-        foreach (IBeginDragHandler h in dragged.GetComponents<IBeginDragHandler>()) h.OnBeginDrag(e);
-        foreach (IDragHandler h in dragged.GetComponents<IDragHandler>()) h.OnDrag(e);
-        Tank(tank).GetComponent<TankDropZone>().OnDrop(e);
-        foreach (IEndDragHandler h in dragged.GetComponents<IEndDragHandler>()) h.OnEndDrag(e);
-    }
-
-    static void Use(string id, string tank = "MainTank") { Drag(InInventory(id), tank); }
-
-    static void HatchStarterFish()
-    {
-        Use("supplies_eggs_common");
-        Until(() => AllFish.Count == 7, "the starter fish hatching");
-    }
+    /// <summary>The first fish in the tank dragged onto the other tank.</summary>
+    static void Drag(string from, string to) { DragOnto(Tank(from).Fish[0].gameObject, Tank(to).gameObject); }
 
     [Fact]
     public void FirstPlaySetsUpTheProfileAndASecondStartContinuesIt()
     {
         BootToGame();
-        Until(() => PlayFabServerStandIn.GetBalance("CN") == GameSettings.startingCoins, "SetupNewProfile's coins");
+        Assert.Equal(GameSettings.startingCoins, PlayFabServerStandIn.GetBalance("CN"));
         Assert.Equal(GameSettings.startingGems, PlayFabServerStandIn.GetBalance("GM"));
         Assert.Equal(new[] { -3, -2, -1, 0, 1, 2 }, GameSave.Tanks.GetObjects().Select(t => t.tankIndex).OrderBy(i => i));
         Assert.Equal(2, GameSave.GetCapacityForTankIndex(-1));
@@ -55,7 +29,6 @@ public class AquariumLifeTests : GameTest
 
         PlayFabServerStandIn.SetBalance("CN", 42);
         RestartGameAfter(TimeSpan.FromMinutes(5));
-        Frames(60);
         Assert.Equal(42, PlayFabServerStandIn.GetBalance("CN"));
         Assert.Equal(42, GameSave.GetCurrency("CN"));
         Assert.Equal(6, GameSave.Tanks.GetObjects().Count);
@@ -87,7 +60,7 @@ public class AquariumLifeTests : GameTest
         PlayFabServerStandIn.GrantItems(new[] { "supplies_eggs_uncommon" });
         RestartGameAfter(TimeSpan.Zero);
         UIInventoryItem eggs = InInventory("supplies_eggs_uncommon");
-        eggs.OnPointerClick(new PointerEventData(EventSystem.current));
+        Touch(eggs.gameObject);
         eggs.SelectUseButton();
         Until(() => AllFish.Count > 7, "the uncommon eggs hatching");
         Assert.All(AllFish.Skip(7), f => Assert.True(f.bodyType % 4 == 2 && f.finType % 4 == 2, "an uncommon species"));
@@ -129,7 +102,6 @@ public class AquariumLifeTests : GameTest
     public void TreatmentsCureTheirOwnSicknessAndMedicineHealsButNotInAnEmptyTank()
     {
         BootToGame();
-        Until(() => PlayFabServerStandIn.GetBalance("CN") > 0, "the new profile");
         PlayFabServerStandIn.GrantItems(new[] { "supplies_fungaltreatment", "supplies_icktreatment", "supplies_medicine_generic" });
         RestartGameAfter(TimeSpan.Zero);
         Use("supplies_medicine_generic");
@@ -159,7 +131,6 @@ public class AquariumLifeTests : GameTest
     public void PotionsHatchGrowBreedAndBirthAtOnce()
     {
         BootToGame();
-        Until(() => PlayFabServerStandIn.GetBalance("CN") > 0, "the new profile");
         string[] potions = { "supplies_hatchingformula", "supplies_growthhormone", "supplies_allurepotion", "supplies_gestationpotion" };
         PlayFabServerStandIn.GrantItems(potions);
         RestartGameAfter(TimeSpan.Zero);
@@ -175,11 +146,11 @@ public class AquariumLifeTests : GameTest
 
         Use("supplies_allurepotion");
         Until(() => GameSave.IsTankItemInTank("supplies_allurepotion", -1), "the potion in the breeding tank");
-        Drag(Tank("MainTank").Fish[0], "BreedingTank");
-        Drag(Tank("MainTank").Fish[0], "BreedingTank");
+        Drag("MainTank", "BreedingTank");
+        Drag("MainTank", "BreedingTank");
         Until(() => AllFish.Any(f => f.ageToBirth > 0), "the potion's instant breeding", 10);
 
-        Drag(Tank("BreedingTank").Fish[0], "MainTank");
+        Drag("BreedingTank", "MainTank");
         Use("supplies_gestationpotion");
         Until(() => AllFish.Count == 8, "the potion's instant birth", 300);
         Assert.All(potions, id => Assert.Equal(0, Uses(id)));
@@ -193,8 +164,8 @@ public class AquariumLifeTests : GameTest
         RestartGameAfter(TimeSpan.FromHours(3));
         Until(() => AllFish.All(f => f.age >= GameSettings.ageUntilAdult), "adult fish");
         int a = Tank("MainTank").Fish[0].Id, b = Tank("MainTank").Fish[1].Id;
-        Drag(Tank("MainTank").Fish[0], "BreedingTank");
-        Drag(Tank("MainTank").Fish[0], "BreedingTank");
+        Drag("MainTank", "BreedingTank");
+        Drag("MainTank", "BreedingTank");
         Frames(30);
         Assert.DoesNotContain(AllFish, f => f.ageToBirth > 0);
         Until(() => AllFish.Any(f => f.ageToBirth > 0), "the breeding");
@@ -203,7 +174,7 @@ public class AquariumLifeTests : GameTest
         Assert.Equal(0, stud.tankIndex);
         Assert.Equal(mother.age + GameSettings.agesOfPregnancy, mother.ageToBirth);
 
-        Drag(Tank("BreedingTank").Fish[0], "MainTank");
+        Drag("BreedingTank", "MainTank");
         RestartGameAfter(TimeSpan.FromHours(1));
         Until(() => AllFish.Count == 8, "the birth");
         FishData baby = AllFish.Single(f => f.age < GameSettings.ageUntilAdult);
@@ -220,13 +191,13 @@ public class AquariumLifeTests : GameTest
     {
         BootToGame();
         HatchStarterFish();
-        Drag(Tank("MainTank").Fish[0], "BreedingTank");
+        Drag("MainTank", "BreedingTank");
         Until(() => AlertMessage().Contains("ADULTHOOD"), "the too-young alert");
         Assert.Empty(GameSave.GetFishDataListForTankIndex(-1));
 
         RestartGameAfter(TimeSpan.FromHours(3));
         Until(() => AllFish.All(f => f.age >= GameSettings.ageUntilAdult), "adult fish");
-        for (int i = 0; i < 3; i++) Drag(Tank("MainTank").Fish[0], "BreedingTank");
+        for (int i = 0; i < 3; i++) Drag("MainTank", "BreedingTank");
         Until(() => AlertMessage().Contains("ONLY HOLD 2 FISH"), "the breeding-tank-full alert");
         Assert.Equal(2, GameSave.GetFishDataListForTankIndex(-1).Count);
     }

@@ -12,53 +12,11 @@ public class AquariumTankTests : GameTest
 {
     const string Hud = "Canvas/GameView/", Windows = "Canvas/Windows/";
 
-    static PointerEventData Pointer(GameObject drag = null) { return new PointerEventData(EventSystem.current) { pointerDrag = drag }; }
-
-    /// <summary>A tap on the object as the event system delivers it: pointer down, up, click.</summary>
-    static void Touch(GameObject go)
-    {
-        Assert.True(go != null && go.activeInHierarchy, "nothing to tap");
-        foreach (IPointerDownHandler h in go.GetComponents<IPointerDownHandler>()) h.OnPointerDown(Pointer());
-        foreach (IPointerUpHandler h in go.GetComponents<IPointerUpHandler>()) h.OnPointerUp(Pointer());
-        foreach (IPointerClickHandler h in go.GetComponents<IPointerClickHandler>()) h.OnPointerClick(Pointer());
-    }
-
-    static void Touch(string path) { Touch(GameObject.Find(path)); }
-
-    static void DragOnto(GameObject dragged, GameObject target)
-    {
-        PointerEventData e = Pointer(dragged);
-        foreach (IBeginDragHandler h in dragged.GetComponents<IBeginDragHandler>()) h.OnBeginDrag(e);
-        e.dragging = true;
-        foreach (IDropHandler h in target.GetComponents<IDropHandler>()) h.OnDrop(e);
-        foreach (IEndDragHandler h in dragged.GetComponents<IEndDragHandler>()) h.OnEndDrag(e);
-    }
-
     static T Find<T>(Func<T, bool> match) where T : Component { return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(match); }
 
     static Fish FishView(int id) { return Find<Fish>(f => f.Id == id); }
 
-    static TankSystem MainTank { get { return GameObject.Find("Aquarium/MainTank").GetComponent<TankSystem>(); } }
-
-    static bool Shown(string path) { GameObject go = GameObject.Find(path); return go != null && go.activeInHierarchy; }
-
-    static void UseItem(string id)
-    {
-        Until(() => Find<UIInventoryItem>(i => i.Item.ItemId == id) != null, id + " in the inventory");
-        DragOnto(Find<UIInventoryItem>(i => i.Item.ItemId == id).gameObject, MainTank.gameObject);
-    }
-
-    static void HatchStarterFish()
-    {
-        UseItem("supplies_eggs_common");
-        Until(() => GameSave.Fish.GetObjects().Count == 7 && MainTank.NumFish == 7, "the starter fish");
-    }
-
-    static void Buy(string id)
-    {
-        Touch(Find<CurrencySpendButton>(b => b.m_id == id).gameObject);
-        Until(() => GameSave.IsInventoryItemAcquired(id), "bought " + id);
-    }
+    static TankSystem MainTank { get { return Tank("MainTank"); } }
 
     static void SetCoinsOrGems(string currency, int amount)
     {
@@ -106,9 +64,9 @@ public class AquariumTankTests : GameTest
         Assert.True(UISupplyStore.Instance.IsOpen);
         Assert.Equal(UISupplyStore.TabType.Upgrades, UISupplyStore.Instance.ActiveTab);
         Assert.Equal(0, MainTank.TankIndex);
-        Buy("upgrade_tank upgrade1");
-        Touch("Canvas/SupplyStore/Tab_decorate");
-        Buy("decoration_castle");
+        BuyUntilOwned("upgrade_tank upgrade1");
+        OpenStoreTab("decorate");
+        BuyUntilOwned("decoration_castle");
         Tap("Canvas/SupplyStore/CloseButton");
         Until(() => Find<TankItemDecoration>(d => true) != null, "the castle in the tank");
 
@@ -128,9 +86,8 @@ public class AquariumTankTests : GameTest
     public void DecorationIsResizedPutAwayAndPlacedBackFromTheStore()
     {
         BootToGame();
-        Tap(Hud + "SupplyStoreButton");
-        Touch("Canvas/SupplyStore/Tab_decorate");
-        Buy("decoration_castle");
+        OpenStoreTab("decorate");
+        BuyUntilOwned("decoration_castle");
         Tap("Canvas/SupplyStore/CloseButton");
         Until(() => Find<TankItemDecoration>(d => true) != null, "the castle in the tank");
 
@@ -147,8 +104,7 @@ public class AquariumTankTests : GameTest
         Assert.Equal(-999, GameSave.TankItems.GetObject("tankItem0").tankIndex);
         Assert.False(Shown(Hud + "DecorationResizePanel/Panel"));
 
-        Tap(Hud + "SupplyStoreButton");
-        Touch("Canvas/SupplyStore/Tab_decorate");
+        OpenStoreTab("decorate");
         Touch(Find<StoreItem>(i => i.GetComponentInChildren<CurrencySpendButton>(true).m_id == "decoration_castle").transform.Find("PlaceButton").gameObject);
         Until(() => (int?)Saved("tankItems", "tankItem0")?["tankIndex"] == 0, "the castle placed back and saved");
         Assert.NotNull(Find<TankItemDecoration>(d => d.TankIndex == 0));
@@ -251,9 +207,9 @@ public class AquariumTankTests : GameTest
     static void HoldDown(string path, int frames)
     {
         GameObject go = GameObject.Find(path);
-        foreach (IPointerDownHandler h in go.GetComponents<IPointerDownHandler>()) h.OnPointerDown(Pointer());
+        foreach (IPointerDownHandler h in go.GetComponents<IPointerDownHandler>()) h.OnPointerDown(new PointerEventData(EventSystem.current));
         Frames(frames);
-        foreach (IPointerUpHandler h in go.GetComponents<IPointerUpHandler>()) h.OnPointerUp(Pointer());
+        foreach (IPointerUpHandler h in go.GetComponents<IPointerUpHandler>()) h.OnPointerUp(new PointerEventData(EventSystem.current));
     }
 
     static int SavedPrice(FishData f)
@@ -267,7 +223,7 @@ public class AquariumTankTests : GameTest
     {
         BootToGame();
         HatchStarterFish();
-        UseItem("supplies_growthhormone");
+        Use("supplies_growthhormone");
         FishData fish = GameSave.Fish.GetObjects().First(f => GameSave.IsFishMagic(f.bodyType, f.finType) == -1);
         Until(() => GameSave.GetBreedPrice(fish.bodyType, fish.finType) > 0 && fish.age >= GameSettings.ageUntilAdult, "the grown species priced");
         int defaultPrice = GameSave.GetBreedDefaultPrice(fish.bodyType, fish.finType);
@@ -328,7 +284,7 @@ public class AquariumTankTests : GameTest
         HatchStarterFish();
         Assert.Equal(TutorialStepData.TutorialState.Complete, Step(TutorialStepId.PlaceEggs));
         Assert.Equal(TutorialStepData.TutorialState.Active, Step(TutorialStepId.UseGrowthHormone));
-        UseItem("supplies_growthhormone");
+        Use("supplies_growthhormone");
         Until(() => Step(TutorialStepId.DragFishToSellTank) == TutorialStepData.TutorialState.Active, "the sell tank step");
         Assert.Equal(TutorialStepData.TutorialState.Complete, Step(TutorialStepId.UseGrowthHormone));
 
@@ -344,8 +300,7 @@ public class AquariumTankTests : GameTest
         DragOnto(FishView(fish[0]).gameObject, GameObject.Find(Hud + "TankWindow/SalesTank"));
         Assert.Equal(TutorialStepData.TutorialState.Complete, Step(TutorialStepId.DragFishToSellTank));
         Assert.Equal(TutorialStepData.TutorialState.Active, Step(TutorialStepId.HitSellFishButton));
-        Tap(Hud + "FishStoreButton");
-        Assert.True(Start.GameStart.RunUntilScene(GameScenes.FISHSTORE));
+        EnterStore();
         Assert.Equal(TutorialStepData.TutorialState.Active, Step(TutorialStepId.WaitToSellFish));
         Until(() => Step(TutorialStepId.ExitFishStore) == TutorialStepData.TutorialState.Active, "a customer buying the fish", 30000);
         Tap("Canvas/FishStoreView/ExitStoreButton");
@@ -364,7 +319,7 @@ public class AquariumTankTests : GameTest
 
         Tap(Hud + "SupplyStoreButton");
         Assert.Equal(UISupplyStore.TabType.Research, UISupplyStore.Instance.ActiveTab);
-        Buy("research_icon_environment0");
+        BuyUntilOwned("research_icon_environment0");
         Until(() => !UISupplyStore.Instance.IsOpen, "the store closing itself");
         Assert.Equal(TutorialStepData.TutorialState.Complete, Step(TutorialStepId.BuyEnvironmentResearch));
         Until(() => PlayFabServerStandIn.GetUserData("tutorialSteps") is string saved && Newtonsoft.Json.JsonConvert.DeserializeObject<TutorialStepsData>(saved)
@@ -378,9 +333,9 @@ public class AquariumTankTests : GameTest
         HatchStarterFish();
         Assert.False(Shown(Hud + "ResearchReminderButton"));
         Tap(Hud + "SupplyStoreButton");
-        Buy("supplies_eggs_uncommon");
+        BuyUntilOwned("supplies_eggs_uncommon");
         Tap("Canvas/SupplyStore/CloseButton");
-        UseItem("supplies_eggs_uncommon");
+        Use("supplies_eggs_uncommon");
         Until(() => Shown(Windows + "ReminderResearchEnvironment"), "the research reminder");
 
         Touch(Windows + "ReminderResearchEnvironment/GoThereButton");

@@ -9,11 +9,9 @@ public class BootTests : GameTest
         BootToMenu();
         Assert.False(string.IsNullOrEmpty(PlayFabServerStandIn.LoggedInPlayFabId));
 
-        Tap("Canvas/MenuView/PlayButton");
-        Assert.True(Start.GameStart.RunUntilScene(GameScenes.GAME));
+        Play();
         Until(() => PlayFabServerStandIn.GetBalance("CN") > 0, "SetupNewProfile's starting coins");
 
-        Tap("Canvas/GameView/FishStoreButton");
-        Assert.True(Start.GameStart.RunUntilScene(GameScenes.FISHSTORE));
+        EnterStore();
     }
 }

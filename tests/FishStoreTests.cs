@@ -3,10 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using PlayFab;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using Xunit;
 
-/// <summary>The fish store's setups: sell-tank stock, the way in, and what the customers do there.</summary>
+/// <summary>The fish store's setups: sell-tank stock and what the customers do there.</summary>
 public abstract class FishStoreTest : GameTest
 {
     /// <summary>Every customer state change: the customer, the new state and the thought it shows.</summary>
@@ -36,13 +35,6 @@ public abstract class FishStoreTest : GameTest
         GameSave.Fish.SetObject(fish);
         GameSave.SetBreedPrice(0, 0, price);
         return fish;
-    }
-
-    protected static void EnterStore()
-    {
-        Tap("Canvas/GameView/FishStoreButton");
-        Assert.True(Start.GameStart.RunUntilScene(GameScenes.FISHSTORE), "the fish store did not open");
-        Frames(10);
     }
 
     protected static bool SellTankFishShown() { return GameObject.Find("FishStore/SellTank1").transform.Find("Fish").gameObject.activeSelf; }
@@ -118,9 +110,7 @@ public class FishStoreTests : FishStoreTest
     {
         BootToGame();
         EnterStore();
-        FishStoreMascot mascot = UnityEngine.Object.FindObjectOfType<FishStoreMascot>();
-        mascot.OnPointerDown(new PointerEventData(EventSystem.current));
-        mascot.OnPointerUp(new PointerEventData(EventSystem.current));
+        Touch(UnityEngine.Object.FindObjectOfType<FishStoreMascot>().gameObject);
 
         Assert.Equal(MascotState.Sale, GameSave.Mascot.State);
         Until(() => UnityEngine.Object.FindObjectsOfType<FishStorePeep>().Count(p => p.SpawnedDuringSale) >= 3, "the sale brings customers", 300);
@@ -162,11 +152,11 @@ public class FishStoreTests : FishStoreTest
         BootToGame();
         PastTutorial();
         EnterStore();
-        GameObject.Find("FishStore/FountainConstruction/Before").GetComponent<OpenSupplyStore>().OnPointerDown(new PointerEventData(EventSystem.current));
+        Touch("FishStore/FountainConstruction/Before");
         Assert.True(UISupplyStore.Instance.IsOpen);
-        Buy("upgrade_revealfountain");
-        GameObject.Find("Canvas/SupplyStore/Tab_research").GetComponent<UnityEngine.UI.Toggle>().isOn = true;
-        Buy("research_icon_environment0");
+        BuyUntilOwned("upgrade_revealfountain");
+        OpenStoreTab("research");
+        BuyUntilOwned("research_icon_environment0");
         Tap("Canvas/SupplyStore/CloseButton");
 
         Until(() => FishStoreConstructionManager.GetNumJobsActive() == 2, "construction starts");
@@ -180,14 +170,5 @@ public class FishStoreTests : FishStoreTest
         Until(() => GameObject.Find("FishStore/FountainConstruction/After") != null, "the fountain is built", 6000);
         Assert.Null(GameObject.Find("FishStore/FountainConstruction/Before"));
         Until(() => GameObject.Find("Canvas/FishStoreView/ExitStoreButton") != null, "the exit comes back", 3000);
-    }
-
-    /// <summary>Taps the buy button of the store item itemId on the open tab.</summary>
-    static void Buy(string itemId)
-    {
-        Frames(5);
-        CurrencySpendButton button = UnityEngine.Object.FindObjectsOfType<CurrencySpendButton>().Single(b => b.m_id == itemId);
-        button.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
-        Until(() => GameSave.IsInventoryItemAcquired(itemId), "bought " + itemId, 120);
     }
 }

@@ -1,8 +1,11 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Start;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 
 // The engine and the stand-ins are one static world, so the tests run one at a time.
@@ -59,10 +62,18 @@ public abstract class GameTest : IDisposable
                         if (h.Target is UnityEngine.Object o && o == null) f.SetValue(null, Delegate.Remove((Delegate)f.GetValue(null), h));
     }
 
-    /// <summary>Boot, then the menu's Play button into the aquarium.</summary>
+    /// <summary>Boot, then Play, then the new profile's starting coins and gems on the server.</summary>
     protected void BootToGame()
     {
         BootToMenu();
+        Play();
+        Until(() => PlayFab.PlayFabServerStandIn.GetBalance("CN") == GameSettings.startingCoins
+            && PlayFab.PlayFabServerStandIn.GetBalance("GM") == GameSettings.startingGems, "the new profile's coins and gems");
+    }
+
+    /// <summary>The menu's Play button into the aquarium.</summary>
+    protected static void Play()
+    {
         Tap("Canvas/MenuView/PlayButton");
         Assert.True(GameStart.RunUntilScene(GameScenes.GAME), "Play did not reach the aquarium");
     }
@@ -70,10 +81,10 @@ public abstract class GameTest : IDisposable
     /// <summary>Title data keys served over the files at each RestartGameAfter (the boot's reset clears the server's own).</summary>
     protected readonly System.Collections.Generic.Dictionary<string, string> TitleData = new System.Collections.Generic.Dictionary<string, string>();
 
-    /// <summary>The app closed (once its pending save is sent) and started again on the same data after `later` of server time, then Play.</summary>
+    /// <summary>The app closed (once its pending save is sent) and started again on the same data after `later` of server time, then Play, settled in the aquarium.</summary>
     protected void RestartGameAfter(TimeSpan later)
     {
-        Until(() => !SaveController.ShouldSave() && !SaveController.IsSaving, "the pending save sent before closing");
+        UntilSaved();
         TimeSpan offset = PlayFab.PlayFabServerStandIn.TimeOffset + later;
         Boot(DataDir);
         PlayFab.PlayFabServerStandIn.TimeOffset = offset;
@@ -81,8 +92,22 @@ public abstract class GameTest : IDisposable
         EngineLoop.RunUntil(() => Prime31.EtceteraAndroid.OpenAlert != null || GameStart.CurrentScene == GameScenes.MENU, 3000);
         if (Prime31.EtceteraAndroid.OpenAlert != null) Prime31.EtceteraAndroid.AnswerAlert(GameStart.AcceptButton);
         Assert.True(GameStart.RunUntilScene(GameScenes.MENU), "the restart did not reach the menu");
-        Tap("Canvas/MenuView/PlayButton");
-        Assert.True(GameStart.RunUntilScene(GameScenes.GAME), "Play did not reach the aquarium");
+        Play();
+        Frames(30);
+    }
+
+    /// <summary>The aquarium's fish store button into the fish store.</summary>
+    protected static void EnterStore()
+    {
+        Tap("Canvas/GameView/FishStoreButton");
+        Assert.True(GameStart.RunUntilScene(GameScenes.FISHSTORE), "the fish store did not open");
+        Frames(10);
+    }
+
+    /// <summary>Until no save is pending or being sent.</summary>
+    protected static void UntilSaved()
+    {
+        Until(() => !SaveController.ShouldSave() && !SaveController.IsSaving, "the pending save sent");
     }
 
     /// <summary>
@@ -99,12 +124,12 @@ public abstract class GameTest : IDisposable
         PlayFab.PlayFabServerStandIn.SavePlayer(player);
     }
 
-    /// <summary>Once the new profile's tutorial is saved: every step Complete, then RestartGameAfter(later).</summary>
-    protected void RestartPastTutorial(TimeSpan later)
+    /// <summary>Once the new profile's tutorial is saved: every step Complete, then RestartGameAfter(TimeSpan.Zero).</summary>
+    protected void RestartPastTutorial()
     {
         Until(() => PlayFab.PlayFabServerStandIn.GetUserData("tutorialSteps") != null, "the tutorial saved");
         SetServerTutorial(TutorialStepId.NONE, TutorialStepData.TutorialState.Complete);
-        RestartGameAfter(later);
+        RestartGameAfter(TimeSpan.Zero);
     }
 
     /// <summary>Taps the button at that path as the event system does: its onClick.</summary>
@@ -112,7 +137,73 @@ public abstract class GameTest : IDisposable
     {
         GameObject go = GameObject.Find(path);
         Assert.True(go != null, "no object " + path);
-        go.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        go.GetComponent<Button>().onClick.Invoke();
+    }
+
+    /// <summary>A touch on the object as the event system delivers it: pointer down, up, click.</summary>
+    protected static void Touch(GameObject go)
+    {
+        Assert.True(go != null && go.activeInHierarchy, "nothing to touch");
+        foreach (IPointerDownHandler h in go.GetComponents<IPointerDownHandler>()) h.OnPointerDown(new PointerEventData(EventSystem.current));
+        foreach (IPointerUpHandler h in go.GetComponents<IPointerUpHandler>()) h.OnPointerUp(new PointerEventData(EventSystem.current));
+        foreach (IPointerClickHandler h in go.GetComponents<IPointerClickHandler>()) h.OnPointerClick(new PointerEventData(EventSystem.current));
+    }
+
+    protected static void Touch(string path) { Touch(GameObject.Find(path)); }
+
+    /// <summary>A drag of the object onto the target, released there.</summary>
+    protected static void DragOnto(GameObject dragged, GameObject target)
+    {
+        PointerEventData e = new PointerEventData(EventSystem.current) { pointerDrag = dragged, dragging = true };
+        foreach (IBeginDragHandler h in dragged.GetComponents<IBeginDragHandler>()) h.OnBeginDrag(e);
+        foreach (IDragHandler h in dragged.GetComponents<IDragHandler>()) h.OnDrag(e);
+        foreach (IDropHandler h in target.GetComponents<IDropHandler>()) h.OnDrop(e);
+        foreach (IEndDragHandler h in dragged.GetComponents<IEndDragHandler>()) h.OnEndDrag(e);
+    }
+
+    /// <summary>Whether the object at that path is in the world and active.</summary>
+    protected static bool Shown(string path) { return GameObject.Find(path) != null; }
+
+    /// <summary>The supply store on that tab, opened from the aquarium's button if it is closed.</summary>
+    protected static void OpenStoreTab(string tab)
+    {
+        if (!UISupplyStore.Instance.IsOpen) Tap("Canvas/GameView/SupplyStoreButton");
+        Toggle toggle = GameObject.Find("Canvas/SupplyStore/Tab_" + tab).GetComponent<Toggle>();
+        if (!toggle.isOn) Touch(toggle.gameObject);
+    }
+
+    /// <summary>Taps the buy button of the shown store entry for that item.</summary>
+    protected static void Buy(string itemId)
+    {
+        UnityEngine.Object.FindObjectsOfType<CurrencySpendButton>().Single(b => b.m_id == itemId && b.gameObject.activeInHierarchy).GetComponent<Button>().onClick.Invoke();
+    }
+
+    /// <summary>Buy, then until the item is in the inventory.</summary>
+    protected static void BuyUntilOwned(string itemId)
+    {
+        Buy(itemId);
+        Until(() => GameSave.IsInventoryItemAcquired(itemId), "bought " + itemId);
+    }
+
+    protected static TankSystem Tank(string name) { return GameObject.Find("Aquarium/" + name).GetComponent<TankSystem>(); }
+
+    /// <summary>The inventory's entry for that item, the inventory opened if the entry is not shown.</summary>
+    protected static UIInventoryItem InInventory(string id)
+    {
+        Func<UIInventoryItem> find = () => UnityEngine.Object.FindObjectsOfType<UIInventoryItem>().FirstOrDefault(i => i.Item != null && i.Item.ItemId == id);
+        if (find() == null && !UnityEngine.Object.FindObjectOfType<UIInventoryWindow>().IsOpen) Tap("Canvas/GameView/InventoryButton");
+        Until(() => find() != null, id + " in the inventory");
+        return find();
+    }
+
+    /// <summary>The inventory item dragged onto the tank.</summary>
+    protected static void Use(string id, string tank = "MainTank") { DragOnto(InInventory(id).gameObject, Tank(tank).gameObject); }
+
+    /// <summary>The starter eggs placed in the main tank, until their seven fish swim there.</summary>
+    protected static void HatchStarterFish()
+    {
+        Use("supplies_eggs_common");
+        Until(() => GameSave.Fish.GetObjects().Count == 7 && Tank("MainTank").NumFish == 7, "the starter fish");
     }
 
     protected static void Frames(int n) { EngineLoop.RunFrames(n); }
@@ -121,7 +212,4 @@ public abstract class GameTest : IDisposable
     {
         Assert.True(EngineLoop.RunUntil(done, maxFrames), "never happened: " + what);
     }
-
-    /// <summary>Moves the server's clock on; the game reads it at its next GetTime.</summary>
-    protected static void ServerTimePasses(TimeSpan span) { PlayFab.PlayFabServerStandIn.Advance(span); }
 }

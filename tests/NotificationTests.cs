@@ -6,22 +6,10 @@ using PlayFab;
 using Prime31;
 using SwrveUnity;
 using UnityEngine;
-using UnityEngine.EventSystems;
-using UnityEngine.UI;
 using Xunit;
 
 public class NotificationTests : GameTest
 {
-    /// <summary>The supply store's tab, and the buy button of one of its items.</summary>
-    static void BuyInStore(string tab, string itemId)
-    {
-        if (!StoreMenu.CheckOpen()) Tap("Canvas/GameView/SupplyStoreButton");
-        Toggle toggle = GameObject.Find("Canvas/SupplyStore/Tab_" + tab).GetComponent<Toggle>();
-        if (!toggle.isOn) toggle.OnPointerClick(new PointerEventData(EventSystem.current));
-        Frames(2);
-        UnityEngine.Object.FindObjectsOfType<CurrencySpendButton>().First(b => b.m_id == itemId).GetComponent<Button>().onClick.Invoke();
-    }
-
     static bool Has(IEnumerable<string> recorded, string start) { return recorded.Any(l => l.StartsWith(start)); }
 
     [Fact]
@@ -53,10 +41,10 @@ public class NotificationTests : GameTest
         Until(() => PlayFabServerStandIn.GetUserData("tutorialSteps") != null, "the tutorial saved");
         SetServerTutorial(TutorialStepId.BuyEnvironmentResearch, TutorialStepData.TutorialState.Active);
         RestartGameAfter(TimeSpan.Zero);
-        Frames(30);
 
         GoogleIAB.MakeNextPurchasePaid();
-        BuyInStore("bank", "gems_pack_small");
+        OpenStoreTab("bank");
+        Buy("gems_pack_small");
         Until(() => Has(AppsFlyer.Recorded, "trackRichEvent af_purchase "), "the real-money purchase at AppsFlyer");
         Assert.Contains("trackRichEvent af_purchase af_currency=USD,af_revenue=4.99,af_quantity=1,af_content_id=gems_pack_small", AppsFlyer.Recorded);
         Assert.Contains("LogPurchase 4.99 USD {\"sku\":\"gems_pack_small\"}", FB.Recorded);
@@ -68,7 +56,8 @@ public class NotificationTests : GameTest
         Assert.True(Has(AppsFlyer.Recorded, "trackRichEvent FT2.ADS.AD_COMPLETE network=supersonic,placement=ADC001,"));
         Assert.Contains(SwrveSDK.Recorded, l => l.StartsWith("NamedEvent GAS.AD_PLAYED ") && l.Contains("\"campaign_id\":\"ADC001\""));
 
-        BuyInStore("research", "research_icon_environment0");
+        OpenStoreTab("research");
+        Buy("research_icon_environment0");
         Until(() => Has(FB.Recorded, "LogAppEvent TUTORIAL_COMPLETE "), "tutorial complete at Facebook");
         Assert.Contains("Purchase research_icon_environment0 CN 100 x1", SwrveSDK.Recorded);
         Assert.True(Has(SwrveSDK.Recorded, "NamedEvent FT2.TUTORIAL.TUTORIAL_COMPLETE {"));

@@ -3,9 +3,7 @@ using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using PlayFab;
-using Start;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -30,15 +28,6 @@ public class RewardTests : GameTest
         return data.ToString();
     }
 
-    /// <summary>The game started again after that much server time, settled in the aquarium.</summary>
-    void Restart(TimeSpan later)
-    {
-        RestartGameAfter(later);
-        Frames(30);
-    }
-
-    static bool Shown(string path) { return GameObject.Find(path) != null; }
-
     static bool Owns(string itemId) { return PlayFabServerStandIn.GetInventory().Any(i => i.ItemId == itemId); }
 
     static TaskData.TaskState Task(int n) { return GameSave.TaskSystem.Tasks[n].State; }
@@ -57,16 +46,11 @@ public class RewardTests : GameTest
         GameObject.Find(Days).transform.GetChild(day).GetComponent<Button>().onClick.Invoke();
     }
 
-    static void TapInWorld(Component target)
-    {
-        ((IPointerDownHandler)target).OnPointerDown(new PointerEventData(EventSystem.current));
-    }
-
     [Fact]
     public void DailyRewardGrantsTodaysPrizeAndTomorrowsOnlyADayLater()
     {
         TitleData["tasks"] = TasksData(2);
-        Restart(TimeSpan.Zero);
+        RestartGameAfter(TimeSpan.Zero);
         int coins = PlayFabServerStandIn.GetBalance("CN");
 
         GoThereFromTip(2);
@@ -80,7 +64,7 @@ public class RewardTests : GameTest
         Frames(60);
         Assert.False(Owns("supplies_growthhormone"), "day 2's prize was given before its day");
 
-        Restart(TimeSpan.FromHours(24));
+        RestartGameAfter(TimeSpan.FromHours(24));
         GoThereFromTip(2);
         TapDay(1);
         Until(() => Owns("supplies_growthhormone"), "day 2's growth hormone a day later");
@@ -91,10 +75,10 @@ public class RewardTests : GameTest
     public void DailyRewardPeriodMovesOnADayAfterItsLastDay()
     {
         TitleData["tasks"] = TasksData(9);
-        Restart(TimeSpan.Zero);
+        RestartGameAfter(TimeSpan.Zero);
         for (int day = 0; day < 7; day++)
         {
-            if (day > 0) Restart(TimeSpan.FromHours(24));
+            if (day > 0) RestartGameAfter(TimeSpan.FromHours(24));
             GoThereFromTip(2);
             TapDay(day);
             Until(() => !Shown(Days), "day " + (day + 1) + " collected");
@@ -107,7 +91,7 @@ public class RewardTests : GameTest
         Frames(60);
         Assert.Equal(coins, PlayFabServerStandIn.GetBalance("CN"));
 
-        Restart(TimeSpan.FromHours(24));
+        RestartGameAfter(TimeSpan.FromHours(24));
         GoThereFromTip(2);
         Assert.Equal(1, GameSave.DailyRewards.Period);
         TapDay(0);
@@ -135,7 +119,7 @@ public class RewardTests : GameTest
     public void TasksCountProgressPayTheirPrizesAndTheChestStartsTheNextWave()
     {
         TitleData["tasks"] = TasksData(1);
-        Restart(TimeSpan.Zero);
+        RestartGameAfter(TimeSpan.Zero);
         Tap("Canvas/GameView/TasksButton");
         Assert.True(Shown("Canvas/Windows/TaskSystem"));
         Assert.Equal(new[] { "buy_item_typesupplies", "buy_itemsupplies_icktreatment", "collect_daily_reward", "chestnormal" },
@@ -143,7 +127,7 @@ public class RewardTests : GameTest
 
         GoThereFromTip(1);
         Assert.True(StoreMenu.CheckOpen(), "the tip's go there did not open the store");
-        UnityEngine.Object.FindObjectsOfType<CurrencySpendButton>().First(b => b.m_id == "supplies_icktreatment").GetComponent<Button>().onClick.Invoke();
+        Buy("supplies_icktreatment");
         Until(() => Task(0) == TaskData.TaskState.Collectable && Task(1) == TaskData.TaskState.Collectable, "the purchase counted by both buy tasks");
         Tap("Canvas/SupplyStore/CloseButton");
 
@@ -174,43 +158,42 @@ public class RewardTests : GameTest
     [Fact]
     public void HourlySeashellGivesGemsAndComesBackAnHourLater()
     {
-        Restart(TimeSpan.Zero);
+        RestartGameAfter(TimeSpan.Zero);
         Assert.False(Shown(Shell), "the shell showed before its hour");
 
-        Restart(TimeSpan.FromHours(1));
+        RestartGameAfter(TimeSpan.FromHours(1));
         Until(() => Shown(Shell), "the shell an hour later");
         int gems = PlayFabServerStandIn.GetBalance("GM");
-        TapInWorld(GameObject.Find(Shell).GetComponent<HourlyRewardShell>());
+        Touch(Shell);
         Until(() => PlayFabServerStandIn.GetBalance("GM") == gems + 2, "the shell's 2 gems");
         Frames(60);
         Assert.False(Shown(Shell));
 
-        Restart(TimeSpan.FromHours(1));
+        RestartGameAfter(TimeSpan.FromHours(1));
         Until(() => Shown(Shell), "the shell back an hour later");
     }
 
     [Fact]
     public void CrossPromoCrabShowsForItsTimeAndYesPaysOpensThePromoAndHidesIt()
     {
-        Restart(TimeSpan.Zero);
+        RestartGameAfter(TimeSpan.Zero);
         Assert.False(Shown(Crab), "the crab showed before the tutorial was done");
-        RestartPastTutorial(TimeSpan.Zero);
-        Frames(30);
+        RestartPastTutorial();
         Assert.True(Shown(Crab), "the crab did not show once the tutorial was done");
 
-        Restart(TimeSpan.FromHours(25));
+        RestartGameAfter(TimeSpan.FromHours(25));
         Assert.False(Shown(Crab), "the crab stayed past its show time");
-        Restart(TimeSpan.FromHours(25));
+        RestartGameAfter(TimeSpan.FromHours(25));
         Assert.True(Shown(Crab), "the crab did not come back after its hide time");
 
         int coins = PlayFabServerStandIn.GetBalance("CN");
-        TapInWorld(UnityEngine.Object.FindObjectOfType<MELRAVEXCrossPromoCrab>());
+        Touch(UnityEngine.Object.FindObjectOfType<MELRAVEXCrossPromoCrab>().gameObject);
         Tap("Canvas/Windows/CrossPromoWindow/YesButton");
         Until(() => EngineLoop.OpenedUrls.Contains("https://promo.example.com/fish"), "the promo address opened");
         Assert.Equal(coins + 100, PlayFabServerStandIn.GetBalance("CN"));
         Assert.False(Shown(Crab));
         Assert.False(Shown("Canvas/Windows/CrossPromoWindow"));
-        Restart(TimeSpan.FromHours(49));
+        RestartGameAfter(TimeSpan.FromHours(49));
         Assert.False(Shown(Crab), "the crab came back after its prize was taken");
     }
 }

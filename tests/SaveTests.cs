@@ -14,13 +14,12 @@ public class SaveTests : GameTest
     public void CurrencyGoesAsItsDifferenceOnlyThePlayerNameIsPublicAndNothingGoesAfterLockSave()
     {
         BootToGame();
-        Until(() => PlayFabServerStandIn.GetBalance("CN") == 500 && PlayFabServerStandIn.GetBalance("GM") == 100, "the new profile");
         GameSave.GainCurrency("CN", 70, "test");
         Assert.True(GameSave.UseCurrency("GM", 30, "test"));
         Assert.False(GameSave.UseCurrency("GM", 1000, "test"));
         GameSave.Player = "Finn";
         SaveController.ForceSave();
-        Until(() => !SaveController.IsSaving && !SaveController.ShouldSave(), "the save answered");
+        UntilSaved();
         Assert.Equal(570, PlayFabServerStandIn.GetBalance("CN"));
         Assert.Equal(70, PlayFabServerStandIn.GetBalance("GM"));
         ServerPlayer player = PlayFabServerStandIn.GetPlayer();

@@ -3,38 +3,23 @@ using System.Collections.Generic;
 using System.Linq;
 using PlayFab;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>The supply store, purchases (coins, gems, real money), the special offer, ads, the offerwall and deep links.</summary>
+/// <summary>The supply store, purchases (coins, gems, real money), the special offer, the offerwall and deep links.</summary>
 public class StoreTests : GameTest
 {
     static int Coins { get { return PlayFabServerStandIn.GetBalance("CN"); } }
     static int Gems { get { return PlayFabServerStandIn.GetBalance("GM"); } }
 
-    static void SelectTab(string tab)
-    {
-        GameObject.Find("Canvas/SupplyStore/Tab_" + tab).GetComponent<Toggle>().OnPointerClick(new PointerEventData(EventSystem.current));
-    }
-
     /// <summary>The open tab's entries: item id and the price on its buy button.</summary>
-    static string[] Shown(string tab)
+    static string[] Offered(string tab)
     {
         Transform root = GameObject.Find("Canvas/SupplyStore/Root_" + tab + "/Items").transform;
         return Enumerable.Range(0, root.childCount).Select(i => root.GetChild(i).GetComponentInChildren<CurrencySpendButton>())
             .Where(b => b != null && b.gameObject.activeInHierarchy)
             .Select(b => b.m_id + ":" + b.transform.Find("Cost").GetComponent<Text>().text).ToArray();
     }
-
-    /// <summary>Taps the buy button of the shown store entry for that item.</summary>
-    static void Buy(string itemId)
-    {
-        CurrencySpendButton button = UnityEngine.Object.FindObjectsOfType<CurrencySpendButton>().Single(b => b.m_id == itemId && b.gameObject.activeInHierarchy);
-        button.GetComponent<Button>().onClick.Invoke();
-    }
-
-    static bool Shows(string path) { return GameObject.Find(path) != null; }
 
     static bool Recorded(List<string> log, string text) { return log.Any(l => l.Contains(text)); }
 
@@ -44,19 +29,19 @@ public class StoreTests : GameTest
         BootToGame();
         Tap("Canvas/GameView/SupplyStoreButton");
         Assert.True(UISupplyStore.Instance.IsOpen);
-        Assert.Contains("supplies_eggs_common:50", Shown("supplies"));
-        Assert.Contains("supplies_eggs_rare:10", Shown("supplies"));
+        Assert.Contains("supplies_eggs_common:50", Offered("supplies"));
+        Assert.Contains("supplies_eggs_rare:10", Offered("supplies"));
 
-        SelectTab("bank");
-        Assert.Equal(new[] { "coins_pack_small:1.99", "gems_pack_small:4.99" }, Shown("bank"));
-        SelectTab("upgrades");
-        Assert.Contains("upgrade_tank upgrade1:1,000", Shown("upgrades"));
-        Assert.DoesNotContain("upgrade_tank upgrade2:4,000", Shown("upgrades"));
-        SelectTab("research");
-        Assert.Equal(new[] { "research_icon_environment0:100", "research_icon_food:300", "research_icon_advertizing:400" }, Shown("research"));
-        SelectTab("decorate");
+        OpenStoreTab("bank");
+        Assert.Equal(new[] { "coins_pack_small:1.99", "gems_pack_small:4.99" }, Offered("bank"));
+        OpenStoreTab("upgrades");
+        Assert.Contains("upgrade_tank upgrade1:1,000", Offered("upgrades"));
+        Assert.DoesNotContain("upgrade_tank upgrade2:4,000", Offered("upgrades"));
+        OpenStoreTab("research");
+        Assert.Equal(new[] { "research_icon_environment0:100", "research_icon_food:300", "research_icon_advertizing:400" }, Offered("research"));
+        OpenStoreTab("decorate");
         Assert.Equal(UISupplyStore.TabType.Decorations, UISupplyStore.Instance.ActiveTab);
-        Assert.Equal(3, Shown("decorate").Length);
+        Assert.Equal(3, Offered("decorate").Length);
         Tap("Canvas/SupplyStore/CloseButton");
         Assert.False(UISupplyStore.Instance.IsOpen);
 
@@ -64,9 +49,8 @@ public class StoreTests : GameTest
         Assert.Equal(UISupplyStore.TabType.Bank, UISupplyStore.Instance.ActiveTab);
         Tap("Canvas/SupplyStore/CloseButton");
 
-        Tap("Canvas/GameView/FishStoreButton");
-        Assert.True(Start.GameStart.RunUntilScene(GameScenes.FISHSTORE));
-        GameObject.Find("FishStore/TVConstruction/Before").GetComponent<OpenSupplyStore>().OnPointerDown(new PointerEventData(EventSystem.current));
+        EnterStore();
+        Touch("FishStore/TVConstruction/Before");
         Assert.True(UISupplyStore.Instance.IsOpen);
         Assert.Equal(UISupplyStore.TabType.Upgrades, UISupplyStore.Instance.ActiveTab);
     }
@@ -75,21 +59,18 @@ public class StoreTests : GameTest
     public void ItemsBoughtWithCoinsOrGemsAreChargedAndArriveButNotWithTooLittleMoney()
     {
         BootToGame();
-        Until(() => Coins == 500 && Gems == 100, "the starting money");
-        Tap("Canvas/GameView/SupplyStoreButton");
-
-        SelectTab("decorate");
+        OpenStoreTab("decorate");
         Buy("decoration_castle");
         Until(() => UnityEngine.Object.FindObjectsOfType<TankItemDecoration>().Any(d => d.ObjectType == "decoration_castle"), "the castle in the tank");
         Assert.Equal(300, Coins);
 
-        SelectTab("research");
+        OpenStoreTab("research");
         Buy("research_icon_environment0");
-        Until(() => Shown("research").Contains("research_icon_environment2:1,500"), "the next research level offered");
+        Until(() => Offered("research").Contains("research_icon_environment2:1,500"), "the next research level offered");
         Assert.Equal(2, GameSave.GetEnvironmentLevel());
         Assert.Equal(200, Coins);
 
-        SelectTab("upgrades");
+        OpenStoreTab("upgrades");
         Buy("upgrade_tank upgrade1");
         Frames(30);
         Assert.True(Recorded(SwrveUnity.SwrveSDK.Recorded, "FT2.ECONOMY.INSUFFICIENT_COINS"));
@@ -108,7 +89,6 @@ public class StoreTests : GameTest
     public void RealMoneyPackIsGrantedOnlyForAPaidValidatedPurchase()
     {
         BootToGame();
-        Until(() => Coins == 500, "the starting coins");
         Tap("Canvas/GameView/CurrencyTopBar/Currency_CN/StoreOpener");
 
         Buy("coins_pack_small");
@@ -127,69 +107,34 @@ public class StoreTests : GameTest
     public void SpecialOfferStartedByADeepLinkIsShownBoughtWithRealMoneyAndEndsAfterItsDuration()
     {
         BootToGame();
-        Until(() => Gems == 100, "the starting gems");
         PlayFabServerStandIn.DeepLinkReplies["offer"] = "{\"specialOfferSku\":\"gems_pack_small\",\"specialOfferDuration\":2}";
         SwrveComponent.Instance.SDK.GlobalCustomButtonListener.OnAction("offer");
-        Until(() => Shows("Canvas/Windows/SpecialOfferWindow"), "the offer's window");
-        Assert.True(Shows("Canvas/GameView/SpecialOfferButton"));
+        Until(() => Shown("Canvas/Windows/SpecialOfferWindow"), "the offer's window");
+        Assert.True(Shown("Canvas/GameView/SpecialOfferButton"));
 
         Tap("Canvas/Windows/SpecialOfferWindow/CloseButton");
-        Assert.False(Shows("Canvas/Windows/SpecialOfferWindow"));
+        Assert.False(Shown("Canvas/Windows/SpecialOfferWindow"));
         Tap("Canvas/GameView/SpecialOfferButton");
         Prime31.GoogleIAB.MakeNextPurchasePaid();
         Tap("Canvas/Windows/SpecialOfferWindow/BuyNowButton");
         Until(() => Gems == 150, "the offer's gems");
-        Until(() => !Shows("Canvas/Windows/SpecialOfferWindow"), "the window closed");
+        Until(() => !Shown("Canvas/Windows/SpecialOfferWindow"), "the window closed");
         Assert.True(string.IsNullOrEmpty(GameSave.SpecialOffer.Sku));
 
         SwrveComponent.Instance.SDK.GlobalCustomButtonListener.OnAction("offer");
         Until(() => GameSave.SpecialOffer.Sku == "gems_pack_small", "the second offer");
         Until(() => PlayFabServerStandIn.GetUserData("specialOfferData")?.Contains("gems_pack_small") == true, "the offer saved");
         RestartGameAfter(TimeSpan.FromHours(1));
-        Assert.True(Shows("Canvas/GameView/SpecialOfferButton"));
+        Assert.True(Shown("Canvas/GameView/SpecialOfferButton"));
         RestartGameAfter(TimeSpan.FromHours(2));
-        Assert.False(Shows("Canvas/GameView/SpecialOfferButton"));
+        Assert.False(Shown("Canvas/GameView/SpecialOfferButton"));
         Assert.True(string.IsNullOrEmpty(GameSave.SpecialOffer.Sku));
-    }
-
-    [Fact]
-    public void RewardedVideoButtonRewardsAndStoreClosesTriggerACappedInterstitial()
-    {
-        BootToGame();
-        RestartPastTutorial(TimeSpan.Zero);
-        Until(() => Shows("Canvas/GameView/RewardedVideoButton/Button"), "the video button");
-        Frames(2);
-        bool rewarded = false;
-        GameObject.Find("Canvas/GameView/RewardedVideoButton").GetComponent<RewardedVideoButton>().OnSuccess.AddListener(() => rewarded = true);
-        int coins = Coins;
-
-        Tap("Canvas/GameView/RewardedVideoButton/Button");
-        Until(() => rewarded, "the video's reward");
-        Assert.Equal(coins + 1, Coins);
-        Assert.Equal(1, GameSave.NumAdsViewed);
-
-        for (int i = 0; i < 3; i++)
-        {
-            Tap("Canvas/GameView/SupplyStoreButton");
-            Tap("Canvas/SupplyStore/CloseButton");
-        }
-        Until(() => Recorded(IronSource.Recorded, "showInterstitial"), "the interstitial");
-        Until(() => GameSave.NumAdsViewed == 2 && VeltaliaAdSystem.CanPlay("ADC002") == VeltaliaAdSystem.CanPlayResult.ConditionsNotMet, "the interstitial watched and counted");
-
-        for (int i = 0; i < 3; i++)
-        {
-            Tap("Canvas/GameView/SupplyStoreButton");
-            Tap("Canvas/SupplyStore/CloseButton");
-        }
-        Frames(30);
-        Assert.Single(IronSource.Recorded, l => l.Contains("showInterstitial"));
     }
 
     [Fact]
     public void OfferwallCreditsArePaidOutAsCoins()
     {
         BootToGame();
-        Until(() => Coins == 500, "the starting coins");
         Tap("Canvas/GameView/OfferwallButton");
         Until(() => Recorded(IronSource.Recorded, "showOfferwall"), "the offerwall");
 
@@ -202,7 +147,6 @@ public class StoreTests : GameTest
     public void DeepLinkAndInAppMessageEffectsReachThePlayer()
     {
         BootToGame();
-        Until(() => Coins == 500, "the starting coins");
         PlayFabServerStandIn.GrantItems(new[] { "decoration_coral" });
         PlayFabServerStandIn.DeepLinkReplies["spring"] = @"{""bonus"":[{""sku"":""coins_pack_small"",""bonus"":""100""}],
             ""discount"":[{""sku"":""decoration_castle"",""discount"":""50""}], ""openstore"":""castle"", ""url"":""https://example.com/spring"",
@@ -213,7 +157,7 @@ public class StoreTests : GameTest
 
         Until(() => UISupplyStore.Instance.IsOpen, "the store opened");
         Assert.Equal(UISupplyStore.TabType.Decorations, UISupplyStore.Instance.ActiveTab);
-        Assert.Contains("decoration_castle:100", Shown("decorate"));
+        Assert.Contains("decoration_castle:100", Offered("decorate"));
         Until(() => GameSave.GetInventoryItem("decoration_coral") != null, "the granted item");
         Until(() => EngineLoop.OpenedUrls.Contains("https://example.com/spring"), "the url opened");
         Until(() => FacebookController.LoggedIn, "the Facebook sign-in");
