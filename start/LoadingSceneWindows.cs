@@ -4,7 +4,6 @@
 // images and other art stay blank.
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 using static Start.Build;
 
@@ -68,7 +67,7 @@ namespace Start
 
             RewardedVideoButton video = MakeUi<RewardedVideoButton>("RewardedVideoButton", hud);
             MakeUi<Button>("Button", video.transform);
-            video.With("AdId", "ADC001", "OnSuccess", new UnityEvent());
+            video.With("AdId", "ADC001");
 
             HourlyReward hourly = MakeUi<HourlyReward>("HourlyReward", hud);
             MakeUi<HourlyRewardShell>("Shell", hourly.transform).With("m_randomPostions",

@@ -176,7 +176,6 @@ namespace Start
             spend.gameObject.AddComponent<Button>();
             spend.gameObject.AddComponent<Image>();
             spend.m_currency = "CN";
-            spend.m_onSuccess = new UnityEngine.Events.UnityEvent();
             spend.m_onButtonClicked = new UnityEngine.Events.UnityEvent();
             spend.With("m_text", MakeUi<Text>("Cost", spend.transform));
             StoreItem item = prefab.AddComponent<StoreItem>();
