@@ -90,7 +90,7 @@ public class AdCampaignSave
             // event after limits allow will start the ad.
             if(eventTriggers[name] >= Definition.eventTriggers[name])
             {
-                if(CanPlay())
+                if(holder.CanPlay(id) == VeltaliaAdSystem.CanPlayResult.Yes)
                 {
                     // Reset before playing so one event cannot start the same ad again.
                     eventTriggers.Remove(name);

@@ -1,9 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Turns the game's achievement ids into the achievement service's ids (AchievementDefinition.useId,
-/// from DataStorage) when progress is reported, and raises EventManager.Achievements.ReportProgress,
-/// which GooglePlayGameServicesManager passes to the service. It keeps no achievement rules itself.
+/// The persistent achievement manager that GlobalCreator makes once. The scripts say nothing of
+/// when progress is reported, so it reports none.
 /// </summary>
 public class GameAchievementManager : MonoBehaviour
 {
@@ -26,20 +25,5 @@ public class GameAchievementManager : MonoBehaviour
         {
             s_instance = null;
         }
-    }
-
-    /// <summary>
-    /// An id with no definition is logged and not reported.
-    /// </summary>
-    public static void ReportProgress(string id, float progress)
-    {
-        AchievementDefinition achievement = DataStorage.GetAchievement(id);
-        if (achievement == null)
-        {
-            DebugTool.LogWarning("GameAchievementManager: no achievement " + id);
-            return;
-        }
-
-        EventManager.Achievements.OnReportProgress(achievement.useId, progress);
     }
 }

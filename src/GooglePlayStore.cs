@@ -201,9 +201,7 @@ public class GooglePlayStore : MonoBehaviour {
 				// Price is parsed as a plain number, e.g. "4.99" gives 499 cents; a string with a
 				// currency symbol fails the parse and leaves 0.
 				if(float.TryParse(price, out priceInFloat)) {
-					// Float math can drop a cent, e.g. 4.99f * 100 may give 498.99, which casts to
-					// 498.
-					priceInCents = (uint)(priceInFloat * 100.0f);
+					priceInCents = (uint)Math.Round(priceInFloat * 100.0f);
 				}
 				currencyCode = m_products[i].priceCurrencyCode;
 				DebugTool.Log("GPIAB found matching product " + priceInCents + " " + currencyCode);

@@ -348,14 +348,13 @@ public class LoadingControl : GameScreen
 
         // Detect killswitch
         key = "shutdown" + platform;
-        // The mere presence of the key halts loading, even when its value parses as false.
         if (values.ContainsKey(key))
         {
-            loadHalted = true;
             bool letShutDown = false;
             bool.TryParse(values[key], out letShutDown);
             if (letShutDown)
             {
+                loadHalted = true;
                 // Set shut down reason and shutdown link
                 string reason = string.Empty;
                 string link = string.Empty;

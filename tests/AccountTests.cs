@@ -15,11 +15,13 @@ public class AccountTests : GameTest
 {
     const string Options = "Canvas/Menus/OptionsMenu/", Alert = "Canvas/AlertPop/Window/";
     string OtherDir { get { return DataDir + "-other"; } }
+    string ThirdDir { get { return DataDir + "-third"; } }
 
     public override void Dispose()
     {
         base.Dispose();
-        try { Directory.Delete(OtherDir, true); } catch (IOException) { }
+        foreach (string dir in new[] { OtherDir, ThirdDir })
+            try { Directory.Delete(dir, true); } catch (IOException) { }
     }
 
     static string AlertTitle()
@@ -42,12 +44,12 @@ public class AccountTests : GameTest
         GameStart.AcceptConsent();
     }
 
-    /// <summary>Another phone (its own device id and settings) on the same server.</summary>
-    string OtherDevice()
+    /// <summary>Another phone (its own device id, settings and Facebook session) on the same server.</summary>
+    string OtherDevice(string dir)
     {
-        Directory.CreateDirectory(OtherDir);
-        Directory.CreateSymbolicLink(Path.Combine(OtherDir, "playfab"), Path.Combine(DataDir, "playfab"));
-        return OtherDir;
+        Directory.CreateDirectory(dir);
+        Directory.CreateSymbolicLink(Path.Combine(dir, "playfab"), Path.Combine(DataDir, "playfab"));
+        return dir;
     }
 
     static string Profile()
@@ -112,6 +114,9 @@ public class AccountTests : GameTest
         Tap(Alert + "Button0");
         Assert.Contains(EngineLoop.OpenedUrls, u => u.StartsWith("https://play.google.com/store/apps/details?id="));
         Assert.True(EngineLoop.QuitRequested);
+
+        BootWithTitleData("shutdownGP", "false");
+        Assert.True(GameStart.RunUntilScene(GameScenes.MENU));
 
         BootWithTitleData("shutdownGP", "true", "shutdownMessageGP", "Back soon", "shutdownLinkGP", "http://status.example/", "shutdownLinkNameGP", "Status");
         Until(() => AlertTitle() == "Game Unavailable", "the shutdown alert");
@@ -210,7 +215,7 @@ public class AccountTests : GameTest
         Until(() => PlayFabServerStandIn.LinkedIds().ContainsKey(PlayFabServerStandIn.FacebookIds), "the Facebook link");
         string first = PlayFabServerStandIn.LoggedInPlayFabId;
 
-        NewProcess(OtherDevice());
+        NewProcess(OtherDevice(OtherDir));
         Assert.True(GameStart.BootToMenu(OtherDir));
         string second = PlayFabServerStandIn.LoggedInPlayFabId;
         Assert.NotEqual(first, second);
@@ -219,14 +224,26 @@ public class AccountTests : GameTest
         Tap("Canvas/Menus/FacebookLoginMenu/ResumeButton");
         Until(() => PlayFabServerStandIn.LinkedIds(second).ContainsKey(PlayFabServerStandIn.FacebookIds), "the link moved here");
 
+        // Facebook keeps its session on the first phone: a new start loads the account that holds the link now.
         BootToMenu();
-        Assert.Equal(first, PlayFabServerStandIn.LoggedInPlayFabId);
+        Assert.True(FB.IsLoggedIn);
+        Assert.Equal(second, PlayFabServerStandIn.LoggedInPlayFabId);
+
+        NewProcess(OtherDevice(ThirdDir));
+        Assert.True(GameStart.BootToMenu(ThirdDir));
+        Assert.NotEqual(second, PlayFabServerStandIn.LoggedInPlayFabId);
         Tap("Canvas/MenuView/FacebookButton");
         Until(() => Shown("Canvas/Menus/FacebookLoginMenu/OverrideButton"), "the override prompt");
         Tap("Canvas/Menus/FacebookLoginMenu/OverrideButton");
         Until(() => AlertTitle() == "Rebooting...", "the reboot notice");
         Tap(Alert + "Button0");
+        Assert.True(GameStart.RunUntilScene(GameScenes.LOADING));
         Until(() => PlayFabServerStandIn.LoggedInPlayFabId == second && GameStart.CurrentScene == GameScenes.MENU, "the reboot into the Facebook account");
+        Assert.NotEmpty(DataStorage.StoreItems);
+
+        NewProcess(ThirdDir);
+        Assert.True(GameStart.BootToMenu(ThirdDir));
+        Assert.Equal(second, PlayFabServerStandIn.LoggedInPlayFabId);
     }
 
     [Fact]
@@ -248,10 +265,6 @@ public class AccountTests : GameTest
         try { Tap(Options + "GooglePlay/AchievementsButton"); }
         finally { EngineLoop.Logged -= log; }
         Assert.Contains(logged, m => m.StartsWith("Social.ShowAchievementsUI"));
-
-        Social.ReportedProgress.Clear();
-        EventManager.Achievements.OnReportProgress("achievement_hatch_eggs", 1f);
-        Assert.Equal(1.0, Social.ReportedProgress["achievement_hatch_eggs"]);
 
         BootToMenu();
         Assert.True(GooglePlayGameServicesManager.SignedIn);

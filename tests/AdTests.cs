@@ -35,6 +35,9 @@ public class AdTests : GameTest
     public void RewardedVideoButtonRewardsAndStoreClosesTriggerACappedInterstitial()
     {
         BootToGame();
+        OpenAndCloseTheStoreThrice();
+        Frames(30);
+        Assert.DoesNotContain(IronSource.Recorded, l => l.Contains("showInterstitial"));
         RestartPastTutorial();
         Until(() => Shown("Canvas/GameView/RewardedVideoButton/Button"), "the video button");
         Frames(2);

@@ -91,15 +91,20 @@ public class StoreTests : GameTest
         BootToGame();
         Tap("Canvas/GameView/CurrencyTopBar/Currency_CN/StoreOpener");
 
-        Buy("coins_pack_small");
-        Until(() => Recorded(Prime31.GoogleIAB.Recorded, "purchaseProduct coins_pack_small not paid"), "the billing answer");
+        Buy("gems_pack_small");
+        Until(() => Recorded(Prime31.GoogleIAB.Recorded, "purchaseProduct gems_pack_small not paid"), "the billing answer");
         Frames(30);
-        Assert.Equal(500, Coins);
+        Assert.Equal(100, Gems);
 
         Prime31.GoogleIAB.MakeNextPurchasePaid();
-        Buy("coins_pack_small");
-        Until(() => Coins == 1500, "the pack's coins");
-        Until(() => GameSave.GetCurrency("CN") == 1500, "the coins shown");
+        List<string> logged = new List<string>();
+        Action<string, string> log = (level, message) => logged.Add(message);
+        EngineLoop.Logged += log;
+        Buy("gems_pack_small");
+        Until(() => Gems == 150, "the pack's gems");
+        EngineLoop.Logged -= log;
+        Assert.Contains("GPIAB playfab validation gems_pack_small 499 4.99 USD", logged);
+        Until(() => GameSave.GetCurrency("GM") == 150, "the gems shown");
         Assert.Equal(1, GameSave.NumIAPs);
     }
 

@@ -1,6 +1,8 @@
 // Stand-in for the Facebook SDK's FB facade (Facebook.Unity): one local player, answers on a later frame.
+// As the SDK does on a phone, the session is kept on the device (in the data folder) until LogOut.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using Newtonsoft.Json;
 using UnityEngine;
 
@@ -24,18 +26,22 @@ namespace Facebook.Unity
 
         static int s_posts;
 
+        static string SessionFile { get { return Path.Combine(Application.persistentDataPath, "facebook-session.json"); } }
+
         static void Record(string line)
         {
             Recorded.Add(line);
             Debug.Log("[Facebook] " + line);
         }
 
-        /// <summary>Forgets the session, the init state and the record (for a fresh test).</summary>
+        /// <summary>Forgets the init state and the record; the session is the one kept in the data folder, if any.</summary>
         public static void Reset()
         {
             Recorded.Clear();
             IsInitialized = false;
-            AccessToken.CurrentAccessToken = null;
+            AccessToken.CurrentAccessToken = File.Exists(SessionFile)
+                ? new AccessToken("local-access-token-" + LocalUserId, LocalUserId, JsonConvert.DeserializeObject<List<string>>(File.ReadAllText(SessionFile)))
+                : null;
             s_posts = 0;
         }
 
@@ -70,6 +76,7 @@ namespace Facebook.Unity
                         if (!perms.Contains(p)) perms.Add(p);
                 AccessToken token = new AccessToken("local-access-token-" + LocalUserId, LocalUserId, perms);
                 AccessToken.CurrentAccessToken = token;
+                File.WriteAllText(SessionFile, JsonConvert.SerializeObject(perms));
                 var dict = new Dictionary<string, object>
                 {
                     { "access_token", token.TokenString },
@@ -84,6 +91,7 @@ namespace Facebook.Unity
         {
             Record("LogOut");
             AccessToken.CurrentAccessToken = null;
+            File.Delete(SessionFile);
         }
 
         /// <summary>Answers "me?fields=a,b" from the local player.</summary>

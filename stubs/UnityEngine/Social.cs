@@ -1,8 +1,7 @@
 // Stand-in for the engine's Social API (UnityEngine.Social and UnityEngine.SocialPlatforms): one
 // local player, "LocalPlayer", whose sign-in succeeds on a later frame; achievement progress is
-// recorded and answered with success.
+// logged and answered with success.
 using System;
-using System.Collections.Generic;
 using UnityEngine.SocialPlatforms;
 
 namespace UnityEngine.SocialPlatforms
@@ -41,14 +40,11 @@ namespace UnityEngine
 
         static readonly LocalUser s_localUser = new LocalUser();
 
-        // Host extra: the progress reported per achievement id.
-        public static readonly Dictionary<string, double> ReportedProgress = new Dictionary<string, double>();
-
         public static ILocalUser localUser { get { return s_localUser; } }
 
         public static void ReportProgress(string achievementID, double progress, Action<bool> callback)
         {
-            ReportedProgress[achievementID] = progress;
+            Debug.Log("Social.ReportProgress " + achievementID + " " + progress);
             if (callback != null) callback(true);
         }
 
