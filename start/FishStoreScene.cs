@@ -81,8 +81,10 @@ namespace Start
             FishStoreUpgradableItem item = Make<FishStoreUpgradableItem>(name, parent);
             FishStoreUpgradableItem.UpgradeLevel before = new FishStoreUpgradableItem.UpgradeLevel
             { ItemIdForUpgradeLevel = "", Objects = new List<GameObject> { Go("Before", item.transform) } };
-            // Tapping the empty spot opens the store where its item is sold.
-            before.Objects[0].AddComponent<OpenSupplyStore>().With("m_tab", itemId.StartsWith("research") ? "research" : "upgrades");
+            // Tapping the empty spot opens the store where its item is sold, or the repair popup
+            // for the attraction that is repaired in place.
+            if (itemId == "upgrade_revealfountain") before.Objects[0].AddComponent<OpenRepairAttractionPopup>().With("m_itemId", itemId);
+            else before.Objects[0].AddComponent<OpenSupplyStore>().With("m_tab", itemId.StartsWith("research") ? "research" : "upgrades");
             FishStoreUpgradableItem.UpgradeLevel after = new FishStoreUpgradableItem.UpgradeLevel
             { ItemIdForUpgradeLevel = itemId, Objects = new List<GameObject> { Go("After", item.transform) } };
             item.With("m_upgradeLevels", new List<FishStoreUpgradableItem.UpgradeLevel> { before, after },

@@ -41,6 +41,7 @@ namespace Start
             menu.With("m_views", new[] { menuView }, "m_musicToPlay", "MUS_Music",
                 "m_facebookButton", Button("FacebookButton", menuView.transform, menu.FacebookLogin).gameObject);
             Button("PlayButton", menuView.transform, menu.PlayGame);
+            Button("ResetGameButton", menuView.transform, menu.ResetGame);
 
             GameView gameView = MakeUi<GameView>("GameView", canvas);
             GameControl game = Make<GameControl>("GameControl", root.transform);
@@ -49,6 +50,8 @@ namespace Start
             Button("FishStoreButton", gameView.transform, game.FishStoreButtonPressed);
             Button("OptionsButton", gameView.transform, OptionsMenu.ShowOptions);
             Button("SpeciesSectionButton", gameView.transform, game.SpeciesSectionButtonPressed);
+            Button("InventoryButton", gameView.transform, game.InventoryButtonPressed);
+            Button("InfoButton", gameView.transform, game.InfoButtonPressed);
             AquariumHud(gameView);
 
             GameView fishStoreView = MakeUi<GameView>("FishStoreView", canvas);

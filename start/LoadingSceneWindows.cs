@@ -29,13 +29,13 @@ namespace Start
             items.AddComponent<UIGridResizer>();
             inventory.With("m_inventoryItemsRoot", items.transform, "m_inventoryItemPrefab", Prefabs.InventoryItem,
                 "m_rootWhileDragging", Ui("Dragging", hud).transform);
-            Button("InventoryButton", hud, () => EventManager.Game.OnInventoryButtonPressed());
 
             UITankWindow tanks = MakeUi<UITankWindow>("TankWindow", hud);
             UITankWindowButton[] tankButtons = new UITankWindowButton[3];
             for (int i = 0; i < tankButtons.Length; i++) tankButtons[i] = MakeUi<UITankWindowButton>("Tank" + i, tanks.transform);
             tanks.With("m_tankButtons", tankButtons, "m_salesTankButton", MakeUi<UITankWindowButton>("SalesTank", tanks.transform),
-                "m_salesTank2Button", MakeUi<UITankWindowButton>("SalesTank2", tanks.transform));
+                "m_salesTank2Button", MakeUi<UITankWindowButton>("SalesTank2", tanks.transform),
+                "m_prevButton", Button("PrevButton", tanks.transform, tanks.PrevButtonSelected), "m_nextButton", Button("NextButton", tanks.transform, tanks.NextButtonSelected));
 
             UIFishInfoPanel info = MakeUi<UIFishInfoPanel>("FishInfoPanel", hud);
             UIFishInfoPanelImp normalInfo = MakeUi<UIFishInfoPanelImp>("Normal", info.transform);
@@ -72,6 +72,10 @@ namespace Start
             HourlyReward hourly = MakeUi<HourlyReward>("HourlyReward", hud);
             MakeUi<HourlyRewardShell>("Shell", hourly.transform).With("m_randomPostions",
                 new[] { new Vector3(-200, -250, 0), new Vector3(0, -260, 0), new Vector3(200, -250, 0) });
+            GameObject prize = Ui("RewardDisplay", hourly.transform), notice = Ui("NotificationPopup", hourly.transform);
+            Button("CloseButton", prize.transform, hourly.CloseRewardDisplay);
+            Button("CloseButton", notice.transform, hourly.CloseNotificationPopup);
+            hourly.With("m_rewardRoot", prize, "m_notificationPopup", notice);
         }
 
         // The fish store screen's HUD: its exit button's availability and the store's own windows.
@@ -96,6 +100,8 @@ namespace Start
             Button("ReviveWithAdButton", autopsy.transform, autopsy.SelectReviveWithAd);
             Button("DeleteButton", autopsy.transform, autopsy.SelectDelete);
             Button("CloseButton", autopsy.transform, autopsy.SelectClose);
+            autopsy.With("m_previousButton", Button("PreviousButton", autopsy.transform, autopsy.SelectPreviousFish).gameObject,
+                "m_nextButton", Button("NextButton", autopsy.transform, autopsy.SelectNextFish).gameObject);
 
             AutopsySolutionCenter solutions = MakeUi<AutopsySolutionCenter>("AutopsySolutionCenter", w);
             string[] roots = { "m_environmentDamageRoot", "m_overfedDamageRoot", "m_ickDamageRoot", "m_fungalDamageRoot", "m_starvationDamageRoot" };
@@ -111,11 +117,16 @@ namespace Start
                 solutions.With(roots[i], category);
             }
 
-            MakeUi<CriticalFailurePopup>("CriticalFailurePopup", w);
+            CriticalFailurePopup rescue = MakeUi<CriticalFailurePopup>("CriticalFailurePopup", w);
+            Button("CloseButton", rescue.transform, rescue.Hide);
             MakeUi<MedicineTipPopup>("MedicineTipPopup", w);
             StorePurchasePopup purchasePopup = MakeUi<StorePurchasePopup>("StorePurchasePopup", w);
             purchasePopup.With("shareButton", Button("ShareButton", purchasePopup.transform, purchasePopup.SelectFacebookShareButton).gameObject);
-            MakeUi<RepairAttractionPopup>("RepairAttractionPopup", w);
+            Button("CloseButton", purchasePopup.transform, purchasePopup.Hide);
+            // Opened by the fish store's repair spots (OpenRepairAttractionPopup).
+            RepairAttractionPopup repair = MakeUi<RepairAttractionPopup>("RepairAttractionPopup", w);
+            Button("PurchaseButton", repair.transform, repair.SelectPurchase);
+            Button("CancelButton", repair.transform, repair.SelectCancel);
             SellMagicFishWarningPopup sellMagic = MakeUi<SellMagicFishWarningPopup>("SellMagicFishWarningPopup", w);
             sellMagic.With("m_staticFishPrefab", Prefabs.StaticFish, "m_fishRoot", Ui("FishRoot", sellMagic.transform).transform);
             Button("YesButton", sellMagic.transform, sellMagic.SelectedYesButton);
@@ -129,10 +140,14 @@ namespace Start
             UINormalFishDiscoveredWindow normal = MakeUi<UINormalFishDiscoveredWindow>("NormalFishDiscovered", discovery.transform);
             GameObject normalItems = Ui("Items", normal.transform);
             normalItems.AddComponent<UIGridResizer>();
-            normal.With("m_itemPrefab", Prefabs.NormalFishDiscoveredItem, "m_itemRoot", normalItems.transform);
+            normal.With("m_itemPrefab", Prefabs.NormalFishDiscoveredItem, "m_itemRoot", normalItems.transform,
+                "ShareButton", Button("ShareButton", normal.transform, normal.SelectFacebookShareButton).gameObject);
+            Button("OkButton", normal.transform, normal.SelectedOkButton);
             UIMagicFishDiscoveredWindow magic = MakeUi<UIMagicFishDiscoveredWindow>("MagicFishDiscovered", discovery.transform);
             magic.With("m_staticFishPrefab", Prefabs.StaticFish, "m_fishRoot", Ui("FishRoot", magic.transform).transform,
-                "m_staticFishScale", 1f, "m_confettiPrefab", Prefabs.Confetti);
+                "m_staticFishScale", 1f, "m_confettiPrefab", Prefabs.Confetti,
+                "m_shareButton", Button("ShareButton", magic.transform, magic.SelectFacebookShareButton).gameObject);
+            Button("OkButton", magic.transform, magic.SelectedOkButton);
             discovery.With("m_normalFishDiscoveredWindow", normal, "m_magicFishDiscoveredWindow", magic);
 
             SpecialOfferWindow offer = MakeUi<SpecialOfferWindow>("SpecialOfferWindow", w);
@@ -155,10 +170,12 @@ namespace Start
             GameObject customers = customerWindow.gameObject;
             customers.SetActive(false);
             Button("CustomersButton", canvas.Find("FishStoreView"), () => customers.SetActive(true));
+            Button("CloseButton", customers.transform, () => customers.SetActive(false));
             UIFishStoreFishWindow fishWindow = MakeUi<UIFishStoreFishWindow>("FishStoreFishWindow", w);
             GridLayoutGroup grid = MakeUi<GridLayoutGroup>("FishGrid", fishWindow.transform);
             fishWindow.With("m_fishItemPrefab", Prefabs.FishStoreFishItem, "m_fishItemRoot", grid.transform, "m_fishGrid", grid);
             TutorialWindow constructionWindow = MakeUi<TutorialWindow>("ConstructionCompleteWindow", w);
+            Button("OkButton", constructionWindow.transform, constructionWindow.SelectedOkButton);
             MakeUi<ShowConstructionCompleteWindow>("ShowConstructionComplete", w).With("m_tutorialWindow", constructionWindow,
                 "m_popup", Ui("Popup", constructionWindow.transform));
         }
@@ -235,7 +252,8 @@ namespace Start
                 "m_chestPrefab", Prefabs.DailyRewardChest, "m_silverChestPrefab", Prefabs.DailyRewardSilverChest,
                 "m_goldChestPrefab", Prefabs.DailyRewardGoldChest, "m_visiblePrefab", Prefabs.DailyRewardVisible);
             Button("CloseButton", daily.transform, daily.SelectClose);
-            MakeUi<DailyRewardsPresentation>("DailyRewardsPresentation", w);
+            DailyRewardsPresentation prize = MakeUi<DailyRewardsPresentation>("DailyRewardsPresentation", w);
+            Button("CloseButton", prize.transform, prize.SelectClose);
         }
 
         // The tutorial steps, each with the id it stands for; a step shows itself while it is active.

@@ -87,8 +87,8 @@ namespace Start
 
             InventoryItem = New("InventoryItem");
             Image icon = MakeUi<Image>("Icon", InventoryItem.transform);
-            InventoryItem.AddComponent<UIInventoryItem>().With("m_itemImage", icon,
-                "m_useButton", Ui("UseButton", InventoryItem.transform));
+            UIInventoryItem inventoryItem = InventoryItem.AddComponent<UIInventoryItem>();
+            inventoryItem.With("m_itemImage", icon, "m_useButton", Button("UseButton", InventoryItem.transform, inventoryItem.SelectUseButton).gameObject);
 
             FindexCategory = New<UIFindexCategoryItem>("FindexCategory");
             FindexItem = New("FindexItem");

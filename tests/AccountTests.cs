@@ -95,6 +95,14 @@ public class AccountTests : GameTest
         Assert.Equal(id, PlayFabServerStandIn.LoggedInPlayFabId);
         Assert.Equal(profile, Profile());
         Assert.Single(Directory.GetFiles(PlayFabServerStandIn.DataFolder), f => !f.EndsWith("index.json"));
+
+        Tap("Canvas/MenuView/ResetGameButton");
+        Until(() => AlertTitle() == "New Village", "the menu's reset");
+        Assert.Equal(0, PlayFabServerStandIn.GetBalance("CN"));
+        Tap(Alert + "Button0");
+        Assert.True(GameStart.RunUntilScene(GameScenes.LOADING) && GameStart.RunUntilScene(GameScenes.MENU), "the reset did not reload the menu");
+        Play();
+        Until(() => PlayFabServerStandIn.GetBalance("CN") == 500 && GameSave.TankItems.GetObjects().Count == 0, "a new profile");
     }
 
     [Fact]
@@ -195,6 +203,8 @@ public class AccountTests : GameTest
         Until(() => Shown("StorePurchasePopup/ShareButton"), "the purchase popup's share button");
         Tap("StorePurchasePopup/ShareButton");
         Assert.Contains(FB.Recorded, r => r.StartsWith("ShareLink http://cdn.example/"));
+        Tap("StorePurchasePopup/CloseButton");
+        Assert.False(Shown("StorePurchasePopup"));
 
         OpenOptions();
         Tap(Options + "FacebookLogoutButton");

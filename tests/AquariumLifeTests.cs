@@ -43,6 +43,13 @@ public class AquariumLifeTests : GameTest
         Until(() => AllFish.All(f => f.age >= GameSettings.ageUntilAdult), "the daily check ageing the fish");
         Assert.Contains(AllFish, f => f.infested > 0);
         Assert.Contains(AllFish, f => f.health == 0);
+        Func<bool> labelShown = () => Tank("MainTank").Fish.Any(f => f.transform.Find("Canvas").gameObject.activeSelf);
+        Tap("Canvas/GameView/InfoButton");
+        Frames(1);
+        Assert.True(labelShown(), "the info button showed no fish status");
+        Tap("Canvas/GameView/InfoButton");
+        Frames(1);
+        Assert.False(labelShown(), "the info button did not hide the fish status");
         Assert.True(GameSave.GetBreedPrice(8, 12) > 0, "the grown species is discovered");
         Until(() => PlayFabServerStandIn.GetUserData("fish0").Contains("\"age\":" + AllFish[0].age), "the aged fish saved");
     }
@@ -61,7 +68,7 @@ public class AquariumLifeTests : GameTest
         RestartGameAfter(TimeSpan.Zero);
         UIInventoryItem eggs = InInventory("supplies_eggs_uncommon");
         Touch(eggs.gameObject);
-        eggs.SelectUseButton();
+        Touch(eggs.transform.Find("UseButton").gameObject);
         Until(() => AllFish.Count > 7, "the uncommon eggs hatching");
         Assert.All(AllFish.Skip(7), f => Assert.True(f.bodyType % 4 == 2 && f.finType % 4 == 2, "an uncommon species"));
         Assert.Equal(0, Uses("supplies_eggs_uncommon"));

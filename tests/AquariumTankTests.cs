@@ -70,6 +70,11 @@ public class AquariumTankTests : GameTest
         Tap("Canvas/SupplyStore/CloseButton");
         Until(() => Find<TankItemDecoration>(d => true) != null, "the castle in the tank");
 
+        // All three tanks fit the window's one page, so its paging buttons are off and the page stays.
+        Touch(Hud + "TankWindow/NextButton");
+        Touch(Hud + "TankWindow/PrevButton");
+        Assert.False(GameObject.Find(Hud + "TankWindow/NextButton").GetComponent<Button>().enabled);
+        Assert.False(GameObject.Find(Hud + "TankWindow/PrevButton").GetComponent<Button>().enabled);
         DragOnto(FishView(fishId).gameObject, GameObject.Find(Hud + "TankWindow/Tank1"));
         DragOnto(Find<TankItemDecoration>(d => true).gameObject, GameObject.Find(Hud + "TankWindow/Tank1"));
         Until(() => (int?)Saved("fish", fishId)?["tankIndex"] == 1 && (int?)Saved("tankItems", "tankItem0")?["tankIndex"] == 1, "the moves saved");
@@ -165,14 +170,18 @@ public class AquariumTankTests : GameTest
         Kill(third);
         Touch(FishView(other).gameObject);
         Touch(Hud + "FishInfoPanel/Normal/AutopsyButton");
+        Touch(Windows + "Autopsy/NextButton");
+        Touch(Windows + "Autopsy/PreviousButton");
+        Touch(Windows + "Autopsy/NextButton");
         Touch(Windows + "Autopsy/ReviveWithAdButton");
-        Until(() => GameSave.Fish.GetObject(other).health == GameSettings.maxHealth && !GameSystem.IsInputLocked(), "the fish revived by the ad");
+        Until(() => GameSave.Fish.GetObject(third).health == GameSettings.maxHealth && !GameSystem.IsInputLocked(), "the fish revived by the ad");
         Assert.Contains(IronSource.Recorded, r => r.StartsWith("showRewardedVideo"));
         Assert.Equal(10 - GameSettings.costToReviveFish, PlayFabServerStandIn.GetBalance("GM"));
 
+        Assert.False(Shown(Windows + "Autopsy/NextButton"));
         Touch(Windows + "Autopsy/DeleteButton");
-        Assert.Null(GameSave.Fish.GetObject(third));
-        Assert.NotNull(GameSave.Fish.GetObject(other));
+        Assert.Null(GameSave.Fish.GetObject(other));
+        Assert.NotNull(GameSave.Fish.GetObject(third));
         Assert.False(Shown(Windows + "Autopsy"));
     }
 
@@ -195,6 +204,8 @@ public class AquariumTankTests : GameTest
         Touch(FishView(fish[2]).gameObject);
         Touch(Hud + "FishInfoPanel/Normal/DeleteButton");
         Assert.True(Shown(Windows + "CriticalFailurePopup"));
+        Touch(Windows + "CriticalFailurePopup/CloseButton");
+        Assert.False(Shown(Windows + "CriticalFailurePopup"));
         Until(() => GameSave.GetInventoryItem("supplies_eggs_common") != null, "the gifted eggs in the inventory");
         Assert.Equal(1, eggsOnServer());
 
@@ -221,7 +232,11 @@ public class AquariumTankTests : GameTest
     [Fact]
     public void SpeciesBookSetsAnAdultSpeciesPriceAndShowsTheDiscoveredMagicFish()
     {
-        BootToGame();
+        BootToMenu();
+        Tap("Canvas/MenuView/FacebookButton");
+        Until(() => FacebookController.LoggedIn, "the Facebook login");
+        Play();
+        Until(() => PlayFabServerStandIn.GetBalance("CN") == GameSettings.startingCoins, "the new profile");
         HatchStarterFish();
         Use("supplies_growthhormone");
         FishData fish = GameSave.Fish.GetObjects().First(f => GameSave.IsFishMagic(f.bodyType, f.finType) == -1);
@@ -246,6 +261,16 @@ public class AquariumTankTests : GameTest
         Assert.Equal(7, grid.childCount);
         bool[] discovered = Enumerable.Range(0, 7).Select(i => grid.GetChild(i).GetComponentsInChildren<Image>(true).All(im => im.color == Color.white)).ToArray();
         Assert.Equal(new[] { true, false, false, false, false, false, false }, discovered);
+
+        // The new species' window, then the magic fish's, each shared and dismissed.
+        foreach (string window in new[] { "NormalFishDiscovered", "MagicFishDiscovered" })
+        {
+            Until(() => Shown(Windows + "FishDiscoveryCenter/" + window + "/ShareButton"), "the " + window + " window");
+            Tap(Windows + "FishDiscoveryCenter/" + window + "/ShareButton");
+            Tap(Windows + "FishDiscoveryCenter/" + window + "/OkButton");
+            Assert.False(Shown(Windows + "FishDiscoveryCenter/" + window));
+        }
+        Assert.Equal(2, Facebook.Unity.FB.Recorded.Count(r => r.StartsWith("ShareLink ") && r.Contains("ShareDialog_")));
     }
 
     [Fact]

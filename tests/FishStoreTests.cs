@@ -80,6 +80,8 @@ public class FishStoreTests : FishStoreTest
         Tap("Canvas/FishStoreView/CustomersButton");
         FishStorePeep shown = UnityEngine.Object.FindObjectsOfType<FishStorePeep>().Single(p => p.Selected);
         Assert.Equal(shown.Name, GameObject.Find("Canvas/Windows/FishStoreCustomerWindow/Name").GetComponent<UnityEngine.UI.Text>().text);
+        Tap("Canvas/Windows/FishStoreCustomerWindow/CloseButton");
+        Assert.False(Shown("Canvas/Windows/FishStoreCustomerWindow"));
     }
 
     [Fact]
@@ -152,10 +154,17 @@ public class FishStoreTests : FishStoreTest
         BootToGame();
         PastTutorial();
         EnterStore();
+        // The fountain is repaired in place: its spot opens the repair popup.
+        const string Repair = "Canvas/Windows/RepairAttractionPopup";
         Touch("FishStore/FountainConstruction/Before");
+        Touch(Repair + "/CancelButton");
+        Assert.False(Shown(Repair));
+        Touch("FishStore/FountainConstruction/Before");
+        Touch(Repair + "/PurchaseButton");
+        Assert.False(Shown(Repair));
+        Until(() => GameSave.IsInventoryItemAcquired("upgrade_revealfountain"), "the fountain's repair bought");
+        Touch("FishStore/ResearchLabConstruction/Before");
         Assert.True(UISupplyStore.Instance.IsOpen);
-        BuyUntilOwned("upgrade_revealfountain");
-        OpenStoreTab("research");
         BuyUntilOwned("research_icon_environment0");
         Tap("Canvas/SupplyStore/CloseButton");
 
@@ -167,6 +176,8 @@ public class FishStoreTests : FishStoreTest
         EngineLoop.RunSeconds(60);
         Assert.NotNull(GameObject.Find("FishStore/FountainConstruction/Before"));
         Until(() => GameObject.Find("Canvas/Windows/ConstructionCompleteWindow/Popup") != null, "the lab's completion window", 3000);
+        Touch("Canvas/Windows/ConstructionCompleteWindow/OkButton");
+        Assert.False(Shown("Canvas/Windows/ConstructionCompleteWindow"));
         Until(() => GameObject.Find("FishStore/FountainConstruction/After") != null, "the fountain is built", 6000);
         Assert.Null(GameObject.Find("FishStore/FountainConstruction/Before"));
         Until(() => GameObject.Find("Canvas/FishStoreView/ExitStoreButton") != null, "the exit comes back", 3000);

@@ -10,7 +10,7 @@ using Xunit;
 public class RewardTests : GameTest
 {
     const string Days = "Canvas/Windows/DailyRewards/Days";
-    const string Shell = "Canvas/GameView/HourlyReward/Shell";
+    const string Hourly = "Canvas/GameView/HourlyReward/", Shell = Hourly + "Shell";
     const string Crab = "CrossPromoCrab/Crab";
 
     /// <summary>
@@ -58,6 +58,8 @@ public class RewardTests : GameTest
         TapDay(0);
         Until(() => PlayFabServerStandIn.GetBalance("CN") == coins + 100, "day 1's 100 coins");
         Until(() => !Shown(Days), "the window closing");
+        Tap("Canvas/Windows/DailyRewardsPresentation/CloseButton");
+        Assert.False(Shown("Canvas/Windows/DailyRewardsPresentation"));
 
         GoThereFromTip(2);
         TapDay(1);
@@ -163,11 +165,17 @@ public class RewardTests : GameTest
 
         RestartGameAfter(TimeSpan.FromHours(1));
         Until(() => Shown(Shell), "the shell an hour later");
+        Tap(Hourly + "NotificationPopup/CloseButton");
+        Assert.False(Shown(Hourly + "NotificationPopup"));
         int gems = PlayFabServerStandIn.GetBalance("GM");
         Touch(Shell);
+        Tap(Hourly + "RewardDisplay/CloseButton");
+        Assert.True(Shown(Hourly + "RewardDisplay"), "the prize closed before its display time");
         Until(() => PlayFabServerStandIn.GetBalance("GM") == gems + 2, "the shell's 2 gems");
-        Frames(60);
+        Frames(120);
         Assert.False(Shown(Shell));
+        Tap(Hourly + "RewardDisplay/CloseButton");
+        Assert.False(Shown(Hourly + "RewardDisplay"));
 
         RestartGameAfter(TimeSpan.FromHours(1));
         Until(() => Shown(Shell), "the shell back an hour later");
