@@ -123,6 +123,11 @@ public class AdCampaignsSave
         {
             if(campaigns[i].id == id)
             {
+                if (campaigns[i].Definition == null)
+                {
+                    return VeltaliaAdSystem.CanPlayResult.No;
+                }
+
                 switch(campaigns[i].Definition.adType)
                 {
                     case "interstitial":
@@ -245,8 +250,16 @@ public class AdCampaignsSave
         {
             if (campaigns[i].id == id)
             {
-                // Stored before PlayMe, which may return early without showing anything, leaving
-                // the callback pending.
+                // PlayMe may return early without showing anything, so the callback is stored only
+                // when the campaign's own limits allow playing.
+                if (!campaigns[i].CanPlay())
+                {
+                    if (adPlayed != null)
+                    {
+                        adPlayed.Invoke(false);
+                    }
+                    return;
+                }
                 this.adPlayed = adPlayed;
                 campaigns[i].PlayMe();
                 return;

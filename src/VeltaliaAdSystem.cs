@@ -126,9 +126,9 @@ public static class VeltaliaAdSystem
     }
 
     /// <summary>
-    /// The callback gets true once the ad was watched and its reward confirmed; an ad that cannot
-    /// play now leaves it uncalled (see AdCampaignsSave.Play). The last flag is not read: nothing in
-    /// the code shows its use.
+    /// The callback gets true once the ad was watched and its reward confirmed; an ad that the
+    /// campaign's own limits forbid gets false at once (see AdCampaignsSave.Play). The last flag is
+    /// not read: nothing in the code shows its use.
     /// </summary>
     public static void PlayAd(string id, Action<bool> callback, bool unused)
     {
