@@ -209,11 +209,6 @@ public class AlertPop : MonoBehaviour
                 return;
             }
         }
-        else if (m_alertQueue.Count > 0)
-        {
-            ProcessQueue();
-            return;
-        }
 
         m_textTitle.text = title;
 
@@ -334,9 +329,8 @@ public class AlertPop : MonoBehaviour
             AlertQueue queue = m_alertQueue[0];
             m_alertQueue.RemoveAt(0);
 
-            // Queued alerts come back with a fixed size of 400 and all-green buttons, so their
-            // saved size and colours are lost.
-            Show(queue.id, queue.title, queue.message, queue.buttons, queue.onClose, false, queue.type, 400);
+            // Queued alerts come back with their saved size and colours.
+            show(queue.id, queue.title, queue.message, queue.buttons, queue.buttonsColor, queue.onClose, false, queue.type, queue.size);
         }
     }
 }

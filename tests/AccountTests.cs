@@ -148,6 +148,8 @@ public class AccountTests : GameTest
         Tap(Options + "ResetButton");
         Tap(Alert + "Button0");
         Assert.Equal("Last Chance!", AlertTitle());
+        // Queued behind the first warning, it comes back at the size it asked for.
+        Assert.Equal(500f, AlertPop.Instance.transform.Find("Window").GetComponent<RectTransform>().sizeDelta.y);
         Tap(Alert + "Button1");
         Frames(30);
         Assert.Equal(500, PlayFabServerStandIn.GetBalance("CN"));
