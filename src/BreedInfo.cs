@@ -163,7 +163,7 @@ public class BreedInfo
             for (int finType = 0; finType < 21; finType++)
             {
                 BreedInfoEntry entry = new BreedInfoEntry();
-                if (bodyType < NumBodies || finType < NumFins)
+                if (bodyType < NumBodies && finType < NumFins)
                 {
                     // If we have data for that fish/index, let's just copy it over,
                     // unless the value is now different than the one we have stored.
