@@ -60,6 +60,8 @@ public class Breeder : MonoBehaviour
         EventManager.Game.FishWasRemovedFromTank += HandleFishWasRemovedFromTank;
 
         EventManager.Game.AllurePotionUsed += HandleAllurePotionUsed;
+
+        m_numFishInTank = m_tankSystem.NumFish;
 		
 		foreach(Fish fish in m_tankSystem.Fish)
 		{

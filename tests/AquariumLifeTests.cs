@@ -175,6 +175,8 @@ public class AquariumLifeTests : GameTest
         Drag("MainTank", "BreedingTank");
         Frames(30);
         Assert.DoesNotContain(AllFish, f => f.ageToBirth > 0);
+        // A restart before the pair has bred: the breeder counts the pair it finds at its start.
+        RestartGameAfter(TimeSpan.Zero);
         Until(() => AllFish.Any(f => f.ageToBirth > 0), "the breeding");
         FishData mother = AllFish.Single(f => f.ageToBirth > 0), stud = GameSave.Fish.GetObject(mother.id == a ? b : a);
         Assert.Equal(-1, mother.tankIndex);
