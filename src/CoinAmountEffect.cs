@@ -15,6 +15,7 @@ public class CoinAmountEffect : BaseEffect
     public override void Spawned()
     {
 		m_text.text = string.Empty;
+		m_text.color = new Color(1, 1, 1, 1);
 
 		// Stops a run left from an earlier spawn of this pooled instance before restarting.
 		StopAllCoroutines();
