@@ -108,8 +108,8 @@ public class CurrencySpendButton : MonoBehaviour
             m_image.color = m_cantSpend;
         }
 
-        // This subscribes on every enable but only unsubscribes in OnDestroy, so toggling the
-        // object adds the handler again each time.
+        // This subscribes on every enable and unsubscribes in OnDisable, so toggling the
+        // object keeps a single handler.
         EventManager.System.CurrencyUpdated += HandleCurrencyUpdated;
     }
 
@@ -120,6 +120,8 @@ public class CurrencySpendButton : MonoBehaviour
             m_assigned = false;
             m_button.onClick.RemoveListener(HandleButton);
         }
+
+        EventManager.System.CurrencyUpdated -= HandleCurrencyUpdated;
     }
 
     private void OnDestroy()
