@@ -456,9 +456,8 @@ namespace DalriLix
 			float x = this.Point.x - v.Point.x;
 			float y = this.Point.y - v.Point.y;
 			float z = this.Point.z - v.Point.z;
-			// Uses a cube root of the squared distance, not a square root; for a distance of 2 it
-			// gives 4^(1/3), about 1.587.
-			return UnityEngine.Mathf.Pow( x*x + y*y + z*z, 1f/3 );
+			// Uses the square root of the squared distance; for a distance of 2 it gives 2.
+			return UnityEngine.Mathf.Sqrt( x*x + y*y + z*z );
 		}
 		
 		public override float AdjacentCost (BaseNodeMetadata other, BaseSearchInfo info)
