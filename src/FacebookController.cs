@@ -109,6 +109,7 @@ public class FacebookController : MonoBehaviour
         if (FB.IsInitialized && FB.IsLoggedIn)
         {
             FB.LogOut();
+            m_nameGot = false;
             EventManager.Facebook.OnFacebookAuthenticationResult(false, true);
         }
     }
