@@ -113,6 +113,7 @@ public class Fish : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IBegi
     private float m_timeLeading = 0.0f;
     private float m_leadingTimeCutoff;
     private bool  m_bBeganResting;
+    private Coroutine m_restCoroutine;
     private bool m_bConsiderChangingSpeed;
     private bool m_bConsiderChangingDirection;
     private bool m_beganBreedingState;
@@ -532,9 +533,9 @@ public class Fish : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IBegi
         if ( !m_bBeganResting ) {
             m_bBeganResting = true;
             // The resting coroutine is started once per rest and returns the fish to normal
-            // swimming after 8..10 seconds. LeaveRestState clears the flag so the next rest starts
-            // a new one.
-            StartCoroutine( WaitAndLeaveTapLocation( UnityEngine.Random.Range(8.0f, 10.0f) ) );
+            // swimming after 8..10 seconds. LeaveRestState clears the flag and stops the pending timer
+            // so the next rest starts a new one.
+            m_restCoroutine = StartCoroutine( WaitAndLeaveTapLocation( UnityEngine.Random.Range(8.0f, 10.0f) ) );
         }
         Vector3 rigidBodyVel = m_rigidbody.velocity;
         // While resting, horizontal speed decays by 2% per step, and vertical motion is replaced
@@ -1133,6 +1134,7 @@ public class Fish : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IBegi
 
     IEnumerator WaitAndLeaveTapLocation(float waitTime) {
         yield return new WaitForSeconds(waitTime);
+        m_restCoroutine = null;
         ChangeState(FishState.SWIM_NORMAL);
     }
 
@@ -1371,9 +1373,9 @@ public class Fish : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IBegi
                 m_wayPoints.Clear();
                 break;
             case FishState.RESTING:
-                // The flag is cleared by hand here because these requests set the state directly
+                // The rest is left by hand here because these requests set the state directly
                 // and do not go through ChangeState's leave logic.
-                m_bBeganResting = false;
+                LeaveRestState();
                 break;
             default:
                 break;
@@ -1398,7 +1400,7 @@ public class Fish : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IBegi
                 m_wayPoints.Clear();
                 break;
             case FishState.RESTING:
-                m_bBeganResting = false;
+                LeaveRestState();
                 break;
             default:
                 break;
@@ -1420,6 +1422,10 @@ public class Fish : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IBegi
 
     void LeaveRestState() {
         m_bBeganResting = false;
+        if (m_restCoroutine != null) {
+            StopCoroutine(m_restCoroutine);
+            m_restCoroutine = null;
+        }
     }
 
     void ChangeState(FishState newState) {
