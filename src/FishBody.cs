@@ -192,9 +192,12 @@ public class FishBody : MonoBehaviour
 	{
 		// Abs keeps the top fin bending only one way, while the bottom fin swings both ways; the
 		// side fin runs four times faster and the tail twice as fast.
-		m_topFinRoot.localEulerAngles = new Vector3(0.0f, 0.0f, Mathf.Abs( Mathf.Sin( m_counter * Mathf.Deg2Rad ) ) * m_topFinAmount);
-		m_bottomFinRoot.localEulerAngles = new Vector3(0.0f, 0.0f, Mathf.Sin( m_counter * Mathf.Deg2Rad ) * m_bottomFinAmount);
-		m_sideFinRoot.localEulerAngles = new Vector3(0.0f, 0.0f, Mathf.Sin( m_counter * 4.0f * Mathf.Deg2Rad ) * m_sideFinAmount);
+		if( m_topFinRoot != null )
+			m_topFinRoot.localEulerAngles = new Vector3(0.0f, 0.0f, Mathf.Abs( Mathf.Sin( m_counter * Mathf.Deg2Rad ) ) * m_topFinAmount);
+		if( m_bottomFinRoot != null )
+			m_bottomFinRoot.localEulerAngles = new Vector3(0.0f, 0.0f, Mathf.Sin( m_counter * Mathf.Deg2Rad ) * m_bottomFinAmount);
+		if( m_sideFinRoot != null )
+			m_sideFinRoot.localEulerAngles = new Vector3(0.0f, 0.0f, Mathf.Sin( m_counter * 4.0f * Mathf.Deg2Rad ) * m_sideFinAmount);
 		
 		if( m_tailRoot != null )
 		{
