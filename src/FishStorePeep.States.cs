@@ -372,7 +372,7 @@ public class PeepStateBuyFish: PeepState
             if(curFish.Data.infested > 0)
             {
                 // 20 percent of sick fish don't get bought
-                if(Random.Range(0, 100) > 20)
+                if(Random.Range(0, 100) < 20)
                 {
                     // This fish is skipped but its thought is kept, so the peep can still buy a
                     // later fish in the list.
