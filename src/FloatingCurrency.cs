@@ -8,6 +8,7 @@ public class FloatingCurrency : MonoBehaviour {
 	
 	private bool m_setup = false;
 	private bool m_isSpending = false;
+	private bool m_triggered = false;
 	private string m_currency = string.Empty;
 
 	/// <summary>
@@ -89,6 +90,10 @@ public class FloatingCurrency : MonoBehaviour {
 	}
 	
 	private void Trigger() {
+		if (m_triggered) {
+			return;
+		}
+		m_triggered = true;
 		// The event is raised only when CurrencyDisplay.CanTriggerEventForCurrency returns false.
 		if (!CurrencyDisplay.CanTriggerEventForCurrency(m_currency)) {
 			if (m_isSpending) {
@@ -101,7 +106,7 @@ public class FloatingCurrency : MonoBehaviour {
 
 	/// <summary>
 	/// A popup disabled early still raises its currency event; after a normal finish, Destroy also
-	/// triggers OnDisable, so Trigger can run twice.
+	/// triggers OnDisable, but the event is raised only once.
 	/// </summary>
 	void OnDisable() {
 		Trigger();
