@@ -105,6 +105,8 @@ public class GameInputControl : MonoBehaviour
 
     private void MoveTouch(Vector3 loc, Vector2 delta)
     {
+        if (!touchInfo.isActive) return;
+
 		if (touchInfo.isTap)
         {
             if (Mathf.Abs(loc.x - touchInfo.touchLoc.x) > m_dragThreshold || Mathf.Abs(loc.y - touchInfo.touchLoc.y) > m_dragThreshold)
@@ -138,6 +140,8 @@ public class GameInputControl : MonoBehaviour
 
     private void EndTouch(Vector2 delta)
     {
+        if (!touchInfo.isActive) return;
+
         if (touchInfo.isTap)
         {
             if (touchInfo.objectHit != null)
