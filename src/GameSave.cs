@@ -1457,7 +1457,7 @@ public class GameSave : MonoBehaviour
 		set {
 			if (s_instance == null) return;
 
-			EventManager.Cloud.OnCloudScriptRequest("SetLeaderboard", null);
+			EventManager.Cloud.OnCloudScriptRequest("SetLeaderboard", new SetLeaderboardRequest { l = value });
 		}
 	}
 	
