@@ -203,6 +203,11 @@ public abstract class GameScreen : MonoBehaviour
         }
     }
 
+    private void OnDestroy()
+    {
+        OnDestroyed();
+    }
+
     protected void OnDestroyed()
     {
         EventManager.Audio.MusicToggled -= HandleMusicToggled;
