@@ -385,8 +385,8 @@ public class GameSettings
     }
 
 	/// <summary>
-	/// Converts the string with Convert.ChangeType, which uses the current culture, so "1.5" may
-	/// not parse as a float on some locales. Bad text throws rather than falling back to the
+	/// Converts the string with Convert.ChangeType using the invariant culture, so "1.5" parses
+	/// the same on every locale. Bad text throws rather than falling back to the
 	/// default.
 	/// </summary>
 	public static T GetAttribute<T>(Dictionary<string, string> attributes, string attributeName, T defaultValue)
@@ -396,7 +396,7 @@ public class GameSettings
 			string attributeValue = attributes[attributeName];
 			if (attributeValue != null)
 			{
-				return (T)System.Convert.ChangeType(attributeValue, typeof(T));
+				return (T)System.Convert.ChangeType(attributeValue, typeof(T), System.Globalization.CultureInfo.InvariantCulture);
 			}
 		}
 		return defaultValue;
