@@ -103,7 +103,10 @@ public class GameView : MonoBehaviour
     {
         //Do this so all other references have time to be assign at Awake.
         OnInit();
-        gameObject.SetActive(false);
+        if (!Active)
+        {
+            gameObject.SetActive(false);
+        }
     }
 
     private void Update()
