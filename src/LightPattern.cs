@@ -195,9 +195,8 @@ public class LightPattern : MonoBehaviour
 
         for (int cycleNum = 0; cycleNum < m_programs[m_programNum].NumCycles; ++cycleNum)
         {
-            // Lights the pair lightNum and m_numLights - lightNum together, moving from both ends
-            // inward. With 6 lights the pairs are 0 and 6, 1 and 5, 2 and 4; index 6 is one past
-            // the last light, and light 3 is never lit.
+            // Lights the pair lightNum and m_numLights - 1 - lightNum together, moving from both ends
+            // inward. With 6 lights the pairs are 0 and 5, 1 and 4, 2 and 3.
             for (int lightNum = 0; lightNum < m_numLights / 2; ++lightNum)
             {
                 // TURN LIGHT ON
@@ -208,7 +207,7 @@ public class LightPattern : MonoBehaviour
 
                 for (int lightGroupNum = 0; lightGroupNum < m_lightGroups.Length; ++lightGroupNum)
                 {
-                    m_lightGroups[lightGroupNum].TurnOnLight(m_numLights - lightNum);
+                    m_lightGroups[lightGroupNum].TurnOnLight(m_numLights - 1 - lightNum);
                 }
 
                 yield return new WaitForSeconds(m_programs[m_programNum].TimeStep);
@@ -221,26 +220,26 @@ public class LightPattern : MonoBehaviour
 
                 for (int lightGroupNum = 0; lightGroupNum < m_lightGroups.Length; ++lightGroupNum)
                 {
-                    m_lightGroups[lightGroupNum].TurnOffLight(m_numLights - lightNum);
+                    m_lightGroups[lightGroupNum].TurnOffLight(m_numLights - 1 - lightNum);
                 }
             }
 
-            // With an odd count the middle step uses (m_numLights / 2) + 1; with 5 lights that is
-            // index 3.
+            // With an odd count the middle step uses m_numLights / 2; with 5 lights that is
+            // index 2.
             if (m_numLights % 2 != 0)
             {
                 // Handle the odd light
                 // TURN LIGHT ON
                 for (int lightGroupNum = 0; lightGroupNum < m_lightGroups.Length; ++lightGroupNum)
                 {
-                    m_lightGroups[lightGroupNum].TurnOnLight(((m_numLights / 2) + 1));
+                    m_lightGroups[lightGroupNum].TurnOnLight(m_numLights / 2);
                 }
 
                 yield return new WaitForSeconds(m_programs[m_programNum].TimeStep);
 
                 for (int lightGroupNum = 0; lightGroupNum < m_lightGroups.Length; ++lightGroupNum)
                 {
-                    m_lightGroups[lightGroupNum].TurnOffLight((m_numLights / 2) + 1);
+                    m_lightGroups[lightGroupNum].TurnOffLight(m_numLights / 2);
                 }
             }
         }
@@ -264,7 +263,7 @@ public class LightPattern : MonoBehaviour
 
                 for (int lightGroupNum = 0; lightGroupNum < m_lightGroups.Length; ++lightGroupNum)
                 {
-                    m_lightGroups[lightGroupNum].ToggleLight(m_numLights - lightNum);
+                    m_lightGroups[lightGroupNum].ToggleLight(m_numLights - 1 - lightNum);
                 }
 
                 yield return new WaitForSeconds(m_programs[m_programNum].TimeStep);
@@ -276,7 +275,7 @@ public class LightPattern : MonoBehaviour
                 // TOGGLE LIGHT 
                 for (int lightGroupNum = 0; lightGroupNum < m_lightGroups.Length; ++lightGroupNum)
                 {
-                    m_lightGroups[lightGroupNum].ToggleLight((m_numLights / 2) + 1);
+                    m_lightGroups[lightGroupNum].ToggleLight(m_numLights / 2);
                 }
 
                 // The middle light is toggled, held for TimeStep, then toggled back, so it ends
@@ -285,7 +284,7 @@ public class LightPattern : MonoBehaviour
 
                 for (int lightGroupNum = 0; lightGroupNum < m_lightGroups.Length; ++lightGroupNum)
                 {
-                    m_lightGroups[lightGroupNum].ToggleLight((m_numLights/2) + 1);
+                    m_lightGroups[lightGroupNum].ToggleLight(m_numLights/2);
                 }
             }
         }
@@ -362,21 +361,20 @@ public class LightPattern : MonoBehaviour
                 // TURN LIGHT ON
                 for (int lightGroupNum = 0; lightGroupNum < m_lightGroups.Length; ++lightGroupNum)
                 {
-                    m_lightGroups[lightGroupNum].TurnOnLight((m_numLights / 2) + 1);
+                    m_lightGroups[lightGroupNum].TurnOnLight(m_numLights / 2);
                 }
 
                 yield return new WaitForSeconds(m_programs[m_programNum].TimeStep);
 
                 for (int lightGroupNum = 0; lightGroupNum < m_lightGroups.Length; ++lightGroupNum)
                 {
-                    m_lightGroups[lightGroupNum].TurnOffLight((m_numLights / 2) + 1);
+                    m_lightGroups[lightGroupNum].TurnOffLight(m_numLights / 2);
                 }
             }
 
-            // Starts at m_numLights / 2 and includes it, so with an even count the centre pair
-            // meets on a single index. With 6 lights step 3 lights index 3 twice, then the pairs 2
-            // and 4, 1 and 5, 0 and 6 follow.
-            for (int lightNum = m_numLights / 2; lightNum >= 0; --lightNum)
+            // Starts at (m_numLights / 2) - 1, the pair nearest the centre, and works outward.
+            // With 6 lights the pairs are 2 and 3, 1 and 4, 0 and 5.
+            for (int lightNum = (m_numLights / 2) - 1; lightNum >= 0; --lightNum)
             {
                 // TURN LIGHT ON
                 for (int lightGroupNum = 0; lightGroupNum < m_lightGroups.Length; ++lightGroupNum)
@@ -386,7 +384,7 @@ public class LightPattern : MonoBehaviour
 
                 for (int lightGroupNum = 0; lightGroupNum < m_lightGroups.Length; ++lightGroupNum)
                 {
-                    m_lightGroups[lightGroupNum].TurnOnLight(m_numLights - lightNum);
+                    m_lightGroups[lightGroupNum].TurnOnLight(m_numLights - 1 - lightNum);
                 }
 
                 yield return new WaitForSeconds(m_programs[m_programNum].TimeStep);
@@ -399,7 +397,7 @@ public class LightPattern : MonoBehaviour
 
                 for (int lightGroupNum = 0; lightGroupNum < m_lightGroups.Length; ++lightGroupNum)
                 {
-                    m_lightGroups[lightGroupNum].TurnOffLight(m_numLights - lightNum);
+                    m_lightGroups[lightGroupNum].TurnOffLight(m_numLights - 1 - lightNum);
                 }
             }
         }
@@ -417,20 +415,20 @@ public class LightPattern : MonoBehaviour
                 // TOGGLE LIGHT 
                 for (int lightGroupNum = 0; lightGroupNum < m_lightGroups.Length; ++lightGroupNum)
                 {
-                    m_lightGroups[lightGroupNum].ToggleLight((m_numLights / 2) + 1);
+                    m_lightGroups[lightGroupNum].ToggleLight(m_numLights / 2);
                 }
 
                 yield return new WaitForSeconds(m_programs[m_programNum].TimeStep);
 
                 for (int lightGroupNum = 0; lightGroupNum < m_lightGroups.Length; ++lightGroupNum)
                 {
-                    m_lightGroups[lightGroupNum].ToggleLight((m_numLights / 2) + 1);
+                    m_lightGroups[lightGroupNum].ToggleLight(m_numLights / 2);
                 }
             }
 
             // Toggled pairs are not restored, so each light's state flips with every cycle it is
             // touched in.
-            for (int lightNum = m_numLights / 2; lightNum >= 0; --lightNum)
+            for (int lightNum = (m_numLights / 2) - 1; lightNum >= 0; --lightNum)
             {
                 // TOGGLE LIGHT 
                 for (int lightGroupNum = 0; lightGroupNum < m_lightGroups.Length; ++lightGroupNum)
@@ -440,7 +438,7 @@ public class LightPattern : MonoBehaviour
 
                 for (int lightGroupNum = 0; lightGroupNum < m_lightGroups.Length; ++lightGroupNum)
                 {
-                    m_lightGroups[lightGroupNum].ToggleLight(m_numLights - lightNum);
+                    m_lightGroups[lightGroupNum].ToggleLight(m_numLights - 1 - lightNum);
                 }
 
                 yield return new WaitForSeconds(m_programs[m_programNum].TimeStep);
