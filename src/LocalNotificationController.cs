@@ -176,7 +176,7 @@ public class LocalNotificationController : MonoBehaviour {
 		EtceteraAndroid.checkForNotifications();
 		// On load the notifications are cleared after a short delay; a pause before that delay
 		// ends switches over to clearThenSend.
-		StartCoroutine (waitToClear ());
+		m_waitToClear = StartCoroutine (waitToClear ());
 	}
 
 	public static void AddNotificationDefinition(LocalNotificationDefinition def, bool replace = false) {
