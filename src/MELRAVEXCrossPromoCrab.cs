@@ -70,9 +70,9 @@ public class MELRAVEXCrossPromoCrab : MonoBehaviour, IPointerDownHandler
 
         DetermineState();
 
-        // Only an existing Visible state in the save shows the crab now; DetermineState may change
-        // that first.
-        SetActive(GameSave.MELRAVEXCrossPromo.State == MELRAVEXCrossPromoCrab.State.Visible);
+        // Only a loaded config and an existing Visible state in the save show the crab now;
+        // DetermineState may change that first.
+        SetActive(m_bGotConfig && GameSave.MELRAVEXCrossPromo.State == MELRAVEXCrossPromoCrab.State.Visible);
     }
 
     private void OnDestroy()
