@@ -618,7 +618,7 @@ public class SoundController : MonoBehaviour
         }
         else
         {
-            return Play(collection[RandomController.GetInt(collection.Length - 1)], volume, panning, pitch, out info);
+            return Play(collection[RandomController.GetInt(collection.Length)], volume, panning, pitch, out info);
         }
     }
 
@@ -667,7 +667,7 @@ public class SoundController : MonoBehaviour
         }
         else
         {
-            return Play(collection[RandomController.GetInt(collection.Length - 1)], position, listener, keep_updated, volume, panning, pitch, out info);
+            return Play(collection[RandomController.GetInt(collection.Length)], position, listener, keep_updated, volume, panning, pitch, out info);
         }
     }
 
