@@ -133,6 +133,14 @@ public class SoundSource : MonoBehaviour
 		// swap without a free voice.
 		if (!Playing || (soundInfo.Music && info.Music))
 		{
+			if (Playing && soundInfo != null)
+			{
+				soundInfo.References--;
+				if (soundInfo.References <= 0)
+				{
+					soundInfo.lastUsedAt = Utils.realtimeSinceStartup;
+				}
+			}
 			m_music = info.Music;
 			m_originalVolume = volume;
 			soundInfo = info;
@@ -148,9 +156,9 @@ public class SoundSource : MonoBehaviour
 				if (info.WaitForLoad)
 				{
 					m_playWhenReady = true;
-					// The category volume is not applied here; InternalPlay applies it after
-					// loading.
-					m_volume = volume;
+					// The category volume is applied here, since InternalPlay does not apply it
+					// after loading.
+					m_volume = volume * (m_music ? SoundController.GetMusicVolume() : SoundController.GetSFXVolume());
 					m_panning = panning;
 					m_pitch = pitch;
 				}
