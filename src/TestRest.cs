@@ -67,10 +67,10 @@ public class TestRest : MonoBehaviour {
 	{		
 		WWW loader;
 		string jSwrevePayload = string.Empty;
-		// Values are sent as strings; cost uses ToString with the current culture, so decimal
-		// separators vary by locale.
+		// Values are sent as strings; cost uses ToString with the invariant culture, so decimal
+		// separators do not vary by locale.
 		jSwrevePayload = JsonUtility.ToJson(new IAPData{api_key = SwrveComponent.Instance.SDK.ApiKey, user = SwrveComponent.Instance.SDK.UserId, product_id = _productID, 
-			cost = _cost.ToString(), local_currency = _localCurrency, quantity = _quantity.ToString(), app_store = "unknown_store" });
+			cost = _cost.ToString(System.Globalization.CultureInfo.InvariantCulture), local_currency = _localCurrency, quantity = _quantity.ToString(), app_store = "unknown_store" });
 		
 		Dictionary<string,string> customHeader = new Dictionary<string, string>(); 
 		customHeader.Add("Content-Type","application/json"); 
