@@ -41,8 +41,9 @@ public class TransitionScreen : MonoBehaviour
 
     public static void DoTransition(System.Action whenDone, System.Action whenFullyDone)
     {
-        // A transition already running restarts at full opacity; if a callback is still pending,
-        // the new one runs at once instead of queuing.
+        // A transition already running restarts at full opacity; if a whenDone is still pending,
+        // the new one runs at once instead of queuing; whenFullyDone is queued behind the pending
+        // one.
         if (s_instance != null)
         {
             if (doWhenDone != null)
@@ -56,6 +57,7 @@ public class TransitionScreen : MonoBehaviour
             {
                 doWhenDone = whenDone;
             }
+            doWhenFullyDone += whenFullyDone;
             // Makes the restarted coroutine skip the fade-in.
             retrigger = true;
             s_instance.StopAllCoroutines();
