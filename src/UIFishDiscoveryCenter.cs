@@ -130,6 +130,10 @@ public class UIFishDiscoveryCenter : MonoBehaviour
     {
         yield return new WaitForSeconds(waitTime);
 
+        // Conditions may have changed during the delay
+        if (UISupplyStore.Instance.IsOpen) yield break;
+        if (m_normalFishDiscoveredWindow.IsShowing || m_magicFishDiscoveredWindow.IsShowing) yield break;
+
         actionToInvoke();
     }
 
@@ -139,12 +143,14 @@ public class UIFishDiscoveryCenter : MonoBehaviour
 
     private void ShowRegularFish()
     {
+        if (m_pendingNormalFish.Count == 0) return;
         m_normalFishDiscoveredWindow.Show(m_pendingNormalFish);
         m_pendingNormalFish.Clear();
     }
 
     private void ShowMagicFish()
     {
+        if (m_pendingMagicFish.Count == 0) return;
         m_magicFishDiscoveredWindow.Show(m_pendingMagicFish[0]);
         m_pendingMagicFish.RemoveAt(0);
     }
