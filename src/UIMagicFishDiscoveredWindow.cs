@@ -109,6 +109,7 @@ public class UIMagicFishDiscoveredWindow : MonoBehaviour
             Destroy(m_fishRoot.GetChild(i).gameObject);
         }
 
+        m_fishNameText.color = m_textColor;
         gameObject.SetActive(false);
         IsShowing = false;
 
