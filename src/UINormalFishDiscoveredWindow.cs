@@ -92,6 +92,7 @@ public class UINormalFishDiscoveredWindow : MonoBehaviour
 
 		gameObject.SetActive(false);
 		IsShowing = false;
+		m_amountText.color = m_textColor;
 
 		UIFishDiscoveryCenter.WindowDismissed();
 		GameSystem.RemoveBackButtonListener(gameObject);
