@@ -128,24 +128,59 @@ public class UISupplyStore : MonoBehaviour
 		case "supplies":
 			// Setting isOn on a toggle fires onValueChanged, which runs the matching Show method,
 			// but only if the toggle was off before.
-			m_suppliesToggle.isOn = true;
+			if (m_suppliesToggle.isOn)
+			{
+				ShowSupplies();
+			}
+			else
+			{
+				m_suppliesToggle.isOn = true;
+			}
 			m_suppliesToggle.Select();
 			break;
 		case "bank":
-			m_bankToggle.isOn = true;
+			if (m_bankToggle.isOn)
+			{
+				ShowBank();
+			}
+			else
+			{
+				m_bankToggle.isOn = true;
+			}
 			m_bankToggle.Select();
 			break;
 		case "upgrades":
-			m_upgradesToggle.isOn = true;
+			if (m_upgradesToggle.isOn)
+			{
+				ShowUpgrades();
+			}
+			else
+			{
+				m_upgradesToggle.isOn = true;
+			}
 			m_upgradesToggle.Select();
 			break;
 		case "research":
-			m_researchToggle.isOn = true;
+			if (m_researchToggle.isOn)
+			{
+				ShowResearch();
+			}
+			else
+			{
+				m_researchToggle.isOn = true;
+			}
 			m_researchToggle.Select();
 			break;
 		// The tab string for decorations is "decorate", not "decorations".
 		case "decorate":
-			m_decorationsToggle.isOn = true;
+			if (m_decorationsToggle.isOn)
+			{
+				ShowDecorations();
+			}
+			else
+			{
+				m_decorationsToggle.isOn = true;
+			}
 			m_decorationsToggle.Select();
 			break;
 		}
