@@ -76,6 +76,8 @@ public class UITankWindow : MonoBehaviour
 
     void OnDisable()
     {
+        m_bUpdatePending = false;
+        m_transform.localPosition = m_normalPosition;
         EventManager.Cloud.InventoryUpdated -= HandleInventoryUpdated;
         EventManager.Game.FishWasAddedToTank -= HandleFishWasAddedToTank;
         EventManager.Game.FishWasRemovedFromTank -= HandleFishWasRemovedFromTank;
