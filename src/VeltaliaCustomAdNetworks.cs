@@ -57,7 +57,7 @@ public class RandomAdNetwork : VeltaliaBaseAdNetwork {
 			try {
 				cache_random = (float)extra_params["cache_random"];
 			} catch {
-				if( !float.TryParse(extra_params["cache_random"] as string, out cache_random ) )
+				if( !float.TryParse(extra_params["cache_random"] as string, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out cache_random ) )
 				{
 					cache_random = 0.0f;
 				}
@@ -89,7 +89,7 @@ public class RandomAdNetwork : VeltaliaBaseAdNetwork {
 				random = (float)extra_params["play_random"];
 			} catch {
 				
-				if( !float.TryParse(extra_params["play_random"] as string, out random ) )
+				if( !float.TryParse(extra_params["play_random"] as string, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out random ) )
 				{
 					random = 0.00f;
 				}
@@ -160,7 +160,7 @@ public class SlowAdNetwork : VeltaliaBaseAdNetwork {
 		{
 			// time_to_succeed is only read as a string here; a value stored as a boxed float fails
 			// the cast, becomes null and gives a zero delay.
-			if( !float.TryParse(extra_params["time_to_succeed"] as string, out time_to_succeed ) )
+			if( !float.TryParse(extra_params["time_to_succeed"] as string, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out time_to_succeed ) )
 			{
 				time_to_succeed = 0.00f;
 			}
