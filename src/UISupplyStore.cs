@@ -126,62 +126,20 @@ public class UISupplyStore : MonoBehaviour
 		switch (text)
 		{
 		case "supplies":
-			// Setting isOn on a toggle fires onValueChanged, which runs the matching Show method,
-			// but only if the toggle was off before.
-			if (m_suppliesToggle.isOn)
-			{
-				ShowSupplies();
-			}
-			else
-			{
-				m_suppliesToggle.isOn = true;
-			}
-			m_suppliesToggle.Select();
+			SelectTab(m_suppliesToggle, ShowSupplies);
 			break;
 		case "bank":
-			if (m_bankToggle.isOn)
-			{
-				ShowBank();
-			}
-			else
-			{
-				m_bankToggle.isOn = true;
-			}
-			m_bankToggle.Select();
+			SelectTab(m_bankToggle, ShowBank);
 			break;
 		case "upgrades":
-			if (m_upgradesToggle.isOn)
-			{
-				ShowUpgrades();
-			}
-			else
-			{
-				m_upgradesToggle.isOn = true;
-			}
-			m_upgradesToggle.Select();
+			SelectTab(m_upgradesToggle, ShowUpgrades);
 			break;
 		case "research":
-			if (m_researchToggle.isOn)
-			{
-				ShowResearch();
-			}
-			else
-			{
-				m_researchToggle.isOn = true;
-			}
-			m_researchToggle.Select();
+			SelectTab(m_researchToggle, ShowResearch);
 			break;
 		// The tab string for decorations is "decorate", not "decorations".
 		case "decorate":
-			if (m_decorationsToggle.isOn)
-			{
-				ShowDecorations();
-			}
-			else
-			{
-				m_decorationsToggle.isOn = true;
-			}
-			m_decorationsToggle.Select();
+			SelectTab(m_decorationsToggle, ShowDecorations);
 			break;
 		}
 		AnalyticSystem.ReportEvent("FT2.ECONOMY.OPEN_STORE", new Dictionary<string, object>
@@ -268,6 +226,23 @@ public class UISupplyStore : MonoBehaviour
 	{
 		yield return 0;
 		EventManager.SupplyStore.OnCloseSupplyStore();
+	}
+
+	/// <summary>
+	/// Setting isOn on a toggle fires onValueChanged, which runs the matching Show method, but only
+	/// if the toggle was off before; a toggle the last close left on is shown directly.
+	/// </summary>
+	private void SelectTab(Toggle toggle, System.Action show)
+	{
+		if (toggle.isOn)
+		{
+			show();
+		}
+		else
+		{
+			toggle.isOn = true;
+		}
+		toggle.Select();
 	}
 
 	private void HandleSuppliesToggle(bool bEnabled)
