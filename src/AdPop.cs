@@ -292,10 +292,10 @@ public class AdPop : MonoBehaviour
         // Retry
         if (button == 0)
         {
-            // Retry replays the last failed placement and shows the overlay again; the result
-            // callback from ShowAd is kept.
-            VeltaliaAdEvents.OnPlayAdRequest(curCampaign, new Dictionary<string, object>());
+            // Retry shows the overlay again, before the request as in ShowAd, and replays the last
+            // failed placement; the result callback from ShowAd is kept.
             this.gameObject.SetActive(true);
+            VeltaliaAdEvents.OnPlayAdRequest(curCampaign, new Dictionary<string, object>());
         }
         // Nevermind
         else

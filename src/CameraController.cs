@@ -403,8 +403,7 @@ public class CameraController : MonoBehaviour
     public Bounds GetCameraBounds()
     {
         float camHeight = mainCamera.orthographicSize * 2;
-        // This uses the screen ratio rather than the camera aspect. Unlike CapWorldBounds, the
-        // size here is the half-extents, not the full view size.
+        // This uses the screen ratio rather than the camera aspect.
         float camWidth = camHeight * ( ( float )Screen.width / ( float )Screen.height );
 
         float houseX = camWidth / 2.0f;
@@ -412,7 +411,7 @@ public class CameraController : MonoBehaviour
 
         Bounds n = new Bounds(
             this.transform.position,
-            new Vector3( houseX, houseY, 0f )
+            new Vector3( houseX * 2.0f, houseY * 2.0f, 0f )
         );
 
         return n;

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// A grid tile used by construction, with a facing of East or West.
+/// A grid tile used by construction, with a facing of East, West or NorthEast.
 /// </summary>
 [System.Serializable]
 public class FishStoreConstructionTile

@@ -323,7 +323,7 @@ public class SoundSource : MonoBehaviour
 			audioSource.panStereo = CalculatePanning(m_panning,this);
 		}
         // While waiting for a load, the finished check below is skipped; a null AudioFile after
-        // loading ends the wait.
+        // loading ends the wait, and the finished check then releases the voice.
         if (m_playWhenReady)
         {
             if (soundInfo.LoadedInMemory)
@@ -333,7 +333,7 @@ public class SoundSource : MonoBehaviour
             }
             else if (soundInfo.AudioFile == null)
             {
-                Playing = false;
+                m_playWhenReady = false;
             }
             return;
         }
